@@ -34,6 +34,7 @@ public class Charakter
 	protected Resistency[] resistencies;
 	protected int evasionPoints;
 	protected Ganglyon ganglyon;
+	protected ScriptBehaviour scriptBehaviour;
 
 	protected int maxHP;
 
@@ -185,6 +186,7 @@ public short RestPromotions {get{return restPromotions;} set{restPromotions = Sy
 public int RestLiveTime {get{return restLiveTime;} set{restLiveTime=value;}}
 
 public byte Team {get{return cTeam;}}
+public ScriptBehaviour ScriptBehaviour {get{return scriptBehaviour;}}
 public int MaxHP {get{return cMaxHP;}}
 public int MaxSP {get{return cMaxSP;}}
 public int MaxAP {get{return cMaxAP;}}

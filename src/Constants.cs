@@ -214,6 +214,13 @@ namespace PoRoBa
         //! the number of vertical displayed tiles on the screen
         public static byte DISPLAYED_TILES_V = 11;
 
+        //! the horizontal pixel count of the screen
+        public const int SCREEN_PIXEL_H = 240;
+        //! the vertical pixel count of the screen
+        public const int SCREEN_PIXEL_V = 320;
+        //! the most levels a hero talent can be raised
+        public static sbyte MAX_LEVELS_PER_TALENT = 5;
+
         //! the horizontal pixel count of a tile
         public static byte TILE_PIXELS_H = 24;
         //! the vertical pixel count of a tile

@@ -1,5 +1,4 @@
 using System;
-using pocketgapi;
 using System.Runtime.InteropServices;
 
 namespace PoRoBa
@@ -1093,6 +1092,49 @@ namespace PoRoBa
                 }
                 GXEndDraw();
             }
+        }
+
+        /// <summary>
+        /// Copies the whole offscreen buffer to the display.
+        /// </summary>
+        public static unsafe void drawingDone() {
+            lock (typeof(GAPIwrap)) {
+                framebuffer = (ushort*)GxBeginDraw().ToPointer();
+                for (int i = 0; i < Constants.SCREEN_PIXEL_H * Constants.SCREEN_PIXEL_V; i++) {
+                    framebuffer[i] = offBuffer[i];
+                }
+                GXEndDraw();
+            }
+        }
+
+        /// <summary>
+        /// Copies the part of the offscreen buffer inside rect, cut to the screen, to the display.
+        /// </summary>
+        public static unsafe void drawingDone(System.Drawing.Rectangle rect) {
+            rect.Intersect(new System.Drawing.Rectangle(0, 0, Constants.SCREEN_PIXEL_H, Constants.SCREEN_PIXEL_V));
+            lock (typeof(GAPIwrap)) {
+                framebuffer = (ushort*)GxBeginDraw().ToPointer();
+                for (int y = rect.Top; y < rect.Bottom; y++) {
+                    for (int x = rect.Left; x < rect.Right; x++) {
+                        framebuffer[y * Constants.SCREEN_PIXEL_H + x] = offBuffer[y * Constants.SCREEN_PIXEL_H + x];
+                    }
+                }
+                GXEndDraw();
+            }
+        }
+
+        /// <summary>
+        /// Fades the display to black in the fast three steps of crossFade.
+        /// </summary>
+        public static void fastFadeToBlack() {
+            crossFade(new ushort[Constants.SCREEN_PIXEL_H * Constants.SCREEN_PIXEL_V], true);
+        }
+
+        /// <summary>
+        /// Fades the display to black in the slow five steps of crossFade.
+        /// </summary>
+        public static void fadeToBlack() {
+            crossFade(new ushort[Constants.SCREEN_PIXEL_H * Constants.SCREEN_PIXEL_V], false);
         }
 
         /// <summary>

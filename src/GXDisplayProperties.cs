@@ -1,5 +1,6 @@
 namespace PoRoBa
 {
+	[System.Runtime.InteropServices.StructLayout(System.Runtime.InteropServices.LayoutKind.Sequential)]
 	public class GXDisplayProperties
 	{
 		/// <summary>

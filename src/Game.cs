@@ -113,7 +113,7 @@ namespace PoRoBa
 		{
 			get
 			{
-				return null;
+				return resumeCharakter;
 			}
 			set
 			{
@@ -271,9 +271,9 @@ namespace PoRoBa
 		/// </summary>
 		public MapReporter getMapReporter ()
 		{
-			// playedTime accumulates, so calling this more than once in the same run adds the time
-			// since start again each call.
+			// playedTime accumulates the time since the last call, so each span counts once.
 			this.mapReporter.playedTime+=(Environment.TickCount - this.gameStartTime);
+			this.gameStartTime=Environment.TickCount;
 			this.mapReporter.quickSafesLeft=this.quickSafesLeft;
 			
 			// The map area is the lower right corner's X times Y; a 20 by 15 map gives 300 tiles,

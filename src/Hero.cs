@@ -251,6 +251,15 @@ namespace PoRoBa{
 		}
 
 		/// <summary>
+		/// Gibt die Stufen eines Talents zurück, die noch erreicht werden können.
+		/// </summary>
+		/// <param name="talent">Das Talent.</param>
+		/// <returns>Die maximale Stufe weniger der aktuellen.</returns>
+		public sbyte getRestTalentLevels(HeroTalent talent){
+			return (sbyte)(maxTalentLevels[(int)talent]-talentLevels[(int)talent]);
+		}
+
+		/// <summary>
 		/// Gibt die aktuelle Stufe eines Talents zurück.
 		/// </summary>
 		/// <param name="talent">Das Talent.</param>

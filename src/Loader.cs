@@ -82,8 +82,8 @@ namespace PoRoBa
 				// This clamp is not part of the else-if chain above and runs for every key; any
 				// ANIMATION, MOVEMENT, PROJECTILE or RESULT_DISPLAY_ROUNDS key is only reached
 				// when the clamp does not fire, because those branches hang off this if.
-				if (Constants.DIFFICULTY_LEVEL > Constants.DIFFICULTY_ALLY_LEVEL_DELTAS.Length)
-					Constants.DIFFICULTY_LEVEL = (byte) Constants.DIFFICULTY_ALLY_LEVEL_DELTAS.Length;
+				if (Constants.DIFFICULTY_LEVEL >= Constants.DIFFICULTY_ALLY_LEVEL_DELTAS.Length)
+					Constants.DIFFICULTY_LEVEL = (byte) (Constants.DIFFICULTY_ALLY_LEVEL_DELTAS.Length - 1);
 				
 				else if (type.Equals("ANIMATION_SPEED0", StringComparison.CurrentCultureIgnoreCase))
 					Constants.ANIMATOR_SLEEPS[0] = Int16.Parse(value);

@@ -36,7 +36,7 @@ namespace PoRoBa
 			steering.Append("* You may change this file manually - if you know what you are doing." + "\n");
 			steering.Append("* If you messed it up, just delete the file and you new one with" + "\n");
 			steering.Append("* default values will be created!" +"\n");
-			steering.Append("*");
+			steering.Append("*" + "\n");
 
 			steering.Append("DIFFICULTY=" + Constants.DIFFICULTY_LEVEL + "\n");
 			

@@ -3,7 +3,7 @@ namespace PoRoBa
 	using System;
 	using System.Drawing;
 
-	using PoRoBa.gapiControls;
+	using global::PoRoBa.gapiControls;
 
 	public class Tests
 	{

@@ -33,9 +33,8 @@ namespace PoRoBa
          */
         public override bool testIfFinished(Map map, Charakter[] allChars, byte activeTeam, uint worldTime)
         {
-            // restTime is set to worldTime minus its own previous value, so it alternates between
-            // values rather than counting down.
-            restTime = (int)((long)worldTime - restTime);
+            // restTime counts down the turns left until surviveTime.
+            restTime = (int)(surviveTime - (long)worldTime);
 
             // Returns true only once: on the first call where worldTime has reached surviveTime.
             // Every later call returns false.

@@ -4,7 +4,7 @@ namespace PoRoBa.gameMenu
 {
 	using System.Windows.Forms;
 	using System.Drawing;
-	using PoRoBa.gapiControls;
+	using global::PoRoBa.gapiControls;
 
 	/// <summary>
 	/// Tab menu where the player pages through the campaign's possible actions and assigns two of

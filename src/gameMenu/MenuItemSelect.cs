@@ -660,7 +660,12 @@ namespace PoRoBa.gameMenu
 			}
 			itemName.paintToScreen();
 			itemDescriptionBox.paintToScreen();
-			// Virtue rows follow the item now in the active slot.
+			// Virtue rows follow the item now in the active slot; the bar scrolls past the first four.
+			if(activeTypeBox.Tag != null)
+			{
+				scrollBar.MaxValue = Math.Max(((HeroItem) activeTypeBox.Tag).Virtues.Length - 4, 0);
+				scrollBar.paintToScreen();
+			}
 			updateVirtues();
 		}
 		

@@ -2,10 +2,9 @@ namespace PoRoBa.gameMenu
 {
 	using System;
 	using System.IO;
-	using PoRoBa.gapi;
 	using System.Windows.Forms;
 	using System.Collections;
-	using PoRoBa.gapiControls;
+	using global::PoRoBa.gapiControls;
 	using System.Threading;
 	using System.Drawing;
 

@@ -1,6 +1,5 @@
 using System;
 using PoRoBa;
-using PoRoBa.Library;
 using PoRoBa.gapiControls;
 
 namespace PoRoBa.gameMenu

@@ -175,14 +175,13 @@ namespace PoRoBa.gameMenu
 
         private void availableSaves_IndexChanged()
         {
-            // The summary is read by fixed positions 0, 1, 4, 5 and 6. Positions 2 and 3 are not
+            // The summary is read by fixed positions 0, 1, 4 and 5. Positions 2 and 3 are not
             // shown.
             string[] summary = ((SaveTeaser)availableSaves.SelectedItem).getSummary();
             string str = "Saved at: " + summary[0] + "\n";
             str += "Time played: " + summary[1] + "\n";
             str += "Hero:  " + summary[4] + "\n";
-            str += "Hero-level: " + summary[5] + "\n";
-            str += "Playing map " + summary[6];
+            str += "Playing map " + summary[5];
             // Selecting an entry copies its name into the file field, so saving overwrites that
             // save after confirmation.
             this.fileName.setText(((SaveTeaser)availableSaves.SelectedItem).fileName);

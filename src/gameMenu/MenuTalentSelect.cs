@@ -1,9 +1,8 @@
 namespace PoRoBa.gameMenu
 {
 	using System;
-	using PoRoBa.gapi;
 	using System.Windows.Forms;
-	using PoRoBa.gapiControls;
+	using global::PoRoBa.gapiControls;
 	using System.Drawing;
 	
 	/// <summary>

@@ -4,11 +4,6 @@ using PoRoBa;
 
 namespace PoRoBa.gapiControls
 {
-	/// <summary>
-	/// Carries no arguments, so handlers read CurrentValue.
-	/// </summary>
-	public delegate void ScrolledHandler();
-
 	public class GapiScrollBar : GapiControl, IRepaintable, IAnimatable
 	{
 		protected enum Scrolling : byte

@@ -1,5 +1,4 @@
 using System.Drawing;
-using Microsoft.WindowsCE.Forms;
 using System.Windows.Forms;
 
 namespace PoRoBa.gapiControls

@@ -2,10 +2,6 @@ using System.Windows.Forms;
 using System.Drawing;
 
 namespace PoRoBa.gapiControls{
-	 /// <summary>
-	 /// Wird aufgerufen, wenn ein Stern hinzugefügt wird. Enthält keine Informationen.
-	 /// </summary>
-	 public delegate void StarsChangedHandler();
 
 	/// <summary>
 	/// Zeigt Levelsterne mit innen liegenden buttons an, auf die man druecken kann.

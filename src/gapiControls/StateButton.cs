@@ -1,6 +1,5 @@
 using System;
 using System.Drawing;
-using Microsoft.WindowsCE.Forms;
 using System.Windows.Forms;
 
 namespace PoRoBa.gapiControls

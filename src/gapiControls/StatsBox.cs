@@ -1,7 +1,6 @@
 using System;
 using System.Collections;
 using System.Drawing;
-using Microsoft.WindowsCE.Forms;
 using System.Windows.Forms;
 
 

@@ -281,8 +281,8 @@ namespace PoRoBa.gui
 					float sqrt = (float)(Constants.PROJECTILE_SPEED/Math.Sqrt(j*j + k*k));
 					FPint xV = new FPint(j*sqrt);
 					FPint yV = new FPint(k*sqrt);
-					projXOffset = 0;
-					projYOffset = 0;
+					projXOffset = (FPint)0;
+					projYOffset = (FPint)0;
 					// Frames run until the offset passes the source-to-target distance on either
 					// axis. When j or k is 0, the limit on that axis is 0 and the loop relies on
 					// the other axis ending it.
@@ -403,13 +403,13 @@ namespace PoRoBa.gui
 			// current scroll.
 			dyingParticulator = new Particulator(whoDied.getPic(), (whoDied.getPosition().X - upperLeft.X) * Constants.TILE_PIXELS_H - offset.X, 
 				(whoDied.getPosition().Y - upperLeft.Y) * Constants.TILE_PIXELS_V - offset.Y, 
-				ParticleEffectType.PARTICLE, Constants.randomizer.Next(2, 6));
+				ParticleEffectType.random, (FPint)Constants.randomizer.Next(2, 6));
 			// One of the two fade-out styles is picked at random.
 			if (Constants.randomizer.Next(0, 2) >= 1) dyingParticulator.BlackensOut = true;
 			else dyingParticulator.WhitensOut = true;
-			dyingParticulator.Gravity = 0.2f;
-			dyingParticulator.Wind = Constants.randomizer.Next(-4, 4);
-			dyingParticulator.HorizontalAcceleration = 0.6f;
+			dyingParticulator.Gravity = (FPint)0.2f;
+			dyingParticulator.Wind = (FPint)Constants.randomizer.Next(-4, 4);
+			dyingParticulator.HorizontalAcceleration = (FPint)0.6f;
 			paintPause = true;
 			displayState = DisplayState.showDying;
 			// The death animation is a fixed 20 frames at 20 ms each, about 0.4 s.
@@ -1309,7 +1309,7 @@ namespace PoRoBa.gui
 					// The CRITICAL text is placed at the bottom edge of the tile, below the
 					// numbers.
 					ScreenY = (where.Y - storedUL.Y) * Constants.TILE_PIXELS_V + Constants.TILE_PIXELS_V - interfaceFont.getHeight() / 2 - storedOffset.Y;
-					criticalParticulator = new Particulator(interfaceFont, "CRITICAL", ScreenX, ScreenY, ParticleEffectType.PARTICLE, 6);
+					criticalParticulator = new Particulator(interfaceFont, "CRITICAL", ScreenX, ScreenY, ParticleEffectType.random, (FPint)6);
 					criticalParticulator.ClipRectangle = paintRectangle;
 					criticalParticulator.WhitensOut = true;
 				}

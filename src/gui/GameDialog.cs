@@ -189,6 +189,7 @@ namespace PoRoBa.gui
             // label is refreshed from that new count.
             game.quickSafed();
             this.btnQuickSave.setText("qu.save (" + game.QuickSafesLeft + ")");
+            if (game.QuickSafesLeft <= 0) btnQuickSave.Enabled = false;
             this.backGround = null;
             this.myDialogResult = GameDialogResult.OK;
             this.Close();
@@ -313,7 +314,7 @@ namespace PoRoBa.gui
             private GapiPictureLabel[] affectedPix;
             private GapiTextBox[] affectedNames, summaryStrings;
             private GapiScrollBar scrollBar;
-            private PoRoBa.gapiControls.RichTextBox logDescriptionBox;
+            private global::PoRoBa.gapiControls.RichTextBox logDescriptionBox;
             private PictureButton backButton;
             private LogEntry[] logEntries;
 
@@ -375,7 +376,7 @@ namespace PoRoBa.gui
                 }
                 // Its screen rectangle is the local one shifted by the dialog origin: 30 + 1 = 31
                 // and 40 + 113 = 153.
-                this.logDescriptionBox = new PoRoBa.gapiControls.RichTextBox(new Rectangle(1, 113, 176, 94), new Rectangle(31, 153, 178, 94));
+                this.logDescriptionBox = new global::PoRoBa.gapiControls.RichTextBox(new Rectangle(1, 113, 176, 94), new Rectangle(31, 153, 178, 94));
                 this.logDescriptionBox.HasBorder = true;
                 this.logDescriptionBox.BorderColor = GAPIcolor.Red;
                 this.logDescriptionBox.Parent = this;

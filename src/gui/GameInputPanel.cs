@@ -561,6 +561,19 @@ namespace PoRoBa.gui
 
 		private void btnInfoAction_PressedChanged()
 		{
+			if (!btnInfoAction.Checked)
+			{
+				btnInfoAction.Checked = true;
+			}
+			else
+			{
+				btnInfoTile.Checked = false;
+				btnInfoChar.Checked = false;
+				btnMapEvent.Checked = false;
+				btnMiniMap.Checked = false;
+				btnInfoHero.Checked = false;
+				makeActiveBox(actionBox);
+			}
 		}
 
 		/// <summary>

@@ -273,14 +273,13 @@ namespace PoRoBa.gui
 			int y=e.Y+absoluteBounds.Y;
 			if(this.resBluntRect.Contains(x,y))
 			{
-				// The frames map to action types in this order: blunt to numeric, sharp to
-				// physical, elemental to elemental, magic to magic. The type is cast to byte to
-				// index EFFECT_TYPE_NAMES.
-				this.daddy.showToolTip("this charakters resistency against "+Constants.EFFECT_TYPE_NAMES[(byte)enmActionTypes.numeric].ToUpper()+" attacks: "+this.activeCharakter.getResistency(enmActionTypes.numeric));
+				// The frames map to action types in this order: blunt, sharp, elemental, magic.
+				// The type is cast to byte to index EFFECT_TYPE_NAMES.
+				this.daddy.showToolTip("this charakters resistency against "+Constants.EFFECT_TYPE_NAMES[(byte)enmActionTypes.blunt].ToUpper()+" attacks: "+this.activeCharakter.getResistency(enmActionTypes.blunt));
 			}
 			else if(this.resSharpRect.Contains(x,y))
 			{
-				this.daddy.showToolTip("this charakters resistency against "+Constants.EFFECT_TYPE_NAMES[(byte)enmActionTypes.physical].ToUpper()+" attacks: "+this.activeCharakter.getResistency(enmActionTypes.physical));
+				this.daddy.showToolTip("this charakters resistency against "+Constants.EFFECT_TYPE_NAMES[(byte)enmActionTypes.sharp].ToUpper()+" attacks: "+this.activeCharakter.getResistency(enmActionTypes.sharp));
 			}
 			else if(this.resElementalRect.Contains(x,y))
 			{

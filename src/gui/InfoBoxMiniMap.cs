@@ -87,7 +87,7 @@ namespace PoRoBa.gui
 			ushort[] miniPic = miniMap.Image;
 			//Hilfsarray fr den Zugriff auf die Map-Koordinaten
 			int[] xValues = new int[mapRectangle.Width];
-			for(int x = 0; x < mapRectangle.Width; x++) xValues[x] = (int)(x*xFactor);
+			for(int x = 0; x < mapRectangle.Width; x++) xValues[x] = (int)((FPint)x*xFactor);
 			Charakter tmp;
 			int my;
 			int miniIndex = 0;
@@ -96,7 +96,7 @@ namespace PoRoBa.gui
 			// explored but unseen cells show it blended with 0.
 			for(int y = 0; y < mapRectangle.Height; y++)
 			{
-				my = (int)(y*yFactor);
+				my = (int)((FPint)y*yFactor);
 				for(int x = 0; x < mapRectangle.Width; x++)
 				{
 					//Aufgedeckt?
@@ -190,7 +190,7 @@ namespace PoRoBa.gui
 				//Koordinaten auf Miniimage umrechnen
 				px = eX-(mapRectangle.X - absoluteBounds.X);
 				py = eY-(mapRectangle.Y - absoluteBounds.Y);
-				boardGUI.centerTo(new Coordinate((int)(px*xFactor), (int)(py*yFactor)));
+				boardGUI.centerTo(new Coordinate((int)((FPint)px*xFactor), (int)((FPint)py*yFactor)));
 			}
 		}
 	}

@@ -3,10 +3,6 @@ using System.Drawing;
 using System.Threading;
 using System.Windows.Forms;
 using PoRoBa.gapiControls;
-using galgorithms;
-using galgorithms.gui;
-using galgorithms.map;
-using galgorithms.reporting;
 
 namespace PoRoBa.gui {
 	public class MasterGUI : Control {
@@ -177,7 +173,7 @@ namespace PoRoBa.gui {
 			// The board is paused while a modal dialog is open and resumed afterwards. The panel
 			// is then repainted because the dialog covered it.
 			boardGUI.pause();
-			ConfirmationDialog dialog = new ConfirmationDialog("objective finished", finished.getFinishedMassage(), ConfirmationDialog.ConfirmationDialogButtons.OK);
+			ConfirmationDialog dialog = new ConfirmationDialog("objective finished", finished.getFinishedMassage(), ConfirmationDialog.ConfirmationDialogButtons.ok);
 			dialog.switchToSkinDesign();
 			dialog.ShowDialog();
 			boardGUI.resume();
@@ -243,7 +239,7 @@ namespace PoRoBa.gui {
 		public void showERROR(string errorText) 
 		{
 			boardGUI.pause();
-			ConfirmationDialog dialog = new ConfirmationDialog("ERROR", errorText, ConfirmationDialog.ConfirmationDialogButtons.OK);
+			ConfirmationDialog dialog = new ConfirmationDialog("ERROR", errorText, ConfirmationDialog.ConfirmationDialogButtons.ok);
 			dialog.ShowDialog();
 			boardGUI.resume();
 			inputPanel.paintToScreen();

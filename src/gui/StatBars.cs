@@ -22,7 +22,7 @@ namespace PoRoBa.gui
 	 * Byte variable INTER_BAR_SPACE = 1
 	 * BlendFunction variable blendFunction = BlendFunctions.solid
 	 */
-	public class StatBars : PoRoBa.gapiControls.GapiControl
+	public class StatBars : global::PoRoBa.gapiControls.GapiControl
 	{
 		#region member variables
 
@@ -31,7 +31,7 @@ namespace PoRoBa.gui
 		private byte INTER_BAR_SPACE = 1;
 		private Rectangle hpRect, hpInner, spRect, spInner, apRect, apInner;
 		private BlendFunction blendFunction = BlendFunctions.solid;
-		private PoRoBa.gapiControls.IRepaintable daddy;
+		private global::PoRoBa.gapiControls.IRepaintable daddy;
 		private GAPIFont gFont;
 		private Charakter activeCharakter;
 
@@ -57,7 +57,7 @@ namespace PoRoBa.gui
 		 * properties.
 		 */
 
-		public StatBars (PoRoBa.gapiControls.IRepaintable daddy, Rectangle bounds, Rectangle absoluteBounds) 
+		public StatBars (global::PoRoBa.gapiControls.IRepaintable daddy, Rectangle bounds, Rectangle absoluteBounds) 
 			: base()
 		{
 			this.daddy = daddy;

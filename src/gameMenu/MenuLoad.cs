@@ -1,0 +1,200 @@
+using System;
+using System.Windows.Forms;
+using System.Drawing;
+using PoRoBa.gapiControls;
+using System.IO;
+using System.Threading;
+
+namespace PoRoBa.gameMenu
+{
+    /// <summary>
+    /// Menu for loading a saved game. It lists the save-games in the saves directory whose
+    /// campaign file still exists, and goes on with the chosen one the way "continue" does.
+    /// </summary>
+    public class MenuLoad : BackgroundPanel
+    {
+        protected PictureButton backButton;
+        protected GapiListBox availableSaves;
+        protected GapiTextBox saveDescription;
+        protected PictureButton loadButton;
+        protected BackgroundPanel resumeTo;
+        public MenuLoad(PoRoBa parent, BackgroundPanel resumeTo)
+        {
+            image = SkinLoader.getPic(enmSkinImage.menuBackGround);
+            poroba = parent;
+            this.resumeTo = resumeTo;
+            this.Bounds = new Rectangle(0, 0, 240, 320);
+
+            availableSaves = new GapiListBox(new Rectangle(5, 5, 230, 130));
+            availableSaves.Parent = this;
+            availableSaves.IndexChanged += new IndexChangedHandler(availableSaves_IndexChanged);
+
+            saveDescription = new GapiTextBox(new Rectangle(5, 140, 230, 135));
+            saveDescription.Parent = this;
+            saveDescription.setText("select a save-game to see a description here");
+
+            loadButton = new PictureButton((GAPIimage)RessourceManager.getRessource("Image:arrowRight"), (GAPIimage)RessourceManager.getRessource("Image:arrowRight_pressed"), new Rectangle(205, 280, 35, 35), this);
+            loadButton.setText("LOAD");
+            loadButton.setDescription("load the selected save-game");
+            loadButton.Click += new EventHandler(loadButton_Click);
+            loadButton.Enabled = false;
+
+            this.backButton = new PictureButton((GAPIimage)RessourceManager.getRessource("Image:arrowLeft"), (GAPIimage)RessourceManager.getRessource("Image:arrowLeft_pressed"), new Rectangle(0, 280, 35, 35), this);
+            this.backButton.setText("");
+            this.backButton.setDescription("back to the menu");
+            this.backButton.Click += new EventHandler(backButton_Click);
+
+            this.descriptor = new GapiTextBox(new Rectangle(40, 280, 160, 35));
+            this.descriptor.Parent = this;
+            this.descriptor.setText("choose a game to load");
+
+            // The file list is filled on a separate thread so that the constructor returns before
+            // the saves directory has been read.
+            Thread fileListThread = new Thread(new ThreadStart(updateFileList));
+            fileListThread.Start();
+        }
+
+        private void backButton_Click(object sender, EventArgs e)
+        {
+            this.poroba.setCurrentMenu(resumeTo);
+        }
+
+        /// <summary>loads the selected save-game and goes on like MenuMain's "continue": to the
+        /// briefing and the selection menus, or into the running map</summary>
+        private void loadButton_Click(object sender, EventArgs e)
+        {
+            SaveTeaser gameToLoad = availableSaves.SelectedItem as SaveTeaser;
+            if (gameToLoad == null) return;
+            this.poroba.showLoadingIcon();
+
+            // the campaign's data file is only read again when another campaign is loaded
+            if (this.poroba.getCampaign() == null || !gameToLoad.campaignFileName.Equals(this.poroba.getCampaign().FileName))
+            {
+                DataExtractor.setNewByPath(Loader.getCampaignsDirectory() + gameToLoad.campaignFileName + ".dat");
+            }
+
+            string path = Loader.getGameRootDirectory() + Constants.DIRECTORY_SAVES + "\\" + gameToLoad.fileName + ".pos";
+            BinaryReader posReader = new BinaryReader(File.OpenRead(path));
+            this.poroba.setCampaign(Loader.loadSaveGame(posReader));
+
+            SkinLoader.loadSkin(Loader.getGameRootDirectory() + '\\' + Constants.DIRECTORY_CAMPAIGN + '\\' + this.poroba.getCampaign().SkinName + ".skn");
+            Saver.CampaignToSave = this.poroba.getCampaign();
+            this.poroba.getCampaign().FileName = gameToLoad.campaignFileName;
+
+            posReader.Close();
+
+            if (this.poroba.getCampaign().RunningGame == null)
+            {
+                // saved between two maps: briefing, then the five selection menus
+                MenuCharakterSelect charMenu = new MenuCharakterSelect(this.poroba);
+                MenuActionSelect actMenu     = new MenuActionSelect(this.poroba);
+                MenuItemSelect itemMenu      = new MenuItemSelect(this.poroba);
+                MenuAbilitySelect abilMenu   = new MenuAbilitySelect(this.poroba);
+                MenuTalentSelect talMenu     = new MenuTalentSelect(this.poroba);
+                charMenu.ActionSelectMenu    = actMenu;
+                charMenu.ItemSelectMenu      = itemMenu;
+                charMenu.AbilitySelectMenu   = abilMenu;
+                charMenu.TalentSelectMenu    = talMenu;
+                actMenu.CharakterSelectMenu  = charMenu;
+                actMenu.ItemSelectMenu       = itemMenu;
+                actMenu.AbilitySelectMenu    = abilMenu;
+                actMenu.TalentSelectMenu     = talMenu;
+                itemMenu.CharakterSelectMenu = charMenu;
+                itemMenu.ActionSelectMenu    = actMenu;
+                itemMenu.AbilitySelectMenu   = abilMenu;
+                itemMenu.TalentSelectMenu    = talMenu;
+                abilMenu.CharakterSelectMenu = charMenu;
+                abilMenu.ActionSelectMenu    = actMenu;
+                abilMenu.ItemSelectMenu      = itemMenu;
+                abilMenu.TalentSelectMenu    = talMenu;
+                talMenu.CharakterSelectMenu  = charMenu;
+                talMenu.ActionSelectMenu     = actMenu;
+                talMenu.ItemSelectMenu       = itemMenu;
+                talMenu.AbilitySelectMenu    = abilMenu;
+                this.poroba.setCurrentMenu(new MenuBriefing(this.poroba, this.poroba.getCampaign().ActiveMap.getBriefing(), null, charMenu, true));
+            }
+            else
+            {
+                // saved inside a map: resume it, then on to the debriefing or the map's result
+                Animator.stopAllAnimations();
+                MapReporter rep = poroba.getCampaign().RunningGame.start(this.poroba);
+                this.poroba.getCampaign().RunningGame = null;
+                Animator.stopAllAnimations();
+                Animator.animateMe(this.poroba, 2, true);
+                this.poroba.getCampaign().PlayTime += rep.playedTime;
+
+                if (rep.winnerTeam == this.poroba.getCampaign().PlayerTeam)
+                {
+                    this.poroba.setCurrentMenu(new MenuBriefing(this.poroba, poroba.getCampaign().ActiveMap.getDeBriefing(), null, new MenuAfterMap(this.poroba, rep), false));
+                }
+                else
+                {
+                    this.poroba.setCurrentMenu(new MenuAfterMap(this.poroba, rep));
+                }
+            }
+        }
+
+        /// <summary>reads the teasers of all loadable save-games into the list</summary>
+        private void updateFileList()
+        {
+            // Short delay before reading the directory, as in MenuSave.
+            Thread.Sleep(300);
+            availableSaves.Items = new object[] { };
+            string savesDirName = Loader.getGameRootDirectory() + Constants.DIRECTORY_SAVES + "\\";
+            if (!Directory.Exists(savesDirName)) Directory.CreateDirectory(savesDirName);
+
+            string[] potSaves = Directory.GetFiles(savesDirName, "*.pos");
+            BinaryReader br;
+            SaveTeaser sTeaser;
+            for (int i = 0; i < potSaves.Length; i++)
+            {
+                br = null;
+                sTeaser = null;
+                try
+                {
+                    br = new BinaryReader(File.OpenRead(potSaves[i]));
+                    // header: magic string and version byte; a file too short or with another
+                    // header is no save and is passed over
+                    if (br.ReadString().Equals("PoRoBa-SaveGame") && br.ReadByte() == Constants.VERSION_NUMBER)
+                    {
+                        sTeaser = Loader.loadSaveGameTeaser(br);
+                        sTeaser.fileName = Path.GetFileNameWithoutExtension(potSaves[i]);
+                    }
+                }
+                catch (Exception)
+                {
+                    sTeaser = null;
+                }
+                finally
+                {
+                    if (br != null) br.Close();
+                }
+                if (sTeaser == null) continue;
+                // only saves whose campaign still exists can be loaded (as in MenuMain)
+                if (!File.Exists(Loader.getCampaignsDirectory() + sTeaser.campaignFileName + ".cam")) continue;
+                availableSaves.addItem(sTeaser);
+                availableSaves.invokePaintToScreen();
+            }
+        }
+
+        private void availableSaves_IndexChanged()
+        {
+            SaveTeaser selected = availableSaves.SelectedItem as SaveTeaser;
+            if (selected == null) return;
+            string[] summary = selected.getSummary();
+            string str = "Saved at: " + summary[0] + "\n";
+            str += "Time played: " + summary[1] + "\n";
+            str += "Campaign: " + summary[2] + "\n";
+            str += "Hero:  " + summary[4] + "\n";
+            str += "Playing map " + summary[5];
+            this.saveDescription.setText(str);
+            this.saveDescription.paintToScreen();
+            if (!loadButton.Enabled)
+            {
+                loadButton.Enabled = true;
+                loadButton.paintToScreen();
+            }
+        }
+
+    }
+}
