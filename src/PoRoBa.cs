@@ -216,9 +216,12 @@ namespace PoRoBa
 		/// </summary>
 		public void setCurrentMenu(BackgroundPanel nuMenu)
 		{   
+			nuMenu.Visible = true;
 			Controls.Add(nuMenu);       
 			if(currentMenu!=null)
 			{
+				// Hidden first: Mono still paints a removed control that is left visible.
+				currentMenu.Visible = false;
 				Controls.Remove(currentMenu);   
 			}                             
 			currentMenu = nuMenu;        
@@ -314,6 +317,8 @@ namespace PoRoBa
 			ControlBox = false;
 			FormBorderStyle = System.Windows.Forms.FormBorderStyle.None;
 			Location = new System.Drawing.Point(0, 0);
+			// Without it, the desktop's default placement overrides Location.
+			StartPosition = System.Windows.Forms.FormStartPosition.Manual;
 			MaximizeBox = false;
 			MinimizeBox = false;
 			Name = "PoRoBa";
