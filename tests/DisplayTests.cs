@@ -7,6 +7,7 @@ namespace PoRoBa.UnitTests
 	/// <summary>
 	/// Drawing through GAPIwrap onto the device stand-in's display and reading it back.
 	/// </summary>
+	[Collection("Display")]
 	public class DisplayTests
 	{
 		[Fact]
