@@ -206,10 +206,15 @@ namespace PoRoBa{
 					leveled.actions[actionIndex].setAttack(minAttack,maxAttack);
 				}
 			}
-			// Items are applied to this hero, not to the leveled copy that is returned.
+			// Items are applied to the leveled copy, on its values after the talents, and its current
+			// values and pools follow; the campaign's hero keeps its own values.
+			leveled.computeCurrentValues();
 			for(int i=0;i<items.Length;i++){
-				items[i].applyToHero(this);
+				items[i].applyToHero(leveled);
 			}
+			leveled.computeCurrentValues();
+			leveled.hp=leveled.cMaxHP;
+			leveled.specialPoints=leveled.cMaxSP;
 			return leveled;
 		}
 
@@ -294,11 +299,8 @@ namespace PoRoBa{
 		/// </summary>
 		/// <param name="adjustTo">Die Stufe.</param>
 		protected override void setCharakterToLevel(short adjustTo){
-			// Items are applied before the abilities and the base class are leveled. Abilities are
-			// replaced in place by their leveled versions.
-			for(int i=0;i<items.Length;i++){
-				items[i].applyToHero(this);
-			}
+			// Abilities are replaced in place by their leveled versions; items are applied once, by
+			// getLeveledCharakter.
 			for(int i=0;i<abilities.Length;i++){
 				abilities[i]=abilities[i].getLeveledAbility(adjustTo);
 			}

@@ -145,6 +145,7 @@ namespace PoRoBa
 						{
 							tempChar.setRelativeLevel((short)(tempChar.getRelativeLevel() + Constants.DIFFICULTY_ENEMY_LEVEL_DELTAS[Constants.DIFFICULTY_LEVEL]));
 						}
+						tempChar.adjustToRelativeLevel();
 
 						tempChar.place(this, temp);
 						tiles[temp.X, temp.Y].charakter = tempChar;

@@ -216,7 +216,7 @@ namespace PoRoBa
 		/// </summary>
 		public void setCurrentMenu(BackgroundPanel nuMenu)
 		{   
-			nuMenu.Visible = true;
+			if(nuMenu!=null) nuMenu.Visible = true;
 			Controls.Add(nuMenu);       
 			if(currentMenu!=null)
 			{

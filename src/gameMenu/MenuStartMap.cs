@@ -261,6 +261,7 @@ public class MenuStartMap: BackgroundPanel {
 	            for (int j=0; j<talents[i]; j++) {
 	                this.poroba.getCampaign().SelectedHero.upgradeTalent((Hero.HeroTalent)i);
                 }
+	            this.poroba.getCampaign().RestTalentPoints -= talents[i];
             }
             
             // equip selected actions

@@ -42,6 +42,7 @@ namespace PoRoBa.gapiControls
             this.Bounds = new Rectangle(15, 60, 210, 200);
             // Location is set again explicitly after Bounds.
             Location = new Point(15, 60);
+            StartPosition = FormStartPosition.Manual;
 
             this.backGround = (GAPIimage)RessourceManager.getRessource("Image:dialogBackground");
             // The resource image is stretched to the 210x200 dialog if its size differs.

@@ -82,5 +82,13 @@ namespace PoRoBa.gapiControls
         {
             return;
         }        
+        /// <summary>
+        /// A stylus moves only while it touches the screen; a hovering mouse is no drag.
+        /// </summary>
+        protected override void OnMouseMove(MouseEventArgs e)
+        {
+            if (e.Button != MouseButtons.None)
+                base.OnMouseMove(e);
+        }
     }
 }

@@ -229,6 +229,8 @@ namespace PoRoBa.gapiControls
 
 		protected override void OnMouseMove(MouseEventArgs e)
 		{
+			// A stylus moves only while it touches the screen; a hovering mouse presses nothing.
+			if (e.Button == MouseButtons.None) return;
 			// Leaving the button while dragging releases the press and capture, so lifting the
 			// finger outside does not click. Moving back in presses it again.
 			if (!Bounds.Contains(e.X + Left, e.Y + Top))

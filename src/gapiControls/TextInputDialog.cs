@@ -71,6 +71,7 @@ namespace PoRoBa.gapiControls
             // absolute rectangle below: relative (1,1) becomes (16,61).
             Bounds = new Rectangle(15, 60, 210, 200);
             Location = new Point(15, 60);
+            StartPosition = FormStartPosition.Manual;
             
             backGround = (GAPIimage)RessourceManager.getRessource("Image:dialogBackground");
             // The background is stretched only when its size differs from the dialog, so a

@@ -1017,7 +1017,8 @@ namespace PoRoBa.gui
 
 		protected override void OnMouseMove(MouseEventArgs e)
 		{
-			if (displayState == DisplayState.normal)
+			// A stylus moves only while it touches the screen; a hovering mouse is no drag.
+			if (displayState == DisplayState.normal && e.Button != MouseButtons.None)
 			{
 				if (dragType == DragType.None || dragType == DragType.CharDirectInit) // noch unklar um was es geht, aufgrund der bewegung entscheiden
 				{

@@ -370,8 +370,10 @@ namespace PoRoBa.gui {
 				this.inputPanel.paintToScreen();
 			} else if (result == GameDialog.GameDialogResult.QuitToMenu) {
 				this.finished = true;
-				// The autosave is written before stopGame, while the game state is still intact.
-				Saver.saveGame(Constants.AUTO_SAVE_FILE_NAME);
+				// The autosave, when the options ask for it, is written before stopGame, while the
+				// game state is still intact.
+				if (Constants.AUTO_QUIT_SAVE)
+					Saver.saveGame(Constants.AUTO_SAVE_FILE_NAME);
 				this.game.stopGame();
 			} else if (result == GameDialog.GameDialogResult.QuickLoaded) {
 				game.quickLoad();
