@@ -351,6 +351,13 @@ namespace PoRoBa
 			    tmpItems[i] = loadItem(reader);
 			}
 			res.PossibleItems = tmpItems;
+			// The hero's actions, abilities and items are entries of these lists, where the menus
+			// look for them; the hero was read with copies of its own, so it takes the entries of
+			// the same names.
+			for (i = 0; i < 2; i++)
+				res.SelectedHero.setAction(Array.Find(tmpActions, a => a.getName() == res.SelectedHero.getAction(i).getName()), i);
+			res.SelectedHero.Abilities = Array.ConvertAll(res.SelectedHero.Abilities, h => Array.Find(tmpAbilities, a => a.Name == h.Name));
+			res.SelectedHero.Items = Array.ConvertAll(res.SelectedHero.Items, h => Array.Find(tmpItems, a => a.Name == h.Name));
 			// These UInt16 values replace the byte-sized defaults set by loadCampaign.
 			res.RestTalentPoints = reader.ReadUInt16();
 			res.RestPromotions = reader.ReadUInt16();

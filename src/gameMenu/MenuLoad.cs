@@ -65,73 +65,7 @@ namespace PoRoBa.gameMenu
         {
             SaveTeaser gameToLoad = availableSaves.SelectedItem as SaveTeaser;
             if (gameToLoad == null) return;
-            this.poroba.showLoadingIcon();
-
-            // the campaign's data file is only read again when another campaign is loaded
-            if (this.poroba.getCampaign() == null || !gameToLoad.campaignFileName.Equals(this.poroba.getCampaign().FileName))
-            {
-                DataExtractor.setNewByPath(Loader.getCampaignsDirectory() + gameToLoad.campaignFileName + ".dat");
-            }
-
-            string path = Loader.getGameRootDirectory() + Constants.DIRECTORY_SAVES + "\\" + gameToLoad.fileName + ".pos";
-            BinaryReader posReader = new BinaryReader(File.OpenRead(path));
-            this.poroba.setCampaign(Loader.loadSaveGame(posReader));
-
-            SkinLoader.loadSkin(Loader.getGameRootDirectory() + '\\' + Constants.DIRECTORY_CAMPAIGN + '\\' + this.poroba.getCampaign().SkinName + ".skn");
-            Saver.CampaignToSave = this.poroba.getCampaign();
-            this.poroba.getCampaign().FileName = gameToLoad.campaignFileName;
-
-            posReader.Close();
-
-            if (this.poroba.getCampaign().RunningGame == null)
-            {
-                // saved between two maps: briefing, then the five selection menus
-                MenuCharakterSelect charMenu = new MenuCharakterSelect(this.poroba);
-                MenuActionSelect actMenu     = new MenuActionSelect(this.poroba);
-                MenuItemSelect itemMenu      = new MenuItemSelect(this.poroba);
-                MenuAbilitySelect abilMenu   = new MenuAbilitySelect(this.poroba);
-                MenuTalentSelect talMenu     = new MenuTalentSelect(this.poroba);
-                charMenu.ActionSelectMenu    = actMenu;
-                charMenu.ItemSelectMenu      = itemMenu;
-                charMenu.AbilitySelectMenu   = abilMenu;
-                charMenu.TalentSelectMenu    = talMenu;
-                actMenu.CharakterSelectMenu  = charMenu;
-                actMenu.ItemSelectMenu       = itemMenu;
-                actMenu.AbilitySelectMenu    = abilMenu;
-                actMenu.TalentSelectMenu     = talMenu;
-                itemMenu.CharakterSelectMenu = charMenu;
-                itemMenu.ActionSelectMenu    = actMenu;
-                itemMenu.AbilitySelectMenu   = abilMenu;
-                itemMenu.TalentSelectMenu    = talMenu;
-                abilMenu.CharakterSelectMenu = charMenu;
-                abilMenu.ActionSelectMenu    = actMenu;
-                abilMenu.ItemSelectMenu      = itemMenu;
-                abilMenu.TalentSelectMenu    = talMenu;
-                talMenu.CharakterSelectMenu  = charMenu;
-                talMenu.ActionSelectMenu     = actMenu;
-                talMenu.ItemSelectMenu       = itemMenu;
-                talMenu.AbilitySelectMenu    = abilMenu;
-                this.poroba.setCurrentMenu(new MenuBriefing(this.poroba, this.poroba.getCampaign().ActiveMap.getBriefing(), null, charMenu, true));
-            }
-            else
-            {
-                // saved inside a map: resume it, then on to the debriefing or the map's result
-                Animator.stopAllAnimations();
-                MapReporter rep = poroba.getCampaign().RunningGame.start(this.poroba);
-                this.poroba.getCampaign().RunningGame = null;
-                Animator.stopAllAnimations();
-                Animator.animateMe(this.poroba, 2, true);
-                this.poroba.getCampaign().PlayTime += rep.playedTime;
-
-                if (rep.winnerTeam == this.poroba.getCampaign().PlayerTeam)
-                {
-                    this.poroba.setCurrentMenu(new MenuBriefing(this.poroba, poroba.getCampaign().ActiveMap.getDeBriefing(), null, new MenuAfterMap(this.poroba, rep), false));
-                }
-                else
-                {
-                    this.poroba.setCurrentMenu(new MenuAfterMap(this.poroba, rep));
-                }
-            }
+            MenuMain.continueGame(this.poroba, gameToLoad);
         }
 
         /// <summary>reads the teasers of all loadable save-games into the list</summary>

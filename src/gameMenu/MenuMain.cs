@@ -84,14 +84,19 @@ public class MenuMain: BackgroundPanel {
 	    SaveTeaser newT;
 	    for (int i=0; i<files.Length; i++) {
 	        br = new BinaryReader(File.OpenRead(files[i]));
-            // A file is accepted only if its header string and version byte match. The reader is
-            // not closed on this path.
-            if (!br.ReadString().Equals("PoRoBa-SaveGame") || br.ReadByte()!=Constants.VERSION_NUMBER) {
-                continue; // this is not a saved game!
- 	        }
- 	        newT = Loader.loadSaveGameTeaser(br);
+            // A file is accepted only if its header string, version byte and teaser can be read
+            // and the header matches.
+            try {
+                if (!br.ReadString().Equals("PoRoBa-SaveGame") || br.ReadByte()!=Constants.VERSION_NUMBER) {
+                    continue; // this is not a saved game!
+                }
+                newT = Loader.loadSaveGameTeaser(br);
+            } catch (Exception) {
+                continue; // too short for a saved game
+            } finally {
+                br.Close();
+            }
  	        newT.fileName = Path.GetFileNameWithoutExtension(files[i]);
- 	        br.Close();
  	        // Saves whose campaign file is missing are skipped, so Continue never offers a save
  	        // that cannot be loaded.
  	        if (File.Exists(Loader.getGameRootDirectory()+Constants.DIRECTORY_CAMPAIGN+"\\"+newT.campaignFileName+".cam")) { // game exists and the campaign !
@@ -109,38 +114,44 @@ public class MenuMain: BackgroundPanel {
      * as well as the current skin
      */	
     private void continueButton_Click(Object sender, EventArgs e) {
-        this.poroba.showLoadingIcon();
+        continueGame(this.poroba, this.gameToContinue);
+    }
+    
+    /// <summary>loads the given save-game and goes on with it: to the briefing and the selection
+    ///          menus, or back into the map it was saved in (also used by MenuLoad)</summary>
+    internal static void continueGame(PoRoBa poroba, SaveTeaser save) {
+        poroba.showLoadingIcon();
         
         // this load the campaign
-        if (this.poroba.getCampaign() == null || !this.poroba.getCampaign().FileName.Equals(this.gameToContinue.campaignFileName)) {
-            DataExtractor.setNewByPath(Loader.getCampaignsDirectory()+this.gameToContinue.campaignFileName+".dat");
+        if (poroba.getCampaign() == null || !poroba.getCampaign().FileName.Equals(save.campaignFileName)) {
+            DataExtractor.setNewByPath(Loader.getCampaignsDirectory()+save.campaignFileName+".dat");
         }
         
 	        // now that a campaign was chosen from outside, we overwrite it's state with the new state that was just read from the disk
 	        
-            string path = Loader.getGameRootDirectory()+Constants.DIRECTORY_SAVES+"\\"+this.gameToContinue.fileName+".pos";
+            string path = Loader.getGameRootDirectory()+Constants.DIRECTORY_SAVES+"\\"+save.fileName+".pos";
             BinaryReader posReader = new BinaryReader(File.OpenRead(path));
             // The campaign object is replaced by the one read from the save. The skin, the save
             // target and FileName are then taken from this new object.
-            this.poroba.setCampaign(Loader.loadSaveGame(posReader));
+            poroba.setCampaign(Loader.loadSaveGame(posReader));
     	    
-    	    SkinLoader.loadSkin(Loader.getGameRootDirectory()+'\\'+Constants.DIRECTORY_CAMPAIGN+'\\'+this.poroba.getCampaign().SkinName+".skn");
-    	    Saver.CampaignToSave = this.poroba.getCampaign();
+    	    SkinLoader.loadSkin(Loader.getGameRootDirectory()+'\\'+Constants.DIRECTORY_CAMPAIGN+'\\'+poroba.getCampaign().SkinName+".skn");
+    	    Saver.CampaignToSave = poroba.getCampaign();
             // FileName is set after loading, so the comparison above can recognise this campaign
             // next time.
-            this.poroba.getCampaign().FileName = this.gameToContinue.campaignFileName;
+            poroba.getCampaign().FileName = save.campaignFileName;
         	
     	    posReader.Close();
 	            
         // A save with no running game goes to the briefing and then the selection menus. A save
         // made during a map resumes that map straight away.
-        if (this.poroba.getCampaign().RunningGame == null) {
+        if (poroba.getCampaign().RunningGame == null) {
             // war keine preschlacht, also gehe zu briefing und dann zum auswahlschon
-            MenuCharakterSelect charMenu = new MenuCharakterSelect(this.poroba);
-            MenuActionSelect actMenu     = new MenuActionSelect(this.poroba);
-            MenuItemSelect itemMenu      = new MenuItemSelect(this.poroba);
-            MenuAbilitySelect abilMenu   = new MenuAbilitySelect(this.poroba);
-            MenuTalentSelect talMenu     = new MenuTalentSelect(this.poroba);
+            MenuCharakterSelect charMenu = new MenuCharakterSelect(poroba);
+            MenuActionSelect actMenu     = new MenuActionSelect(poroba);
+            MenuItemSelect itemMenu      = new MenuItemSelect(poroba);
+            MenuAbilitySelect abilMenu   = new MenuAbilitySelect(poroba);
+            MenuTalentSelect talMenu     = new MenuTalentSelect(poroba);
             // Each of the five selection menus is given a reference to the other four, so any menu
             // can switch to any other.
             charMenu.ActionSelectMenu   = actMenu;
@@ -163,19 +174,20 @@ public class MenuMain: BackgroundPanel {
             talMenu.ActionSelectMenu    = actMenu;
             talMenu.ItemSelectMenu      = itemMenu;
             talMenu.AbilitySelectMenu   = abilMenu;
-            this.poroba.setCurrentMenu(new MenuBriefing(this.poroba, this.poroba.getCampaign().ActiveMap.getBriefing(), null, charMenu, true));
+            poroba.setCurrentMenu(new MenuBriefing(poroba, poroba.getCampaign().ActiveMap.getBriefing(), null, charMenu, true));
         } else {
             Animator.stopAllAnimations();
-            MapReporter rep = poroba.getCampaign().RunningGame.start(this.poroba);
-            this.poroba.getCampaign().RunningGame = null;
+            poroba.setCurrentMenu(null);
+            MapReporter rep = poroba.getCampaign().RunningGame.start(poroba);
+            poroba.getCampaign().RunningGame = null;
             Animator.stopAllAnimations();
-            Animator.animateMe(this.poroba, 2, true);
-    	    this.poroba.getCampaign().PlayTime += rep.playedTime; // add played time of this map to campaigns pool
+            Animator.animateMe(poroba, 2, true);
+    	    poroba.getCampaign().PlayTime += rep.playedTime; // add played time of this map to campaigns pool
         	
-            if (rep.winnerTeam == this.poroba.getCampaign().PlayerTeam) {
-                this.poroba.setCurrentMenu(new MenuBriefing(this.poroba, poroba.getCampaign().ActiveMap.getDeBriefing(), null, new MenuAfterMap(this.poroba, rep), false));
+            if (rep.winnerTeam == poroba.getCampaign().PlayerTeam) {
+                poroba.setCurrentMenu(new MenuBriefing(poroba, poroba.getCampaign().ActiveMap.getDeBriefing(), null, new MenuAfterMap(poroba, rep), false));
             } else {
-                this.poroba.setCurrentMenu(new MenuAfterMap(this.poroba, rep));
+                poroba.setCurrentMenu(new MenuAfterMap(poroba, rep));
             }
         }
 	}

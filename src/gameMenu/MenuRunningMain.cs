@@ -102,16 +102,26 @@ namespace PoRoBa.gameMenu
 				// A file is loadable only if it carries the expected header string and version
 				// byte and its campaign file still exists.
 				reader = new System.IO.BinaryReader (System.IO.File.OpenRead (fileNames [i]));
-				// first check version header
-				if (!reader.ReadString ().Equals ("PoRoBa-SaveGame") || reader.ReadByte () != Constants.VERSION_NUMBER)
+				// A file too short for the header and the teaser is no save either.
+				try
 				{
-					reader.Close ();
+					// first check version header
+					if (!reader.ReadString ().Equals ("PoRoBa-SaveGame") || reader.ReadByte () != Constants.VERSION_NUMBER)
+					{
+						continue;
+					}
+					// The reader must still sit right after the header here, because the teaser is
+					// read from that position.
+					teaser = Loader.loadSaveGameTeaser (reader);
+				}
+				catch (Exception)
+				{
 					continue;
 				}
-				// The reader must still sit right after the header here, because the teaser is
-				// read from that position.
-				teaser = Loader.loadSaveGameTeaser (reader);
-				reader.Close ();
+				finally
+				{
+					reader.Close ();
+				}
 				// Note that this abort all tests right when one savegame is loadable, not loading all the teasers!
 				if (System.IO.File.Exists (Loader.getCampaignsDirectory () + teaser.campaignFileName + ".cam"))
 				{

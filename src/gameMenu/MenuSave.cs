@@ -152,17 +152,26 @@ namespace PoRoBa.gameMenu
                 thisStream = File.OpenRead(potSaves[i]);
                 br = new BinaryReader(thisStream);
                 // The header is a magic string followed by a version byte. Files with another
-                // header or another version are skipped. The version byte is only read if the
-                // string matched.
-                if (!br.ReadString().Equals("PoRoBa-SaveGame") || br.ReadByte() != Constants.VERSION_NUMBER) //this is NOT a poroba saved game
+                // header or another version, or too short for header and teaser, are skipped. The
+                // version byte is only read if the string matched.
+                try
                 {
-                    br.Close();
+                    if (!br.ReadString().Equals("PoRoBa-SaveGame") || br.ReadByte() != Constants.VERSION_NUMBER) //this is NOT a poroba saved game
+                    {
+                        continue;
+                    }
+                    // The teaser is read from the same reader, directly after the header.
+                    sTeaser = Loader.loadSaveGameTeaser(br);
+                }
+                catch (Exception)
+                {
                     continue;
                 }
-                // The teaser is read from the same reader, directly after the header.
-                sTeaser = Loader.loadSaveGameTeaser(br);
+                finally
+                {
+                    br.Close();
+                }
                 sTeaser.fileName = Path.GetFileNameWithoutExtension(potSaves[i]);
-                br.Close();
                 // Saves made from another campaign file are hidden. The reader is already closed
                 // at this point.
                 if (!sTeaser.campaignFileName.Equals(poroba.getCampaign().FileName)) continue; //only saves from same mod!

@@ -58,6 +58,7 @@ namespace PoRoBa.gui{
 			
 			this.Bounds=CharakterDetailDialog.bounds;
 			this.Location=new Point(CharakterDetailDialog.bounds.X, CharakterDetailDialog.bounds.Y);
+			this.StartPosition=FormStartPosition.Manual;
 			
 			charFace=new GapiPictureLabel(new Rectangle(1,1,30,30),new Rectangle(bounds.X+1,bounds.Y+1,30,30));
 			charFace.BorderColor=GAPIcolor.Gray;

@@ -60,6 +60,7 @@ namespace PoRoBa.gui
             // sits at 30,40 with a size of 180x240.
             this.Bounds = bounds;
             this.Location = new Point(bounds.X, bounds.Y);
+            this.StartPosition = FormStartPosition.Manual;
             //
             // Create the buttons
             //
@@ -150,22 +151,32 @@ namespace PoRoBa.gui
                 BinaryReader reader = new BinaryReader(File.OpenRead(Loader.getGameRootDirectory() + "\\saves\\" + Constants.QUICK_SAVE_NAME));
                 // The header is a marker string followed by a version byte. Because of the
                 // short-circuit, the version byte is read only when the marker matches, and the
-                // teaser is read only when both match.
-                if (reader.ReadString().Equals("PoRoBa-SaveGame") == false || reader.ReadByte() != Constants.VERSION_NUMBER)
+                // teaser is read only when both match. A file too short for them is no quick save.
+                try
                 {
-                    btnQuickLoad.Enabled = false;
-                }
-                else
-                {
-                    SaveTeaser teaser = Loader.loadSaveGameTeaser(reader);
-                    // Quick load is offered only for a quick save of the same campaign file and
-                    // the same active map.
-                    if (teaser.campaignFileName != Saver.CampaignToSave.FileName || teaser.mapNumber != Saver.CampaignToSave.ActiveMapNumber)
+                    if (reader.ReadString().Equals("PoRoBa-SaveGame") == false || reader.ReadByte() != Constants.VERSION_NUMBER)
                     {
                         btnQuickLoad.Enabled = false;
                     }
+                    else
+                    {
+                        SaveTeaser teaser = Loader.loadSaveGameTeaser(reader);
+                        // Quick load is offered only for a quick save of the same campaign file and
+                        // the same active map.
+                        if (teaser.campaignFileName != Saver.CampaignToSave.FileName || teaser.mapNumber != Saver.CampaignToSave.ActiveMapNumber)
+                        {
+                            btnQuickLoad.Enabled = false;
+                        }
+                    }
                 }
-                reader.Close();
+                catch (Exception)
+                {
+                    btnQuickLoad.Enabled = false;
+                }
+                finally
+                {
+                    reader.Close();
+                }
             }
         }
 
@@ -328,6 +339,7 @@ namespace PoRoBa.gui
                 this.MinimizeBox = false;
                 this.Bounds = GameDialog.bounds;
                 this.Location = new Point(bounds.X, bounds.Y);
+                this.StartPosition = FormStartPosition.Manual;
                 this.backGround = backGround;
                 //create controls
                 this.scrollBar = new GapiScrollBar(new Rectangle(159, 1, 20, 105), new Rectangle(bounds.X + 159, bounds.Y + 1, 20, 105));
@@ -481,6 +493,7 @@ namespace PoRoBa.gui
                 this.MinimizeBox = false;
                 this.Bounds = GameDialog.bounds;
                 this.Location = new Point(bounds.X, bounds.Y);
+                this.StartPosition = FormStartPosition.Manual;
                 this.backGround = backGround;
                 this.unfinishedLabel = new GapiTextBox(new Rectangle(5, 5, 170, 20), new Rectangle(bounds.X + 5, bounds.Y + 5, 170, 20));
                 this.unfinishedLabel.TextFont = SkinLoader.getFont(enmSkinFont.bigFont);
@@ -587,6 +600,7 @@ namespace PoRoBa.gui
                 // background still covers only the dialog area at bounds.
                 this.Bounds = new Rectangle(0, 0, 240, 320);
                 this.Location = new Point(0, 0);
+                this.StartPosition = FormStartPosition.Manual;
                 this.backGround = backGround;
 				this.previousSavesBox = new GapiListBox(new Rectangle(41, 51, 158, 118));
                 this.previousSavesBox.BackBlendFunction = BlendFunctions.transparent;
@@ -624,18 +638,27 @@ namespace PoRoBa.gui
 				{
 					myStream = File.OpenRead(saveFiles[i]);
 					reader = new BinaryReader(myStream);
-					// Files with a foreign marker or a different version are skipped. They are
-					// closed before moving on.
-					if (reader.ReadString().Equals("PoRoBa-SaveGame") == false || reader.ReadByte() != Constants.VERSION_NUMBER)
+					// Files with a foreign marker or a different version, or too short for header
+					// and teaser, are skipped. They are closed before moving on.
+					try
 					{
-						reader.Close();
+						if (reader.ReadString().Equals("PoRoBa-SaveGame") == false || reader.ReadByte() != Constants.VERSION_NUMBER)
+						{
+							continue;
+						}
+						teaser = Loader.loadSaveGameTeaser(reader);
+					}
+					catch (Exception)
+					{
 						continue;
 					}
-					teaser = Loader.loadSaveGameTeaser(reader);
+					finally
+					{
+						reader.Close();
+					}
                     // The teaser keeps the bare name. Picking it fills the name box, and saving
                     // appends ".pos" again.
                     teaser.fileName = Path.GetFileNameWithoutExtension(saveFiles[i]);
-					reader.Close();
 					// Only saves of the running campaign are listed. Unlike quick load, any map of
 					// that campaign qualifies.
 					if (teaser.campaignFileName.Equals(Saver.CampaignToSave.FileName) == false) continue;
