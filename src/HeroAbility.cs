@@ -199,7 +199,8 @@ namespace PoRoBa
 
 		public void tickUpdate(uint worldTime)
 		{
-			// Far-sight fields are hidden again only when a map was recorded. Either way the timer
+			// Far-sight fields are hidden again only when a map and the fields were recorded; a far
+			// sight read back from a save has no fields (they are not saved). Either way the timer
 			// is reset, so this runs once per use.
 			if(worldTime >= wearOffTime)
 			{
@@ -209,7 +210,7 @@ namespace PoRoBa
 				}
 				else
 				{
-					if(farSee)
+					if(farSee && seenCoords != null)
 					{
 						map.setUnseen(seenCoords, seenTeam);
 					}

@@ -497,6 +497,10 @@ namespace PoRoBa
 						tmpCs[j] = new Coordinate(reader.ReadInt16(), reader.ReadInt16());
 					}
 					tmpME.SeenBefore = new ArrayList(tmpCs);
+					// The fields an event shows to the unit standing on it are seen again, as when
+					// it stepped on; stepping off takes them back.
+					if (tmpCs.Length > 0)
+						res.ActiveMap.setSeen(tmpME.SeenBefore, res.ActiveMap.getCharakterAt(tmpME.Coord).Team);
 				}
 				// delete the rest
 				for (i = 0; i < reallyLeft.Count; i++)
@@ -1279,6 +1283,7 @@ namespace PoRoBa
 			{
 				friends[i] = loadCharakter(reader);
 				friends[i].setRelativeLevel(reader.ReadSByte());
+				friends[i].adjustToRelativeLevel();
 				friends[i].RestPromotions = reader.ReadByte();
 			}
 			Action[] newActions = new Action[reader.ReadByte()];

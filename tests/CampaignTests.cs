@@ -15,7 +15,7 @@ namespace PoRoBa.UnitTests
 		/// <summary>
 		/// The campaigns folder copied next to the tests, or else src/campaigns above them.
 		/// </summary>
-		private static string campaignFile(string extension)
+		internal static string campaignFile(string extension)
 		{
 			string[] starts = { AppDomain.CurrentDomain.BaseDirectory, Directory.GetCurrentDirectory(),
 				Path.GetDirectoryName(typeof(Loader).Assembly.Location) };

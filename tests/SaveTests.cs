@@ -1,6 +1,8 @@
 using System;
 using System.IO;
+using System.Linq;
 using System.Reflection;
+using System.Threading;
 using Xunit;
 
 namespace PoRoBa.UnitTests
@@ -16,10 +18,14 @@ namespace PoRoBa.UnitTests
 		private static readonly string folder = Path.GetDirectoryName(typeof(Loader).Assembly.Location);
 		private static readonly string saves = Path.Combine(folder, "saves");
 		private readonly bool savesExisted = Directory.Exists(saves);
+		// this run's saves (test runs may share the output folder)
+		private static readonly string prefix = "savetest" + System.Diagnostics.Process.GetCurrentProcess().Id + "_";
 
 		public void Dispose()
 		{
-			foreach (string file in Directory.GetFiles(saves, "savetest*.pos"))
+			if (!Directory.Exists(saves))
+				return;
+			foreach (string file in Directory.GetFiles(saves, prefix + "*.pos"))
 				File.Delete(file);
 			if (!savesExisted && Directory.GetFileSystemEntries(saves).Length == 0)
 				Directory.Delete(saves);
@@ -52,7 +58,7 @@ namespace PoRoBa.UnitTests
 		}
 
 		[Fact]
-		public void GameSavedMidMapLoadsBackAsItWas()
+		public void SavedGameLoadsBackAsItWasBetweenMapsAndMidMap()
 		{
 			Campaign c = campaign();
 			c.PlayTime = 123456;
@@ -63,7 +69,7 @@ namespace PoRoBa.UnitTests
 			c.AllCompanions[0].RestPromotions = 2;
 
 			// between two maps
-			Campaign back = saveAndLoad(c, "savetest_between");
+			Campaign back = saveAndLoad(c, prefix + "between");
 			Assert.Null(back.RunningGame);
 			Assert.Equal(c.Name, back.Name);
 			Assert.Equal(new int[] {0, 123456, 4, 3, 2}, new int[] {back.ActiveMapNumber, back.PlayTime,
@@ -81,9 +87,10 @@ namespace PoRoBa.UnitTests
 			Assert.All(back.SelectedHero.Items, it => Assert.Contains(it, back.PossibleItems));
 			Assert.NotEmpty(back.SelectedHero.Abilities);
 
-			// in the map: a unit moved, hurt, turned and under an effect, a few ticks on
+			// in the map: the hero moved onto the event (which shows him the fields around it), hurt
+			// and turned, a bandit under an effect, a few ticks on
 			Map map = c.ActiveMap;
-			map.buildUp(c.SelectedHero, new Charakter[] {c.AllCompanions[0].clone()}, null, null, null);
+			map.buildUp(c.SelectedHero, null, null, null, null);
 			Game game = new Game(map, new bool[] {true, false, false, false});
 			game.setMapReporter(new MapReporter());
 			c.RunningGame = game;
@@ -93,9 +100,12 @@ namespace PoRoBa.UnitTests
 				if (ch is Hero) hero = ch;
 				else if (ch.Team == 1 && bandit == null) bandit = ch;
 			}
+			MapEvent ev = map.getAllMapEvents()[0];
 			map.setCharakter(hero.getPosition(), null);
-			hero.place(map, new Coordinate(4, 6));
-			map.setCharakter(hero.getPosition(), hero);
+			map.setUnseen(hero.SeenCoords, hero.Team);
+			hero.place(map, ev.Coord);
+			map.setCharakter(ev.Coord, hero);
+			ev.steppedOn(game, map);
 			hero.takeDamage(25);
 			hero.SP = 3;
 			hero.ActionPoints = 7;
@@ -110,18 +120,17 @@ namespace PoRoBa.UnitTests
 			game.getMapReporter().executedMoves[1] = 6;
 			typeof(Game).GetField("currentCharakter", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(game, hero);
 			map.setVisited(11, 0, 0);
-			MapEvent ev = map.getAllMapEvents()[0];
 			ev.Activated = true;
 			ev.RestDelay = 3;
 			map.getAllObjectives(1)[1].Accomplished = true;
 
-			back = saveAndLoad(c, "savetest_midmap");
+			back = saveAndLoad(c, prefix + "midmap");
 			Game g = back.RunningGame;
 			Map m = back.ActiveMap;
 			Assert.Equal(41u, g.WorldTicks);
 			Assert.Equal(3, g.QuickSafesLeft);
 			Assert.Equal(6, g.getMapReporter().executedMoves[1]);
-			Assert.Same(m.getCharakterAt(4, 6), g.StartCharakter);
+			Assert.Same(m.getCharakterAt(ev.Coord), g.StartCharakter);
 
 			Charakter[] units = map.getAllCharakters(), unitsBack = m.getAllCharakters();
 			Assert.Equal(units.Length, unitsBack.Length);
@@ -138,18 +147,23 @@ namespace PoRoBa.UnitTests
 				for (int e = 0; e < u.getLinkedTempEffects().Count; e++)
 				{
 					TemporaryEffect te = (TemporaryEffect)u.getLinkedTempEffects()[e], be = (TemporaryEffect)b.getLinkedTempEffects()[e];
-					Assert.Equal(new object[] {te.Name, te.RoundsDone, te.ArmorChange, te.Removable, te.AssimilationTeam},
-						new object[] {be.Name, be.RoundsDone, be.ArmorChange, be.Removable, be.AssimilationTeam});
+					Assert.Equal(new object[] {te.Name, te.Duration, te.RoundsDone, te.ArmorChange, be.LinkedTo == b},
+						new object[] {be.Name, be.Duration, be.RoundsDone, be.ArmorChange, true});
 				}
 				Assert.Equal(new object[] {u.Ganglyon.Orders, u.Ganglyon.PivotPosition.ToString(), u.Ganglyon.RoamMaxRange, u.Ganglyon.WarningPosition.ToString(), u.Ganglyon.NextWayPointIndex},
 					new object[] {b.Ganglyon.Orders, b.Ganglyon.PivotPosition.ToString(), b.Ganglyon.RoamMaxRange, b.Ganglyon.WarningPosition.ToString(), b.Ganglyon.NextWayPointIndex});
 			}
 			Assert.Single(unitsBack[Array.IndexOf(units, bandit)].getLinkedTempEffects());
 
+			// the fog: every team's visited fields, and what the player's team sees (the hero and
+			// the event he stands on; the others see anew from where they are placed back)
 			for (int x = 0; x < 12; x++)
 				for (int y = 0; y < 12; y++)
+				{
 					for (byte t = 0; t < 4; t++)
 						Assert.Equal(map.getVisited(x, y, t), m.getVisited(x, y, t));
+					Assert.Equal(map.getSeenCount(new Coordinate(x, y), 0), m.getSeenCount(new Coordinate(x, y), 0));
+				}
 			Assert.True(m.getVisited(11, 0, 0));
 
 			Assert.Single(m.getAllMapEvents());
@@ -162,6 +176,62 @@ namespace PoRoBa.UnitTests
 				Assert.Equal(Array.ConvertAll(map.getAllObjectives(t), o => o.Accomplished),
 					Array.ConvertAll(m.getAllObjectives(t), o => o.Accomplished));
 			Assert.True(m.getAllObjectives(1)[1].Accomplished);
+
+			// a far sight cast before saving wears off after loading
+			HeroAbility eagleEye = Array.Find(((Hero)hero).Abilities, a => a.FarSeeing);
+			eagleEye.executeAbility(game, (Hero)hero, map, 41);
+			Hero heroBack = (Hero)saveAndLoad(c, prefix + "farsight").ActiveMap.getCharakterAt(ev.Coord);
+			heroBack.startRound(m);
+			heroBack.worldTick(41u + eagleEye.Duration);
+			Assert.Equal(uint.MaxValue, Array.Find(heroBack.Abilities, a => a.FarSeeing).WearOffTime);
+		}
+
+		/// <summary>
+		/// This test's saves shown in a menu's list, once the real one is there (some lists are
+		/// filled on a thread of their own).
+		/// </summary>
+		private static string[] listed(object menu, string list)
+		{
+			FieldInfo field = null;
+			for (Type t = menu.GetType(); field == null; t = t.BaseType)
+				field = t.GetField(list, BindingFlags.NonPublic | BindingFlags.Instance);
+			gapiControls.GapiListBox box = (gapiControls.GapiListBox)field.GetValue(menu);
+			string[] names = new string[0];
+			for (int i = 0; i < 50 && names.Length == 0; i++, Thread.Sleep(100))
+				names = Array.FindAll(Array.ConvertAll(box.Items, o => o.ToString()), n => n.StartsWith(prefix));
+			return names;
+		}
+
+		[Fact]
+		public void FileThatIsNoSaveIsPassedOverByTheLists()
+		{
+			Campaign c = campaign();
+			Directory.CreateDirectory(saves);
+			Saver.CampaignToSave = c;
+			Assert.True(Saver.saveGame(prefix + "real"));
+			byte[] real = File.ReadAllBytes(Path.Combine(saves, prefix + "real.pos"));
+			File.WriteAllBytes(Path.Combine(saves, prefix + "empty.pos"), new byte[0]);
+			File.WriteAllBytes(Path.Combine(saves, prefix + "header.pos"), real.Take(17).ToArray());
+			File.WriteAllBytes(Path.Combine(saves, prefix + "cut.pos"), real.Take(30).ToArray());
+			File.WriteAllText(Path.Combine(saves, prefix + "text.pos"), "no save at all");
+
+			// the main menu looks through the saves when the program starts
+			PoRoBa game = new PoRoBa();
+			try
+			{
+				game.setCampaign(c);
+				string[] realOnly = {prefix + "real"};
+				Assert.Equal(realOnly, listed(new gameMenu.MenuLoad(game, null), "availableSaves"));
+				Assert.Equal(realOnly, listed(new gameMenu.MenuSave(game, null), "availableSaves"));
+				GAPIimage pic = new GAPIimage(240, 320, new ushort[240 * 320]);
+				Type saveFrame = typeof(gui.GameDialog).GetNestedType("SaveFrame", BindingFlags.NonPublic);
+				Assert.Equal(realOnly, listed(Activator.CreateInstance(saveFrame, pic, pic, pic), "previousSavesBox"));
+				Assert.NotNull(new gameMenu.MenuRunningMain(game, null));
+			}
+			finally
+			{
+				game.endGame();
+			}
 		}
 	}
 }

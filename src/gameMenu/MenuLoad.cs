@@ -65,6 +65,8 @@ namespace PoRoBa.gameMenu
         {
             SaveTeaser gameToLoad = availableSaves.SelectedItem as SaveTeaser;
             if (gameToLoad == null) return;
+            // the map may start inside this click: the button gives up the mouse capture first
+            loadButton.Capture = false;
             MenuMain.continueGame(this.poroba, gameToLoad);
         }
 

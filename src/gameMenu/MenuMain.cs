@@ -114,6 +114,9 @@ public class MenuMain: BackgroundPanel {
      * as well as the current skin
      */	
     private void continueButton_Click(Object sender, EventArgs e) {
+        // The button holds the mouse capture while its click runs, and a map started from here
+        // runs inside the click: the capture is given up, so the taps reach the map.
+        this.continueButton.Capture = false;
         continueGame(this.poroba, this.gameToContinue);
     }
     

@@ -56,6 +56,8 @@ namespace PoRoBa.gui
             this.FormBorderStyle = FormBorderStyle.None;
             this.MinimizeBox = false;
             this.Activated += new EventHandler(GameDialog_Activated);
+            // Mono raises no Activated for this dialog, but VisibleChanged on every showing.
+            this.VisibleChanged += new EventHandler(GameDialog_Activated);
             // Bounds and Location are both set to the same static rectangle, so the dialog always
             // sits at 30,40 with a size of 180x240.
             this.Bounds = bounds;
@@ -135,8 +137,8 @@ namespace PoRoBa.gui
         #region event handlers
  
         /// <summary>
-        /// Runs on every activation, not only on the first show, so that a quick save made since
-        /// the last show can enable quick load.
+        /// Runs on every activation or showing, not only on the first show, so that a quick save
+        /// made since the last show can enable quick load.
         /// </summary>
         private void GameDialog_Activated(object sender, EventArgs e)
         {
@@ -295,11 +297,12 @@ namespace PoRoBa.gui
         }
 
         /// <summary>
-        /// Shows the objectives of the active team. The pause dialog stays open afterwards.
+        /// Shows the objectives of the active team. The pause dialog stays open afterwards. The
+        /// game's map is asked, since a quick load puts a new map in place of the one given here.
         /// </summary>
         private void btnObjectives_Click(object sender, EventArgs e)
         {
-            ObjectivesFrame frame = new ObjectivesFrame(map, activeTeam, this.backGround, SkinLoader.getPic(enmSkinImage.btnEndTurn), SkinLoader.getPic(enmSkinImage.btnAct2Pressed));
+            ObjectivesFrame frame = new ObjectivesFrame(game.Map, activeTeam, this.backGround, SkinLoader.getPic(enmSkinImage.btnEndTurn), SkinLoader.getPic(enmSkinImage.btnAct2Pressed));
             frame.ShowDialog();
         }
 
