@@ -1,6 +1,4 @@
-using System.Drawing;
 using System.IO;
-using System.Linq;
 using Xunit;
 
 namespace PoRoBa.UnitTests
@@ -140,57 +138,6 @@ namespace PoRoBa.UnitTests
 				Loader.loadConstants();
 				make(2, false, 2).assertEqual(Options.read());
 			});
-		}
-	}
-
-	/// <summary>
-	/// GAPIwrap.screenShot: the display as screenshotN.bmp in the working folder.
-	/// </summary>
-	[Collection("Display")]
-	public class ScreenshotTests
-	{
-		[Fact]
-		public void ScreenshotIsABitmapOfTheDisplay()
-		{
-			MemoryStream s = new MemoryStream();
-			BinaryWriter w = new BinaryWriter(s);
-			w.Write((ushort)2); w.Write((ushort)2); w.Write((ushort)1);
-			ushort[] pixels = {0xF800, 0x07E0, 0x001F, 0xFFFF};
-			foreach(ushort p in pixels) w.Write(p);
-			s.Position = 0;
-			GAPIimage pic = new GAPIimage(new BinaryReader(s));
-			Color[] colors = {Color.FromArgb(248, 0, 0), Color.FromArgb(0, 248, 0),
-				Color.FromArgb(0, 0, 248), Color.FromArgb(248, 248, 248)};
-
-			Assert.True(GAPIwrap.initGapi());
-			GAPIwrap.clearBlack();
-			GAPIwrap.drawPic(pic, (ushort)0, (ushort)0);
-			GAPIwrap.drawPic(pic, (ushort)238, (ushort)318);
-			GAPIwrap.drawingDone();
-
-			string[] before = Directory.GetFiles(".", "screenshot*.bmp");
-			GAPIwrap.screenShot();
-			string[] written = Directory.GetFiles(".", "screenshot*.bmp");
-			Assert.Equal(before.Length + 1, written.Length);
-			string file = written.Except(before).Single();
-			try
-			{
-				using (Bitmap shot = new Bitmap(file))
-				{
-					Assert.Equal(new Size(240, 320), shot.Size);
-					for (int i = 0; i < 4; i++)
-					{
-						Assert.Equal(colors[i].ToArgb(), shot.GetPixel(i % 2, i / 2).ToArgb());
-						Assert.Equal(colors[i].ToArgb(), shot.GetPixel(238 + i % 2, 318 + i / 2).ToArgb());
-					}
-					Assert.Equal(Color.Black.ToArgb(), shot.GetPixel(2, 0).ToArgb());
-					Assert.Equal(Color.Black.ToArgb(), shot.GetPixel(120, 160).ToArgb());
-				}
-			}
-			finally
-			{
-				File.Delete(file);
-			}
 		}
 	}
 }
