@@ -560,6 +560,31 @@ namespace PoRoBa
 			return res;
 		}
 		/// <summary>
+		/// reads the teaser of a save file, its fileName the bare file name; null when the file is
+		/// no save: another header string or version byte, or too short for header and teaser
+		/// </summary>
+		public static SaveTeaser loadSaveGameTeaser(string path)
+		{
+			BinaryReader reader = new BinaryReader(File.OpenRead(path));
+			try
+			{
+				// The version byte is only read if the header string matched.
+				if (!reader.ReadString().Equals("PoRoBa-SaveGame") || reader.ReadByte() != Constants.VERSION_NUMBER)
+					return null;
+				SaveTeaser res = loadSaveGameTeaser(reader);
+				res.fileName = Path.GetFileNameWithoutExtension(path);
+				return res;
+			}
+			catch (Exception)
+			{
+				return null;
+			}
+			finally
+			{
+				reader.Close();
+			}
+		}
+		/// <summary>
 		/// skips the next map in the stream
 		/// </summary>
 		public static void skipMap(BinaryReader reader)

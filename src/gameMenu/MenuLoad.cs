@@ -80,31 +80,11 @@ namespace PoRoBa.gameMenu
             if (!Directory.Exists(savesDirName)) Directory.CreateDirectory(savesDirName);
 
             string[] potSaves = Directory.GetFiles(savesDirName, "*.pos");
-            BinaryReader br;
             SaveTeaser sTeaser;
             for (int i = 0; i < potSaves.Length; i++)
             {
-                br = null;
-                sTeaser = null;
-                try
-                {
-                    br = new BinaryReader(File.OpenRead(potSaves[i]));
-                    // header: magic string and version byte; a file too short or with another
-                    // header is no save and is passed over
-                    if (br.ReadString().Equals("PoRoBa-SaveGame") && br.ReadByte() == Constants.VERSION_NUMBER)
-                    {
-                        sTeaser = Loader.loadSaveGameTeaser(br);
-                        sTeaser.fileName = Path.GetFileNameWithoutExtension(potSaves[i]);
-                    }
-                }
-                catch (Exception)
-                {
-                    sTeaser = null;
-                }
-                finally
-                {
-                    if (br != null) br.Close();
-                }
+                // a file too short or with another header is no save and is passed over
+                sTeaser = Loader.loadSaveGameTeaser(potSaves[i]);
                 if (sTeaser == null) continue;
                 // only saves whose campaign still exists can be loaded (as in MenuMain)
                 if (!File.Exists(Loader.getCampaignsDirectory() + sTeaser.campaignFileName + ".cam")) continue;

@@ -80,23 +80,12 @@ public class MenuMain: BackgroundPanel {
 	    if (!Directory.Exists(saveDir)) Directory.CreateDirectory(saveDir);
 	    string[] files = Directory.GetFiles(saveDir, "*.pos");
 	    // find all files that are pos and read their SaveTeaser
-	    BinaryReader br;
 	    SaveTeaser newT;
 	    for (int i=0; i<files.Length; i++) {
-	        br = new BinaryReader(File.OpenRead(files[i]));
-            // A file is accepted only if its header string, version byte and teaser can be read
-            // and the header matches.
-            try {
-                if (!br.ReadString().Equals("PoRoBa-SaveGame") || br.ReadByte()!=Constants.VERSION_NUMBER) {
-                    continue; // this is not a saved game!
-                }
-                newT = Loader.loadSaveGameTeaser(br);
-            } catch (Exception) {
-                continue; // too short for a saved game
-            } finally {
-                br.Close();
+            newT = Loader.loadSaveGameTeaser(files[i]);
+            if (newT == null) {
+                continue; // this is not a saved game!
             }
- 	        newT.fileName = Path.GetFileNameWithoutExtension(files[i]);
  	        // Saves whose campaign file is missing are skipped, so Continue never offers a save
  	        // that cannot be loaded.
  	        if (File.Exists(Loader.getGameRootDirectory()+Constants.DIRECTORY_CAMPAIGN+"\\"+newT.campaignFileName+".cam")) { // game exists and the campaign !

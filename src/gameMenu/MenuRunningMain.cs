@@ -95,32 +95,15 @@ namespace PoRoBa.gameMenu
 			string saveGameDirectory = Loader.getGameRootDirectory () + Constants.DIRECTORY_SAVES + @"\";
 			if (!System.IO.Directory.Exists (saveGameDirectory)) System.IO.Directory.CreateDirectory (saveGameDirectory);
 			string[] fileNames = System.IO.Directory.GetFiles (saveGameDirectory, "*.pos");
-			System.IO.BinaryReader reader;
 			SaveTeaser teaser;
 			for (int i = 0; i < fileNames.Length; i++)
 			{
 				// A file is loadable only if it carries the expected header string and version
 				// byte and its campaign file still exists.
-				reader = new System.IO.BinaryReader (System.IO.File.OpenRead (fileNames [i]));
-				// A file too short for the header and the teaser is no save either.
-				try
-				{
-					// first check version header
-					if (!reader.ReadString ().Equals ("PoRoBa-SaveGame") || reader.ReadByte () != Constants.VERSION_NUMBER)
-					{
-						continue;
-					}
-					// The reader must still sit right after the header here, because the teaser is
-					// read from that position.
-					teaser = Loader.loadSaveGameTeaser (reader);
-				}
-				catch (Exception)
+				teaser = Loader.loadSaveGameTeaser (fileNames [i]);
+				if (teaser == null)
 				{
 					continue;
-				}
-				finally
-				{
-					reader.Close ();
 				}
 				// Note that this abort all tests right when one savegame is loadable, not loading all the teasers!
 				if (System.IO.File.Exists (Loader.getCampaignsDirectory () + teaser.campaignFileName + ".cam"))

@@ -144,36 +144,17 @@ namespace PoRoBa.gameMenu
             if (!Directory.Exists(savesDirName)) Directory.CreateDirectory(savesDirName);
 
             string[] potSaves = Directory.GetFiles(savesDirName, "*.pos");
-            Stream thisStream;
-            BinaryReader br;
             SaveTeaser sTeaser;
             for (int i = 0; i < potSaves.Length; i++)
             {
-                thisStream = File.OpenRead(potSaves[i]);
-                br = new BinaryReader(thisStream);
-                // The header is a magic string followed by a version byte. Files with another
-                // header or another version, or too short for header and teaser, are skipped. The
-                // version byte is only read if the string matched.
-                try
-                {
-                    if (!br.ReadString().Equals("PoRoBa-SaveGame") || br.ReadByte() != Constants.VERSION_NUMBER) //this is NOT a poroba saved game
-                    {
-                        continue;
-                    }
-                    // The teaser is read from the same reader, directly after the header.
-                    sTeaser = Loader.loadSaveGameTeaser(br);
-                }
-                catch (Exception)
+                // Files with another header or another version, or too short for header and
+                // teaser, are skipped.
+                sTeaser = Loader.loadSaveGameTeaser(potSaves[i]);
+                if (sTeaser == null) //this is NOT a poroba saved game
                 {
                     continue;
                 }
-                finally
-                {
-                    br.Close();
-                }
-                sTeaser.fileName = Path.GetFileNameWithoutExtension(potSaves[i]);
-                // Saves made from another campaign file are hidden. The reader is already closed
-                // at this point.
+                // Saves made from another campaign file are hidden.
                 if (!sTeaser.campaignFileName.Equals(poroba.getCampaign().FileName)) continue; //only saves from same mod!
                 availableSaves.addItem(sTeaser);
                 // The list is repainted after each item, so entries appear one by one while the

@@ -150,34 +150,20 @@ namespace PoRoBa.gui
             }
             else
             {
-                BinaryReader reader = new BinaryReader(File.OpenRead(Loader.getGameRootDirectory() + "\\saves\\" + Constants.QUICK_SAVE_NAME));
-                // The header is a marker string followed by a version byte. Because of the
-                // short-circuit, the version byte is read only when the marker matches, and the
-                // teaser is read only when both match. A file too short for them is no quick save.
-                try
-                {
-                    if (reader.ReadString().Equals("PoRoBa-SaveGame") == false || reader.ReadByte() != Constants.VERSION_NUMBER)
-                    {
-                        btnQuickLoad.Enabled = false;
-                    }
-                    else
-                    {
-                        SaveTeaser teaser = Loader.loadSaveGameTeaser(reader);
-                        // Quick load is offered only for a quick save of the same campaign file and
-                        // the same active map.
-                        if (teaser.campaignFileName != Saver.CampaignToSave.FileName || teaser.mapNumber != Saver.CampaignToSave.ActiveMapNumber)
-                        {
-                            btnQuickLoad.Enabled = false;
-                        }
-                    }
-                }
-                catch (Exception)
+                // A file with another header or version, or too short for them, is no quick save.
+                SaveTeaser teaser = Loader.loadSaveGameTeaser(Loader.getGameRootDirectory() + "\\saves\\" + Constants.QUICK_SAVE_NAME);
+                if (teaser == null)
                 {
                     btnQuickLoad.Enabled = false;
                 }
-                finally
+                else
                 {
-                    reader.Close();
+                    // Quick load is offered only for a quick save of the same campaign file and
+                    // the same active map.
+                    if (teaser.campaignFileName != Saver.CampaignToSave.FileName || teaser.mapNumber != Saver.CampaignToSave.ActiveMapNumber)
+                    {
+                        btnQuickLoad.Enabled = false;
+                    }
                 }
             }
         }
@@ -634,34 +620,14 @@ namespace PoRoBa.gui
 				// Created here so that GetFiles does not fail on a first run with no saves folder.
 				if (Directory.Exists(savesDir) == false) Directory.CreateDirectory(savesDir);
 				string[] saveFiles = Directory.GetFiles(savesDir, "*.pos");
-				Stream myStream;
-				BinaryReader reader;
 				SaveTeaser teaser;
 				for (int i = 0; i < saveFiles.Length; i++)
 				{
-					myStream = File.OpenRead(saveFiles[i]);
-					reader = new BinaryReader(myStream);
 					// Files with a foreign marker or a different version, or too short for header
-					// and teaser, are skipped. They are closed before moving on.
-					try
-					{
-						if (reader.ReadString().Equals("PoRoBa-SaveGame") == false || reader.ReadByte() != Constants.VERSION_NUMBER)
-						{
-							continue;
-						}
-						teaser = Loader.loadSaveGameTeaser(reader);
-					}
-					catch (Exception)
-					{
-						continue;
-					}
-					finally
-					{
-						reader.Close();
-					}
-                    // The teaser keeps the bare name. Picking it fills the name box, and saving
-                    // appends ".pos" again.
-                    teaser.fileName = Path.GetFileNameWithoutExtension(saveFiles[i]);
+					// and teaser, are skipped. The teaser keeps the bare name: picking it fills
+					// the name box, and saving appends ".pos" again.
+					teaser = Loader.loadSaveGameTeaser(saveFiles[i]);
+					if (teaser == null) continue;
 					// Only saves of the running campaign are listed. Unlike quick load, any map of
 					// that campaign qualifies.
 					if (teaser.campaignFileName.Equals(Saver.CampaignToSave.FileName) == false) continue;
