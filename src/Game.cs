@@ -150,8 +150,8 @@ namespace PoRoBa
 			if (this.mapReporter==null)
 				this.mapReporter=new MapReporter();
 			
-			// The start time is taken on every call to start, so playedTime in getMapReporter
-			// counts only the time since this start, added onto what the reporter already held.
+			// The start time is taken on every call to start; getMapReporter adds the time since
+			// then, or since its own last call, onto what the reporter already held.
 			gameStartTime=Environment.TickCount;
 			gameIsRunning=true;
 			masterGUI=new global::PoRoBa.gui.MasterGUI (poroba, this, map, poroba.getCampaign().PlayerTeam, map.getStartCoordinate(0));

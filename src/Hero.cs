@@ -295,7 +295,8 @@ namespace PoRoBa{
 		}
 
 		/// <summary>
-		/// Passt den Helden samt Gegenständen und Fähigkeiten an eine Stufe an.
+		/// Passt den Helden samt Fähigkeiten an eine Stufe an; die Gegenstände wendet
+		/// getLeveledCharakter an.
 		/// </summary>
 		/// <param name="adjustTo">Die Stufe.</param>
 		protected override void setCharakterToLevel(short adjustTo){

@@ -355,9 +355,17 @@ namespace PoRoBa
 			// look for them; the hero was read with copies of its own, so it takes the entries of
 			// the same names.
 			for (i = 0; i < 2; i++)
-				res.SelectedHero.setAction(Array.Find(tmpActions, a => a.getName() == res.SelectedHero.getAction(i).getName()), i);
-			res.SelectedHero.Abilities = Array.ConvertAll(res.SelectedHero.Abilities, h => Array.Find(tmpAbilities, a => a.Name == h.Name));
-			res.SelectedHero.Items = Array.ConvertAll(res.SelectedHero.Items, h => Array.Find(tmpItems, a => a.Name == h.Name));
+			    for (int j = 0; j < howManyActions; j++)
+			        if (tmpActions[j].getName() == res.SelectedHero.getAction(i).getName())
+			            res.SelectedHero.setAction(tmpActions[j], i);
+			for (i = 0; i < res.SelectedHero.Abilities.Length; i++)
+			    for (int j = 0; j < howManyAbilities; j++)
+			        if (tmpAbilities[j].Name == res.SelectedHero.Abilities[i].Name)
+			            res.SelectedHero.Abilities[i] = tmpAbilities[j];
+			for (i = 0; i < res.SelectedHero.Items.Length; i++)
+			    for (int j = 0; j < howManyItems; j++)
+			        if (tmpItems[j].Name == res.SelectedHero.Items[i].Name)
+			            res.SelectedHero.Items[i] = tmpItems[j];
 			// These UInt16 values replace the byte-sized defaults set by loadCampaign.
 			res.RestTalentPoints = reader.ReadUInt16();
 			res.RestPromotions = reader.ReadUInt16();

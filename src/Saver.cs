@@ -120,7 +120,7 @@ namespace PoRoBa
 				// Every field below is written in a fixed order with no names or tags, so the
 				// loader must read them back in exactly this sequence and type; reordering or
 				// retyping any write breaks older saves.
-				stream = File.Open(Loader.getGameRootDirectory() + "\\" + Constants.DIRECTORY_SAVES + "\\" + fileName, FileMode.OpenOrCreate);
+				stream = File.Open(Loader.getGameRootDirectory() + "\\" + Constants.DIRECTORY_SAVES + "\\" + fileName, FileMode.Create);
 				writer = new BinaryWriter(stream);
 
 				// first we write general stuff, of which we don't scare if we loose track:

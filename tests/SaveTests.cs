@@ -184,6 +184,13 @@ namespace PoRoBa.UnitTests
 			heroBack.startRound(m);
 			heroBack.worldTick(41u + eagleEye.Duration);
 			Assert.Equal(uint.MaxValue, Array.Find(heroBack.Abilities, a => a.FarSeeing).WearOffTime);
+
+			// a save written over a longer one of the same name holds just the new save
+			c.RunningGame = null;
+			saveAndLoad(c, prefix + "between");
+			saveAndLoad(c, prefix + "midmap");
+			Assert.Equal(new FileInfo(Path.Combine(saves, prefix + "between.pos")).Length,
+				new FileInfo(Path.Combine(saves, prefix + "midmap.pos")).Length);
 		}
 
 		/// <summary>

@@ -231,6 +231,8 @@ public class MenuStartMap: BackgroundPanel {
     /// only when the map ends, and the method then chooses the follow-up menu from the result.
     /// </summary>
     private void goOnButton_Click(Object sender, EventArgs e) {
+	    // the map runs inside this click: the button gives up the mouse capture first
+	    this.goOnButton.Capture = false;
 	    this.poroba.showLoadingIcon();
 	    // if not all possible upgrades of the camapign might be used, ask the user 
 	    string notUsed = "";

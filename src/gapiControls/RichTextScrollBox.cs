@@ -12,6 +12,10 @@ namespace PoRoBa.gapiControls
 		/// </summary>
 		protected ushort waitCycles=4;
 		protected bool allShownMessaged=false;
+		/// <summary>
+		/// Whether a step sent by update to the control's thread has not run yet.
+		/// </summary>
+		protected volatile bool proceedQueued=false;
 		public event AllTextShownHandler AllTextShown;
 		protected int textScroll;
 		protected int textX;
@@ -90,12 +94,16 @@ namespace PoRoBa.gapiControls
 
 		#region IAnimatable---------------------------------------------
 		public void update() {
-			// Ticks are marshalled to the control's thread, where the drawing happens.
+			// Ticks are marshalled to the control's thread, where the drawing happens. No step is
+			// queued before the control has its window, nor while one is still waiting there.
+			if(proceedQueued||!IsHandleCreated)return;
+			proceedQueued=true;
 			SimpleInvokeDelegate invoke =new SimpleInvokeDelegate(this.proceed);
 			this.BeginInvoke(invoke);				
 		}
 		
 		public void proceed() {
+			proceedQueued=false;
 			if(waitCycles>0){
 				waitCycles--;
 			}else{
