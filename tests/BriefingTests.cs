@@ -13,7 +13,10 @@ namespace PoRoBa.UnitTests
 	[Collection("Display")]
 	public class BriefingTests
 	{
-		private static object field(object o, string name)
+		/// <summary>
+		/// The value of a field that the object's class or one of its bases declares.
+		/// </summary>
+		internal static object field(object o, string name)
 		{
 			for (System.Type t = o.GetType(); ; t = t.BaseType)
 			{

@@ -199,10 +199,7 @@ namespace PoRoBa.UnitTests
 		/// </summary>
 		private static string[] listed(object menu, string list)
 		{
-			FieldInfo field = null;
-			for (Type t = menu.GetType(); field == null; t = t.BaseType)
-				field = t.GetField(list, BindingFlags.NonPublic | BindingFlags.Instance);
-			gapiControls.GapiListBox box = (gapiControls.GapiListBox)field.GetValue(menu);
+			gapiControls.GapiListBox box = (gapiControls.GapiListBox)BriefingTests.field(menu, list);
 			string[] names = new string[0];
 			for (int i = 0; i < 50 && names.Length == 0; i++, Thread.Sleep(100))
 				names = Array.FindAll(Array.ConvertAll(box.Items, o => o.ToString()), n => n.StartsWith(prefix));
