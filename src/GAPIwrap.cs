@@ -195,7 +195,7 @@ namespace PoRoBa
             int maskStartX = Math.Max(clipRectangle.Left  - ulX, 0);
             int maskStopX  = Math.Min(clipRectangle.Right - ulX, widthPixelsOfS);
 
-            ushort* backBuffP = (offBuffer + ulX + Math.Max(0, ulY) * Constants.SCREEN_PIXEL_H);
+            ushort* backBuffP = (offBuffer + ulX + Math.Max(clipRectangle.Top, ulY) * Constants.SCREEN_PIXEL_H);
             ushort* currPixel;
             int maskStartsum = maskStartY * widthPixelsOfS;
             
@@ -505,7 +505,7 @@ namespace PoRoBa
         }
         /// <summary>
         /// Draws a one-pixel outline. Width and height are trimmed to one short of the screen edge,
-        /// and an origin off the screen draws nothing.
+        /// and an origin off the screen or an outline trimmed to no width or height draws nothing.
         /// </summary>
         public static unsafe void drawRectangle(ushort col, ushort ulX, 
                 ushort ulY, ushort width, ushort height) {
@@ -518,9 +518,10 @@ namespace PoRoBa
             if (ulY + height >= Constants.SCREEN_PIXEL_V)
                 height = (ushort)Math.Max(0, Constants.SCREEN_PIXEL_V - ulY -1);
 
+            if (width <= 0 || height <= 0) return;
+
             int i;
             ushort* currentPixel = offBuffer + ulX + ulY * Constants.SCREEN_PIXEL_H;
-            // With height 0 this points one row above the origin.
             ushort* lowerLine = currentPixel + (height-1) * Constants.SCREEN_PIXEL_H;
             for (i = 0; i < width; i++) {
                 currentPixel[i] = col;
@@ -545,7 +546,7 @@ namespace PoRoBa
             clipRectangle.Intersect(new System.Drawing.Rectangle(0, 0, Constants.SCREEN_PIXEL_H,
                                     Constants.SCREEN_PIXEL_V));
 
-            if (ulX > clipRectangle.Right || ulY > clipRectangle.Bottom
+            if (ulX >= clipRectangle.Right || ulY >= clipRectangle.Bottom
                     || ulX + width <= clipRectangle.Left || ulY + height <= clipRectangle.Top)
                         return;
 
@@ -554,11 +555,11 @@ namespace PoRoBa
             int lineLength;
             if (ulX < clipRectangle.Left){
                 currentPixel = offBuffer + ulY * Constants.SCREEN_PIXEL_H + clipRectangle.Left;
-                lineLength = Math.Max(0, ulX + width - clipRectangle.Left);
+                lineLength = Math.Max(0, Math.Min(ulX + width, clipRectangle.Right) - clipRectangle.Left);
             }
             else {
                 currentPixel = offBuffer + ulX + ulY * Constants.SCREEN_PIXEL_H;
-                lineLength = Math.Min(width, clipRectangle.Width - ulX);
+                lineLength = Math.Min(width, clipRectangle.Right - ulX);
             }
             lowerLine = currentPixel + (height-1) * Constants.SCREEN_PIXEL_H;
             if (ulY >= clipRectangle.Top) { //don't need to draw horizontal line if part would be clipped
@@ -566,19 +567,19 @@ namespace PoRoBa
                     currentPixel[i] = bf(currentPixel[i], col);
                 }
             }
-            if (ulY + height < clipRectangle.Bottom) { //don't need to draw horizontal line if part would be clipped
+            if (ulY + height <= clipRectangle.Bottom) { //don't need to draw horizontal line if part would be clipped
                 for (i = 0; i < lineLength; i++) {
                     lowerLine[i] = bf(lowerLine[i], col);
                 }
             }
 
             if (ulY < clipRectangle.Top) { //start clipping line, since vertical line would stick out on top
-                currentPixel = offBuffer + ulX;
-                lineLength = Math.Max(0, ulY + height - clipRectangle.Top);
+                currentPixel = offBuffer + ulX + clipRectangle.Top * Constants.SCREEN_PIXEL_H;
+                lineLength = Math.Max(0, Math.Min(ulY + height, clipRectangle.Bottom) - clipRectangle.Top);
             }
             else {
                 currentPixel = offBuffer + ulX + ulY* Constants.SCREEN_PIXEL_H;
-                lineLength = Math.Min(height, clipRectangle.Height - ulY);
+                lineLength = Math.Min(height, clipRectangle.Bottom - ulY);
             }
             lowerLine = currentPixel + (width) - 1;
             if (ulX >= clipRectangle.Left) { //don't need to draw vertical line if part would be clipped
@@ -587,7 +588,7 @@ namespace PoRoBa
                     currentPixel = (currentPixel + Constants.SCREEN_PIXEL_H);
                 }
             }
-            if (ulX + width < clipRectangle.Right) { //don't need to draw vertical line if part would be clipped
+            if (ulX + width <= clipRectangle.Right) { //don't need to draw vertical line if part would be clipped
                 for (i = 0; i < lineLength; i++) {
                     *lowerLine = bf((*lowerLine), col);
                     lowerLine = (lowerLine + Constants.SCREEN_PIXEL_H);
@@ -603,7 +604,7 @@ namespace PoRoBa
             clipRectangle.Intersect(new System.Drawing.Rectangle(0, 0, Constants.SCREEN_PIXEL_H,
                                     Constants.SCREEN_PIXEL_V));
 
-            if (ulX > clipRectangle.Right || ulY > clipRectangle.Bottom
+            if (ulX >= clipRectangle.Right || ulY >= clipRectangle.Bottom
                     || ulX + width <= clipRectangle.Left || ulY + height <= clipRectangle.Top)
                         return;
 
@@ -612,14 +613,12 @@ namespace PoRoBa
             int lineLength;
             //if vertical line is in the clipping area, start the horizontal line drawing here
             if (ulX < clipRectangle.Left){
-                // Unlike the blended overload, this start does not add clipRectangle.Left, so the
-                // top and bottom edges begin at column 0 of the row.
-                currentPixel = offBuffer + ulY * Constants.SCREEN_PIXEL_H;
-                lineLength = Math.Max(0, ulX + width - clipRectangle.Left);
+                currentPixel = offBuffer + ulY * Constants.SCREEN_PIXEL_H + clipRectangle.Left;
+                lineLength = Math.Max(0, Math.Min(ulX + width, clipRectangle.Right) - clipRectangle.Left);
             }
             else {
                 currentPixel = offBuffer + ulX + ulY * Constants.SCREEN_PIXEL_H;
-                lineLength = Math.Min(width, clipRectangle.Width - ulX);
+                lineLength = Math.Min(width, clipRectangle.Right - ulX);
             }
             lowerLine = currentPixel + (height-1) * Constants.SCREEN_PIXEL_H;
             if (ulY >= clipRectangle.Top) { //don't need to draw horizontal line if part would be clipped
@@ -627,7 +626,7 @@ namespace PoRoBa
                     currentPixel[i] = col;
                 }
             }
-            if (ulY + height < clipRectangle.Bottom) { //don't need to draw horizontal line if part would be clipped
+            if (ulY + height <= clipRectangle.Bottom) { //don't need to draw horizontal line if part would be clipped
                 for (i = 0; i < lineLength; i++) {
                     lowerLine[i] = col;
                 }
@@ -635,12 +634,12 @@ namespace PoRoBa
 
             //if horizontal line is in the clipping area, start the vertical line drawing here
             if (ulY < clipRectangle.Top) { //start clipping line, since vertical line would stick out on top
-                currentPixel = offBuffer + ulX;
-                lineLength = Math.Max(0, ulY + height - clipRectangle.Top);
+                currentPixel = offBuffer + ulX + clipRectangle.Top * Constants.SCREEN_PIXEL_H;
+                lineLength = Math.Max(0, Math.Min(ulY + height, clipRectangle.Bottom) - clipRectangle.Top);
             }
             else {
                 currentPixel = offBuffer + ulX + ulY* Constants.SCREEN_PIXEL_H;
-                lineLength = Math.Min(height, clipRectangle.Height - ulY);
+                lineLength = Math.Min(height, clipRectangle.Bottom - ulY);
             }
             lowerLine = currentPixel + (width) - 1;
             if (ulX >= clipRectangle.Left) { //don't need to draw vertical line if part would be clipped
@@ -649,7 +648,7 @@ namespace PoRoBa
                     currentPixel = (currentPixel + Constants.SCREEN_PIXEL_H);
                 }
             }
-            if (ulX + width < clipRectangle.Right) { //don't need to draw vertical line if part would be clipped
+            if (ulX + width <= clipRectangle.Right) { //don't need to draw vertical line if part would be clipped
                 for (i = 0; i < lineLength; i++) {
                     *lowerLine = col;
                     lowerLine = (lowerLine + Constants.SCREEN_PIXEL_H);
@@ -718,8 +717,8 @@ namespace PoRoBa
         }
 
         /// <summary>
-        /// Blends col and the buffer 50/50: both are halved and masked with 31695 before adding, so
-        /// no channel can carry into the next.
+        /// Blends col and the buffer 50/50: both are halved and masked with COLOR_SemiTransAdd before
+        /// adding, so no channel can carry into the next.
         /// </summary>
         public static unsafe void fillRectangleTransAdd(ushort col, ushort ulX, ushort ulY, ushort width, ushort height) {
             if (ulX + width >= Constants.SCREEN_PIXEL_H)
@@ -729,16 +728,16 @@ namespace PoRoBa
 
             if (width <= 0 || height <= 0) return;
 
-            // Because of operator precedence, the shift binds before the mask: the result is 31695
-            // & (col >> 1).
-            ushort tempColor = (ushort)(31695 & col >> 1);
+            // Because of operator precedence, the shift binds before the mask: the result is
+            // COLOR_SemiTransAdd & (col >> 1).
+            ushort tempColor = (ushort)(Constants.COLOR_SemiTransAdd & col >> 1);
             int x;
             ushort* backBuffP = offBuffer + ulX + ulY * Constants.SCREEN_PIXEL_H;
             ushort* currentPixel;
             for (int ily = 0; ily < height; ily++) {
                 for (x = 0; x < width; x++) {
                     currentPixel = backBuffP + x;
-                    *currentPixel = (ushort)(tempColor + (31695 & *currentPixel >> 1));
+                    *currentPixel = (ushort)(tempColor + (Constants.COLOR_SemiTransAdd & *currentPixel >> 1));
                 }
                 backBuffP += Constants.SCREEN_PIXEL_H;
             }
@@ -773,9 +772,7 @@ namespace PoRoBa
             else yAdder = fb_width;
             
             int length;
-            // The cast to ushort limits the start index to 65535; on a 240-wide screen that is
-            // reached at about row 273.
-            int currentPixel = (ushort)(ulX + ulY * fb_width);
+            int currentPixel = ulX + ulY * fb_width;
             if (width > height) {
                 length = width + 1;
                 for (int i = 0; i < width + 1; i++) {
@@ -945,7 +942,7 @@ namespace PoRoBa
                 for (x = cuttofXStart; x < cuttofXEnd ; x++) {
                     currentPixel2 = (s[x+deltaYsum]);
                     if (currentPixel2 != Constants.TRANSP_COLOR)
-                        *(currentPixel + x) = (ushort)((((*(currentPixel + x) >> 1) & 0x7BCF) + ((currentPixel2 >> 1) & 0x7BCF)));
+                        *(currentPixel + x) = (ushort)((((*(currentPixel + x) >> 1) & Constants.COLOR_SemiTransAdd) + ((currentPixel2 >> 1) & Constants.COLOR_SemiTransAdd)));
                 }
                 currentPixel = currentPixel + Constants.SCREEN_PIXEL_H ;
                 deltaYsum += widthPixelsOfS;
@@ -1002,7 +999,7 @@ namespace PoRoBa
 
         /// <summary>
         /// Copies a rectangle of the display, with width and height cut back so the copy stays on
-        /// screen. The returned image is still built with the requested rect.Width and rect.Height.
+        /// screen. The returned image has the cut width and height.
         /// </summary>
         public static unsafe GAPIimage grabFrame(System.Drawing.Rectangle rect)
         {
@@ -1027,7 +1024,7 @@ namespace PoRoBa
                 }
             }
 
-            return new GAPIimage(rect.Width, rect.Height, image);
+            return new GAPIimage(width, height, image);
         }
 
         /// <summary>
@@ -1195,22 +1192,23 @@ namespace PoRoBa
                         pixel1 = start[j];
                         pixel2 = end[j];
                         for (i = 0; i < k + 1; i++)
-                            pixel1 = (ushort)(31695 & pixel1 >> 1);
+                            pixel1 = (ushort)(Constants.COLOR_SemiTransAdd & pixel1 >> 1);
                         for (i = 0; i < (steps - k - 1); i++)
-                            pixel2 = (ushort)(31695 & pixel2 >> 1);
+                            pixel2 = (ushort)(Constants.COLOR_SemiTransAdd & pixel2 >> 1);
                         image[j] = (ushort)(pixel1 + pixel2);
                     }
                 }
                 else {
-                    // Fast mode shifts by two and masks with 14791 per step, so each pass quarters
-                    // the channel values; with 3 steps, step 0 gives start/4 + end/16.
+                    // Fast mode shifts by two and masks with COLOR_EdgeUnseenTransAdd per step, so
+                    // each pass quarters the channel values; with 3 steps, step 0 gives start/4 +
+                    // end/16.
                     for (j = 0; j < Constants.SCREEN_PIXEL_H * Constants.SCREEN_PIXEL_V; j++) {
                         pixel1 = start[j];
                         pixel2 = end[j];
                         for (i = 0; i < k + 1; i++)
-                            pixel1 = (ushort)(14791 & pixel1 >> 2);
+                            pixel1 = (ushort)(Constants.COLOR_EdgeUnseenTransAdd & pixel1 >> 2);
                         for (i = 0; i < (steps - k - 1); i++)
-                            pixel2 = (ushort)(14791 & pixel2 >> 2);
+                            pixel2 = (ushort)(Constants.COLOR_EdgeUnseenTransAdd & pixel2 >> 2);
                         image[j] = (ushort)(pixel1 + pixel2);
                     }
                 }
