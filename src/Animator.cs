@@ -33,6 +33,10 @@ namespace PoRoBa
             // A second start while the loop is running is ignored, so only one loop thread exists.
             if (running)
                 return;
+            // A loop stopped by endAnimator may still be in its last pass or sleep; it ends
+            // before the new one starts.
+            if (animatorThread != null)
+                animatorThread.Join();
             running = true;
             animatorThread = new Thread(new ThreadStart(animationLoop));
             animatorThread.Start();

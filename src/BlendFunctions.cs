@@ -56,7 +56,7 @@ namespace PoRoBa {
 		}
 
 		static private UInt16 semiTransHalfAdd(UInt16 sourceRGB, UInt16 targetRGB){
-			sourceRGB >>= 1;
+			sourceRGB = (UInt16)(sourceRGB >> 1 & 31695);	// take rgb/2 as blend does, so no bit spills into the next channel.
 			temp = (UInt16)(sourceRGB & 63488);	// filter red.
 			nuR	= (UInt16)(temp + (targetRGB & 63488));	// fade off any overflow.
 			if (nuR < temp) nuR = 63488;
@@ -90,8 +90,9 @@ namespace PoRoBa {
 		}
 
 		static private UInt16 brighten(UInt16 sourceRGB, UInt16 targetRGB){
-			// Adding 2113 puts one in the lowest bit of each channel after doubling.
-			return  (UInt16)((sourceRGB << 1) + 2113 & 63391);
+			// Doubles each channel, then adds one to it (2113 holds one in each channel), both
+			// capped at the field maximum as in add.
+			return semiTransAdd(semiTransAdd(sourceRGB, sourceRGB), 2113);
 		}
 
 		static private UInt16 solidPainting(UInt16 sourceRGB, UInt16 targetRGB){
@@ -103,7 +104,7 @@ namespace PoRoBa {
 		}
 
 		static private UInt16 semiTransNAND(UInt16 sourceRGB, UInt16 targetRGB){
-			return (UInt16)(sourceRGB & (-targetRGB));
+			return (UInt16)(sourceRGB & ~targetRGB);
 		}
 
 		static private UInt16 semiTransOR(UInt16 sourceRGB, UInt16 targetRGB){
@@ -111,7 +112,7 @@ namespace PoRoBa {
 		}
 
 		static private UInt16 semiTransNOR(UInt16 sourceRGB, UInt16 targetRGB){
-			return (UInt16)(sourceRGB | (-targetRGB));
+			return (UInt16)(sourceRGB | ~targetRGB);
 		}
 
 		static private UInt16 semiTransXOR(UInt16 sourceRGB, UInt16 targetRGB){

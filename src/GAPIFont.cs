@@ -47,7 +47,7 @@ namespace PoRoBa
 			ushort[] gBitmap;
 			byte gWidth;
 			// The slot index is the character code, so drawing looks glyphs up directly by char;
-			// only codes below 256 have a slot.
+			// only codes below 256 have a slot, and higher codes count as characters without a glyph.
 			for(i = 0; i < 256; i++)
 			{
 				gWidth = reader.ReadByte();
@@ -200,7 +200,8 @@ namespace PoRoBa
 			ushort curX = 0;
 			ushort curY = 0;
 			ushort checker;
-			byte i, k;
+			int i;
+			byte k;
 			int pos; 
 			for(i = 0; i < text.Length; i++)
 			{
@@ -222,7 +223,7 @@ namespace PoRoBa
 						curX = 0;
 						curY += (ushort)(height + interLineSpace);
 					}
-					else if(glyphes[text[i]] == null)
+					else if(text[i] > 255 || glyphes[text[i]] == null)
 					{
 						curX += spaceWidth;
 					}
@@ -283,7 +284,7 @@ namespace PoRoBa
 					curX = 0;
 					curY += (ushort)(height + interLineSpace);
 				}
-				else if(glyphes[text[i]] == null)
+				else if(text[i] > 255 || glyphes[text[i]] == null)
 				{
 					curX += spaceWidth;
 				}
@@ -340,7 +341,7 @@ namespace PoRoBa
 					curX = 0;
 					curY += (ushort)(height + interLineSpace);
 				}
-				else if(glyphes[text[i]] == null)
+				else if(text[i] > 255 || glyphes[text[i]] == null)
 				{
 					curX += spaceWidth;
 				}
@@ -391,7 +392,7 @@ namespace PoRoBa
 					iWidthS = 0;
 					height += this.height + interLineSpace;
 				}
-				else if(glyphes[text[i]]==null)
+				else if(text[i] > 255 || glyphes[text[i]]==null)
 				{
 					// Characters with no glyph add only the inter-char gap here, while drawing
 					// advances them by the space width.
@@ -459,7 +460,7 @@ namespace PoRoBa
 						x += spaceWidth;
 					else if(sb[i] == '\n')
 						x = 0;
-					else if(glyphes[sb[i]]==null)
+					else if(sb[i] > 255 || glyphes[sb[i]]==null)
 						x += interCharSpace;
 					else
 						x += glyphes[sb[i]].width + interCharSpace;
@@ -573,7 +574,7 @@ namespace PoRoBa
 				}
 				else
 				{
-					if(glyphes[text[i]]==null)
+					if(text[i] > 255 || glyphes[text[i]]==null)
 						x += interCharSpace;
 					else 
 						x += glyphes[text[i]].width + interCharSpace;

@@ -337,10 +337,44 @@ namespace PoRoBa
 				Brown =			new GAPIcolor(new ushort[] {16384});
 				Gold =			new GAPIcolor(new ushort[] {32544});
 				Violet =		new GAPIcolor(new ushort[] {24607});
+				Orange =		new GAPIcolor(new ushort[] {32320});
+				DarkGreen =		new GAPIcolor(new ushort[] {512});
+				DarkOrange =	new GAPIcolor(new ushort[] {18816});
+				DarkBrown =		new GAPIcolor(new ushort[] {8192});
+				DarkBlue =		new GAPIcolor(new ushort[] {16});
 				DarkViolet =	new GAPIcolor(new ushort[] {24592});
+				LightGreen =	new GAPIcolor(new ushort[] {26617});
+				LightBlue =		new GAPIcolor(new ushort[] {26399});
+				LightYellow =	new GAPIcolor(new ushort[] {32760});
+				LightRed =		new GAPIcolor(new ushort[] {32503});
 				LightViolet =	new GAPIcolor(new ushort[] {30367});
 
+				GrayRed =		new GAPIcolor(new ushort[] {26095});
+				GrayYellow =	new GAPIcolor(new ushort[] {26415});
+				GrayGreen =		new GAPIcolor(new ushort[] {16175});
+				GrayCyan =		new GAPIcolor(new ushort[] {16185});
+				GrayBlue =		new GAPIcolor(new ushort[] {15865});
+				GrayMagenta =	new GAPIcolor(new ushort[] {26105});
+
 				YellowWhite =	new GAPIcolor(new ushort[] {32736, 65535});
+				DynRed = new GAPIcolor(new ushort[]
+					{26624, 31744, 31909, 31744});
+				DynBlue = new GAPIcolor(new ushort[]
+					{26, 26, 31, 31, 5311, 5311, 31, 31});
+				DynGreen = new GAPIcolor(new ushort[]
+					{832, 992, 6117, 992});
+				DynYellow = new GAPIcolor(new ushort[]
+					{27456, 32736, 32741, 32736});
+				DynGray = new GAPIcolor(new ushort[]
+					{22197, 15855, 9513, 15855});
+
+				FadingGreen = new GAPIcolor(new ushort[]
+					{992, 736, 480, 224, 0, 224, 480, 736});
+
+				Rainbow =		new GAPIcolor(new ushort[]
+					{31744, 32000, 32256, 32480, 32736, 24544, 17376, 9184,
+					992, 1000, 1008, 1015, 1023, 767, 543, 287,
+					31, 8223, 16415, 23583, 31775, 31767, 31760});
 			}
 			else
 			{

@@ -436,7 +436,8 @@ namespace PoRoBa
                         GAPIwrap.drawPic(
                             image,
                             affected.ulX + (affected.paintRectangle.Width - this.image.Width),
-                            affected.ulY + affected.yOffset + affected.currentFont.getHeight(),
+                            affected.ulY + affected.yOffset + affected.currentFont.getHeight()
+                             + affected.currentFont.InterLineSpace,
                             affected.filterImages, affected.imageBlend,
                             affected.paintRectangle);
                         affected.xOffset = 0;

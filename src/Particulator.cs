@@ -302,11 +302,15 @@ namespace PoRoBa
                     distanceToOrigin = FPint.sqrt((tmpX * tmpX) + tmpYSqr);
 
                     // A pixel exactly at the centre has no direction. Rather than dividing by
-                    // zero, it copies the previous particle's delta.
+                    // zero, it copies the previous particle's delta, or starts without speed when
+                    // it is the first particle.
                     if (distanceToOrigin == singlity)
                     {
-                        deltaX[count] = deltaX[count - 1];
-                        deltaY[count] = deltaY[count - 1];
+                        if (count > 0)
+                        {
+                            deltaX[count] = deltaX[count - 1];
+                            deltaY[count] = deltaY[count - 1];
+                        }
                     }
                     else
                     {

@@ -24,7 +24,7 @@ namespace PoRoBa
             living = true;
 
             // A tap only clears the flag. The worker thread sees it at its next check and then
-            // closes the form.
+            // has the form closed.
             this.Click += new EventHandler(PoRoBa_Click);
 
             GAPIwrap.initGapi();
@@ -101,8 +101,8 @@ namespace PoRoBa
                 GAPIwrap.drawingDone();
             }
 
-            // Called from the worker thread, not from the UI thread.
-            this.Close();
+            // The worker thread hands the close to the UI thread.
+            this.BeginInvoke(new MethodInvoker(this.Close));
         }
 
         /// <summary>

@@ -31,13 +31,17 @@ namespace PoRoBa
             try
             {
                 skinPath = path;
-                loadStream = File.Open(path, FileMode.Open);
+                loadStream = File.OpenRead(path);
+                loaded = false;
                 loadSkin(loadStream);
+                if (!loaded) throw new IOException("wrong skin version: " + path);
                 return true;
             }
             catch
             {
-                // Any failure falls back to the embedded default skin and returns false.
+                // Any failure, a wrong version too, falls back to the embedded default skin and
+                // returns false.
+                skinPath = null;
                 loadSkin(Assembly.GetExecutingAssembly().GetManifestResourceStream(Constants.DEFAULT_SKIN));
                 return false;
             }

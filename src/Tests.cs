@@ -52,7 +52,7 @@ namespace PoRoBa
 		
 		private static Rectangle makeRandomRectangle()
 		{
-			Random r = new Random();
+			Random r = Constants.randomizer;
 			return new Rectangle(r.Next(-100, 270), r.Next(-100, 350), r.Next(-100, 300), r.Next(-100, 350));
 		}
 	}
