@@ -34,7 +34,7 @@ namespace PoRoBa.UnitTests
 		/// <summary>
 		/// The shipped campaign with its first hero and its first map loaded as the active one.
 		/// </summary>
-		private static Campaign campaign()
+		internal static Campaign campaign()
 		{
 			string dir = Path.Combine(folder, "campaigns");
 			Assert.True(DataExtractor.setNewByPath(Path.Combine(dir, "Borderland.dat")));

@@ -142,7 +142,8 @@ namespace PoRoBa.gameMenu
 			nextPossible.setText("");
 			nextPossible.setDescription("go to next possible action");
 			nextPossible.Click += new EventHandler(nextPossible_Click);
-			nextPossible.Enabled = true;
+			// With a single possible action there is nothing after it either.
+			nextPossible.Enabled = poroba.getCampaign().PossibleActions.Length > 1;
 
 			statsBox = new StatsBox(this, new Rectangle(5, 65, 230, 160), new Rectangle(5, 65, 230, 160), SkinLoader.getFont(enmSkinFont.menuFont), poroba.getCampaign().PossibleActions[0].getFullDescription());
 			statsBox.switchToSkinDesign();

@@ -463,8 +463,8 @@ namespace PoRoBa.gameMenu
 					break;
 				}
 			HeroItem item = (HeroItem) activeTypeBox.Tag;
+			if(!clicked || item == null || index + scrollBar.CurrentValue >= item.Virtues.Length) return;
 			HeroItemVirtue virtue = item.Virtues[index + scrollBar.CurrentValue];
-			if(!clicked || index + scrollBar.CurrentValue >= item.Virtues.Length) return;
 			virtue.enhance();
 			itemVirtues[index].setText(virtue.ToString());
 			// The button stays usable only while points remain and the virtue can still be
@@ -505,11 +505,10 @@ namespace PoRoBa.gameMenu
 		private void updateVirtues() 
 		{
 			HeroItem item = (HeroItem) activeTypeBox.Tag;
-			// With no item in the active slot, the virtue rows keep their current contents.
-			if(item == null) return;
+			// With no item in the active slot, the virtue rows are emptied.
 			for(int i = 0; i < 4; i++) 
 			{
-				if(!(i + scrollBar.CurrentValue < item.Virtues.Length)) 
+				if(item == null || !(i + scrollBar.CurrentValue < item.Virtues.Length)) 
 				{
 					itemVirtues[i].setText("");
 					virtuePromote[i].Enabled = false;

@@ -132,8 +132,8 @@ namespace PoRoBa.gameMenu
 						if( teaser!= null)
 						{
 							foundCampaigns.Add(s[amount]);
-							campaignsBox.addItem(teaser[0]);
 							campDescriptions.Add(teaser[1]);
+							campaignsBox.addItem(teaser[0]);
 							campaignsBox.invokePaintToScreen();
 						}
 					}

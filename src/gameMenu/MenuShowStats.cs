@@ -150,6 +150,7 @@ public class MenuShowStats: BackgroundPanel {
 	    	    break;
             }
         }
+    	if (desIndex == 0) return; // no entry under the touch point
     	this.descriptor.setText(this.descriptions[desIndex-1]);
     }
     
