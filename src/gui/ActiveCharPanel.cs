@@ -128,7 +128,8 @@ namespace PoRoBa.gui
         private void charFace_Click(object sender, EventArgs e)
         {
            
-            gameInputPanel.centerTo(activeCharakter.getPosition());
+            if (activeCharakter != null)
+                gameInputPanel.centerTo(activeCharakter.getPosition());
             
         }
 
@@ -137,7 +138,8 @@ namespace PoRoBa.gui
         /// </summary>
         private void infoButton_Click(object sender, EventArgs e)
         {
-            gameInputPanel.showCharakterDetailDialog(activeCharakter);
+            if (activeCharakter != null)
+                gameInputPanel.showCharakterDetailDialog(activeCharakter);
         }
     }
 }

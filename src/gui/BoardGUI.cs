@@ -209,9 +209,8 @@ namespace PoRoBa.gui
 		
 		public void showStartRound(StartRoundReporter reporter)
 		{
-			// Visibility is checked for the starter's own team here, while other methods check
-			// MasterGUI.ActiveTeam.
-			if (!map.getSeen(reporter.roundStarter.getPosition(), reporter.roundStarter.Team)) return;
+			// A unit the active team cannot see gets no tag, so its position is not revealed.
+			if (!map.getSeen(reporter.roundStarter.getPosition(), MasterGUI.ActiveTeam)) return;
 			
 			ResultTagNode node = null;
 			int dHP = 0; 
@@ -966,9 +965,9 @@ namespace PoRoBa.gui
 					// difference becomes the fling velocity on release.
 					mouseDownPixel = new Coordinate(e.X, e.Y);
 					prevMouseDown = mouseDownPixel.clone();
-					// Pressing on the active unit may become a turn gesture. activeChar must be
-					// non-null here.
-					if (pixel2Tile(e.X, e.Y).equals(activeChar.getPosition())) 
+					// Pressing on the active unit may become a turn gesture; with no active unit
+					// the press can only be a tap or a scroll.
+					if (activeChar != null && pixel2Tile(e.X, e.Y).equals(activeChar.getPosition())) 
 					{
 						dragType = DragType.CharDirectInit;
 					}

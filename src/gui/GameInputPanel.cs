@@ -210,6 +210,11 @@ namespace PoRoBa.gui
 				btnAct2.setText("");
 				btnAct2.Enabled = false;
 				btnAct2.OverlayImage = null;
+				if (btnInfoHero.Enabled)
+				{
+					btnInfoHero.Enabled = false;
+					btnInfoHero.paintToScreen();
+				}
 			}
 			btnAct1.paintToScreen();
 			btnAct2.paintToScreen();
@@ -321,9 +326,10 @@ namespace PoRoBa.gui
 				charBox.setInfo(selectedCoordinate);
 			}
 
-			// Only state transitions are handled here; when the unit presence matches the button
-			// state, just the active unit box is repainted.
-			if (map.getCharakterAt(selectedCoordinate) == null && btnInfoChar.Enabled)
+			// Only state transitions are handled here; when the presence of a unit the team sees
+			// matches the button state, just the active unit box is repainted. As in
+			// setSelectedCoord, units in unseen tiles stay hidden.
+			if ((map.getCharakterAt(selectedCoordinate) == null || !map.getSeen(selectedCoordinate, playerTeam)) && btnInfoChar.Enabled)
 			{
 				btnInfoChar.Enabled = false;
 				if (!btnInfoChar.Checked)
@@ -334,7 +340,7 @@ namespace PoRoBa.gui
 					makeActiveBox(tileBox);
 				}
 			}
-			else if (map.getCharakterAt(selectedCoordinate) != null && !btnInfoChar.Enabled)
+			else if (map.getCharakterAt(selectedCoordinate) != null && map.getSeen(selectedCoordinate, playerTeam) && !btnInfoChar.Enabled)
 			{
 				btnInfoTile.Checked = false;
 				btnInfoChar.Enabled = true;

@@ -193,8 +193,9 @@ namespace PoRoBa.gui
 					this.currentAbilityIndex=0;
 					
 					// With a single ability there is nothing to scroll to, so the next button
-					// stays disabled.
+					// stays disabled; at the first ability there is nothing before it.
 					this.nextAbility.Enabled=this.hero.Abilities.Length>1;
+					this.prevAbility.Enabled=false;
 				}
 				
 				if (this.hero.Abilities.Length>0)

@@ -31,7 +31,7 @@ namespace PoRoBa.gui
 		/// </summary>
 		Rectangle mapRectangle;
 		/// <summary>
-		/// Map cells per mini-map pixel, fixed in the constructor. For example, a lower-right X of
+		/// Map cells per mini-map pixel, set for each new map. For example, a lower-right X of
 		/// 280 over 140 pixels gives 2, so pixel column 10 shows map column 20.
 		/// </summary>
 		FPint xFactor, yFactor;
@@ -78,6 +78,8 @@ namespace PoRoBa.gui
 		public void setNewMap(Map newMap)
 		{
 			map = newMap;
+			xFactor = (FPint)map.getLowerRight().X/(FPint)mapRectangle.Width;
+			yFactor = (FPint)map.getLowerRight().Y/(FPint)mapRectangle.Height;
 		}
 		/// <summary>
 		/// Berechnet die neuen Farben fr die Mini-Map
