@@ -184,12 +184,14 @@ namespace PoRoBa.gapiControls
 				for (int i=0; i<buff.Length; i++) buff [i] = items [i];
 				return buff;
 			}
-			// Replacing items does not adjust selectedIndex, which may then point past the new
-			// list.
+			// Replacing items clears the selection and scrolls back to the top, so neither
+			// points past the new list.
 			set
 			{
 				items.Clear();
 				items.AddRange (value);
+				selectedIndex = -1;
+				scrollOffset = 0;
 			}
 		}
 
@@ -335,7 +337,13 @@ namespace PoRoBa.gapiControls
 
 		public void removeItem (object item)
 		{
-			items.Remove (item);
+			// the item's tag goes with it, and the selection stays on its item
+			int index = items.IndexOf (item);
+			if (index < 0) return;
+			items.RemoveAt (index);
+			if (index < tags.Count) tags.RemoveAt (index);
+			if (selectedIndex == index) selectedIndex = -1;
+			else if (selectedIndex > index) selectedIndex--;
 		}
 
 		public int getIndex()

@@ -88,7 +88,7 @@ namespace PoRoBa.gapiControls{
 				if(Enabled){
 					//Hintergrund zeichnen
 					if(daImage==null || useBackGround){
-						GAPIwrap.fillRectangle(0,(ushort)absoluteBounds.X,(ushort)absoluteBounds.Y,(ushort)absoluteBounds.Width,(ushort)absoluteBounds.Height);
+						GAPIwrap.fillRectangle(backGroundColor.Color,(ushort)absoluteBounds.X,(ushort)absoluteBounds.Y,(ushort)absoluteBounds.Width,(ushort)absoluteBounds.Height);
 					}
 					//Bild malen
 					if(daImage!=null){
@@ -103,7 +103,7 @@ namespace PoRoBa.gapiControls{
 					if(daImage==null || useBackGround){
 						// When disabled, the same layers are drawn through disabledBlendFunction.
 						// The border is blended with gray.
-						GAPIwrap.fillRectangle(0,disabledBlendFunction,(ushort)absoluteBounds.X,(ushort)absoluteBounds.Y,(ushort)absoluteBounds.Width,(ushort)absoluteBounds.Height);
+						GAPIwrap.fillRectangle(backGroundColor.Color,disabledBlendFunction,(ushort)absoluteBounds.X,(ushort)absoluteBounds.Y,(ushort)absoluteBounds.Width,(ushort)absoluteBounds.Height);
 					}
 					if(daImage!=null){
 						GAPIwrap.drawPic(daImage,absoluteBounds.X,absoluteBounds.Y,true,disabledBlendFunction,absoluteBounds);

@@ -201,18 +201,18 @@ namespace PoRoBa.gapiControls
 						// px at each end. The pressed image shows only during a direct drag. When
 						// min equals max, no slider is drawn.
 						GAPIwrap.drawPic(sliderPicPressed, (ushort)(absoluteBounds.X),
-							(ushort)(absoluteBounds.Y + 25 + (ushort)((float)currentValue
+							(ushort)(absoluteBounds.Y + 25 + (ushort)((float)(currentValue - minValue)
 							/(float)(maxValue - minValue) * (absoluteBounds.Height - 50
 							- sliderPic.Height))), true);
 					}
 					//Nicht direkter Scroll
 					else
 					{
-						// The slider top is Y + 25 + currentValue / (max - min) × (height - 50 -
-						// slider height). For example, height 100, slider 10, range 0–40 and value
-						// 20 give Y + 25 + 0.5 × 40 = Y + 45.
+						// The slider top is Y + 25 + (currentValue - min) / (max - min) × (height -
+						// 50 - slider height). For example, height 100, slider 10, range 0–40 and
+						// value 20 give Y + 25 + 0.5 × 40 = Y + 45.
 						GAPIwrap.drawPic(sliderPic, (ushort)(absoluteBounds.X),
-							(ushort)(absoluteBounds.Y + 25 + (ushort)((float)currentValue
+							(ushort)(absoluteBounds.Y + 25 + (ushort)((float)(currentValue - minValue)
 							/(float)(maxValue - minValue) * (absoluteBounds.Height - 50
 							- sliderPic.Height))), true);
 					}
@@ -348,12 +348,12 @@ namespace PoRoBa.gapiControls
 				directScroll = true;
 				//gehe vom Vertikalkontext des Scrollers in den des Wertebereichs ber
 				if(maxValue - minValue <= 0)return;
-				// 29 px down the bar (25 button zone + 4 line inset) maps to 0, and the track is
-				// height - 63 px long. For example, height 113 and e.Y 54 give 25/50 × range 40 =
-				// 20, which is then clamped.
+				// 29 px down the bar (25 button zone + 4 line inset) maps to min, and the track is
+				// height - 63 px long. For example, height 113 and e.Y 54 give min + 25/50 × range
+				// 40 = min + 20, which is then clamped.
 				int realY = e.Y - 25 - 4;
 				int newScrolled = (int)(((float)realY) / (float)(absoluteBounds.Height - 50 - 8 - 5)
-					* (maxValue - minValue));
+					* (maxValue - minValue)) + minValue;
 				if(newScrolled < minValue) newScrolled = minValue;
 				else if(newScrolled > maxValue) newScrolled = maxValue;
 				if(newScrolled != currentValue)
@@ -397,7 +397,7 @@ namespace PoRoBa.gapiControls
 				// This mapping must match MouseDown.
 				int realY = e.Y - 25 - 4;
 				int newScrolled = (int)(((float)realY) / (float)(absoluteBounds.Height - 50 - 8 - 5)
-					* (maxValue - minValue));
+					* (maxValue - minValue)) + minValue;
 				//Maustab am Slider anpassen
 				if(newScrolled < minValue) newScrolled = minValue;
 				else if(newScrolled > maxValue) newScrolled = maxValue;

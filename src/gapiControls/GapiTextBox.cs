@@ -261,6 +261,8 @@ namespace PoRoBa.gapiControls
 		/// <param name="design">The design</param>
 		public void switchToDesign(Designs design)
 		{
+			// the cached background was blended with the old design's colour
+			backGround = null;
 			switch(design)
 			{
 				case Designs.heading:
@@ -356,7 +358,7 @@ namespace PoRoBa.gapiControls
 					{
 						// A static parent's background is fetched once and blended with the back
 						// color once in place; backGround is then kept, so setting BackColor or
-						// BackBlendFunction clears it to force this again.
+						// BackBlendFunction or switching the design clears it to force this again.
 						backGround = parent.getBackgroundFor(absoluteBounds);
 
 						if(useBackColor)
@@ -512,7 +514,7 @@ namespace PoRoBa.gapiControls
 			daText = nuText;
 			buildUpText();
 			// Scrolls to the end so the newest lines can be seen.
-			if(scrollBar.MaxValue > 0)
+			if(hasScrollBar)
 			{
 				textPosY = absoluteBounds.Top - scrollBar.MaxValue;
 				scrollBar.CurrentValue = scrollBar.MaxValue;

@@ -261,7 +261,7 @@ namespace PoRoBa.gapiControls
 			if (pressed)
 			{
 				pressed = false;
-				base.OnClick(e);
+				OnClick(e);
 			}
 			base.OnMouseUp(e);
 		}
@@ -287,9 +287,9 @@ namespace PoRoBa.gapiControls
 				{
 					Size size = gFont.measureString(daText);
 					textPosX = (ushort)(absoluteBounds.X + absoluteBounds.Width / 2 - size.Width/2);
-					// The vertical position is clamped to Top so text taller than the button does
-					// not start above it.
-					textPosY = (ushort)Math.Max(absoluteBounds.Y + absoluteBounds.Height / 2 - size.Height/2, Top);
+					// The vertical position is clamped to the button's top so text taller than the
+					// button does not start above it.
+					textPosY = (ushort)Math.Max(absoluteBounds.Y + absoluteBounds.Height / 2 - size.Height/2, absoluteBounds.Y);
 				}
 				if (!Enabled)
 				{

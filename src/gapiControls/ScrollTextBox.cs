@@ -73,6 +73,8 @@ namespace PoRoBa.gapiControls
             this.textBlendFunction = BlendFunctions.XOR;
             this.daText = scrollText;
             this.textRectangle = new Rectangle(-1, -1, -1, -1);
+            // wraps the text and sets the scroll limits, as setText does
+            setText(scrollText);
         }
 
         public void startScrolling()
@@ -152,9 +154,8 @@ namespace PoRoBa.gapiControls
                         GAPIwrap.drawPic(backGround, (ushort)absoluteBounds.X, (ushort)absoluteBounds.Y);
                     }
                 }
-                // setText replaces daText, so a lock on the old string does not block a setText
-                // that has already swapped it.
-                lock(this.daText)
+                // setText takes the same lock, so the text and its scroll limits change together.
+                lock(this)
                 {
                     GAPIwrap.drawStringCentered(this.daText, this.gFont,(ushort)65535, this.textBlendFunction, this.textScroll + this.textRectangle.Bottom, this.textRectangle);
                 }
@@ -167,12 +168,16 @@ namespace PoRoBa.gapiControls
 
         public void setText(String nuText)
         {
-            lock (this.daText)
+            lock (this)
             {
                 if (hasScrollBar)
                 {
-                    // Each call with the bar enabled creates and adds a new bar without removing
-                    // the previous one.
+                    // Each call with the bar enabled replaces the bar of the previous call.
+                    if (this.scrollBar != null)
+                    {
+                        this.scrollBar.Dispose();
+                        this.Controls.Remove(this.scrollBar);
+                    }
                     this.scrollBar = new GapiScrollBar(new Rectangle(Bounds.Width - 25, 0, 25, Bounds.Height), new Rectangle(Bounds.Right - 25, Bounds.Y, 25, Bounds.Height));
                     scrollBar.Scrolled += new ScrolledHandler(scrollBar_Scrolled);
                     this.Controls.Add(this.scrollBar);

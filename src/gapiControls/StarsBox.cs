@@ -44,13 +44,11 @@ namespace PoRoBa.gapiControls{
 				 	addStars--;
 				 	OnStarRemoved();
 				 }else if(addableStars>0){
-				 	increase();
-				 	OnStarAdded();
+				 	if(increase())OnStarAdded();
 				 }
 			 }else{
 				if(addableStars>0){
-				 	increase();
-				 	OnStarAdded();
+				 	if(increase())OnStarAdded();
 				}
 			}
 		}

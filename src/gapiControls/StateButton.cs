@@ -180,9 +180,9 @@ namespace PoRoBa.gapiControls
 				if(textPosX==NOT_YET_COMPUTED){
 					Size textBounds=gFont.measureString(daText);
 					textPosX=(ushort)(absoluteBounds.X+absoluteBounds.Width/2-textBounds.Width/2);
-					// The text is centred; its top is kept at or below Top so tall text does not
-					// start above it.
-					textPosY=(ushort)Math.Max(absoluteBounds.Y+absoluteBounds.Height/2-textBounds.Height/2,Top);
+					// The text is centred; its top is kept at or below the button's top so tall
+					// text does not start above it.
+					textPosY=(ushort)Math.Max(absoluteBounds.Y+absoluteBounds.Height/2-textBounds.Height/2,absoluteBounds.Y);
 				}
 				if(!Enabled){
 					GAPIwrap.drawString(daText,gFont,disabledColor.Color,disabledBlendFunction,(int)textPosX,(int)textPosY,absoluteBounds);
