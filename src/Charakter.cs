@@ -119,6 +119,8 @@ public Charakter()
 		legalTargets = new ArrayList();
 		restAps = new ArrayList();
 		previousTile = new ArrayList();
+
+		computeCurrentValues();
 	}
 
 	public Charakter(string name, byte seeRange, bool seesThru, int maxHP, int speed,
@@ -198,15 +200,15 @@ public byte SeeRange {get{return (byte)cSeeRange;}}
 public int EvasionPoints {get{return cEvasionPoints;}}
 
 public byte OriginalTeam   {get{return team; } }
-public int OriginalMaxHP {get{return maxHP;} set{if (value < 1) maxHP=1;else maxHP=value;}}
-public int OriginalMaxSP {get{return maxSP;} set{if (value < 0) maxSP=0;else maxSP=value;}}
-public int OriginalMaxAP {get{return maxAP;} set{if (value < 1) maxAP=1;else maxAP=value;}}
-public int OriginalTurnDelay {get{return turnDelay;} set{if (value < 1) turnDelay=1;else turnDelay=value;}}
-public float OriginalHpRegRate {get{return hpRegRate;} set{hpRegRate=value;}}
-public float OriginalSpRegRate {get{return spRegRate;} set{spRegRate=value;}}
-public int OriginalBasicArmor {get{return basicArmor;} set{if (value < 0) basicArmor=0;else basicArmor=value;}}
-public byte OriginalSeeRange {get{return seeRange;} set{seeRange=value;}}
-public int OriginalEvasionPoints {get{return evasionPoints;} set{if (value < 0) evasionPoints=0;else evasionPoints=value;}}
+public int OriginalMaxHP {get{return maxHP;} set{if (value < 1) maxHP=1;else maxHP=value; computeCurrentValues();}}
+public int OriginalMaxSP {get{return maxSP;} set{if (value < 0) maxSP=0;else maxSP=value; computeCurrentValues();}}
+public int OriginalMaxAP {get{return maxAP;} set{if (value < 1) maxAP=1;else maxAP=value; computeCurrentValues();}}
+public int OriginalTurnDelay {get{return turnDelay;} set{if (value < 1) turnDelay=1;else turnDelay=value; computeCurrentValues();}}
+public float OriginalHpRegRate {get{return hpRegRate;} set{hpRegRate=value; computeCurrentValues();}}
+public float OriginalSpRegRate {get{return spRegRate;} set{spRegRate=value; computeCurrentValues();}}
+public int OriginalBasicArmor {get{return basicArmor;} set{if (value < 0) basicArmor=0;else basicArmor=value; computeCurrentValues();}}
+public byte OriginalSeeRange {get{return seeRange;} set{seeRange=value; computeCurrentValues();}}
+public int OriginalEvasionPoints {get{return evasionPoints;} set{if (value < 0) evasionPoints=0;else evasionPoints=value; computeCurrentValues();}}
 
 
 public int HP {get{return hp;} set{if (value < 0) hp = 0; else if (value > cMaxHP) hp = cMaxHP; else hp = value;}}
@@ -406,9 +408,8 @@ public void place(Map map, Coordinate coord)
 	{
 		seenCoords = Constants.reachTree.getSurroundingFields(map, position, (byte) cSeeRange, false);
 	}
-	// The base team is used here, not the effect-adjusted cTeam that recomputeSeenArea and die use
-	// when unmarking.
-	map.setSeen(seenCoords, team);
+	// The effect-adjusted cTeam is used here, as recomputeSeenArea and die use it when unmarking.
+	map.setSeen(seenCoords, cTeam);
 }
 
 /// <summary>

@@ -210,7 +210,7 @@ namespace PoRoBa
 					if ((healingHere > healingThERe) && (kind == 1 || (kind == 3 && (healingHere > newHealingHere)))) {
 						dontUseIT = true;
 						bestActionNumber[i] = 1;
-						bestActionTargets[i] = charak.getPosition();
+						bestActionTargets[i] = (Coordinate) possibleMoveTargets[0][i];
 						ratings[i] += healingHere;
 						// The AP left after the action still regenerates, so that amount is added
 						// on top.
@@ -218,7 +218,7 @@ namespace PoRoBa
 					} else if ((newHealingHere > healingThERe)  && (kind == 2 || (kind == 3  && (newHealingHere > healingHere)))) {
 						dontUseIT = true;
 						bestActionNumber[i] = 2;
-						bestActionTargets[i] = charak.getPosition();
+						bestActionTargets[i] = (Coordinate) possibleMoveTargets[0][i];
 						ratings[i] += newHealingHere;
 						ratings[i] += computeHpRegeneration((short) ((int)restAPs[i] - (int)charak.getAction(1).getApCost()));
 					}
@@ -614,24 +614,27 @@ namespace PoRoBa
 						}
 					}
 					if (action.hasHpHealing()) positive += Math.Min((int) action.getAverageHpHealing(), hurting.MaxHP - hurting.HP);
-					if (action.hasSpHealing()) negative += 0.5f * Math.Min((int) action.getAverageSpHealing(), hurting.MaxSP - hurting.SP);
+					// SP and armor gains help the one hit, so they count for the choice on teammates
+					// and against it on enemies.
+					float side = hurting.Team == charak.Team ? 1f : -1f;
+					if (action.hasSpHealing()) negative += side * 0.5f * Math.Min((int) action.getAverageSpHealing(), hurting.MaxSP - hurting.SP);
 					
 					TemporaryEffect newEff = action.getTempEffect();
 					if (action.hasTemporaryEffect()) {
-						float resist = Constants.RESISTENCY_EFFECT_FACTORS[(byte) charak.getResistency(action.getTempEffectType())];
+						float resist = Constants.RESISTENCY_EFFECT_FACTORS[(byte) hurting.getResistency(action.getTempEffectType())];
 						if (resist > 0) {
 							if (newEff.ArmorChange != 0) {
-								if (newEff.ArmorChange > 0) negative += newEff.ArmorChange * resist * 2f;
+								if (newEff.ArmorChange > 0) negative += side * newEff.ArmorChange * resist * 2f;
 								else {
 									float damBarr = Math.Max((int) (resist * newEff.ArmorChange), -hurting.BasicArmor);
-									negative += damBarr * 3f;
+									negative += side * damBarr * 3f;
 								}
 							}
 							float heal = newEff.HpRoundChange * resist;
 							positive += heal;
 							positive += action.getTempEffect().Duration*heal*0.5f;
 							float regchange = 0.5f * newEff.SpRoundChange * resist;
-							negative += action.getTempEffect().Duration * regchange * 0.25f;
+							negative += side * action.getTempEffect().Duration * regchange * 0.25f;
 							if (newEff.ChangeTeam && hurting.Team != charak.Team) {
 								negative += 30f;
 							}

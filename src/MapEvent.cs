@@ -176,6 +176,7 @@ namespace PoRoBa {
 				this.charak =(Charakter) actionOrCharakter;
 				this.executeAction = false;
 			}
+			this.createForTeam = createCharakForTeam;
 			this.range = actionRange;
 			this.relativeLevel = relativeLevel;
 			this.hidden = new bool[4];
@@ -318,6 +319,9 @@ namespace PoRoBa {
 			}
 			else { // add Charakter
 				Coordinate toPlaceAt = getPlacePosition(map, charak);
+				// With no free field in reach, nothing is spawned this time.
+				if (toPlaceAt.X < 0)
+					return;
 				// Each spawn is a clone, so the template character stays unplaced and reusable.
 				Charakter newComer = charak.clone();
 				newComer.setOriginalTeam(createForTeam);
@@ -329,7 +333,7 @@ namespace PoRoBa {
 
 		protected Coordinate getPlacePosition(Map map, Charakter forThisChar) {
 			// The first reachable field within 10 steps of the event is taken. If none exists,
-			// (-1,-1) is returned and spawning goes ahead at that off-map coordinate anyway.
+			// (-1,-1) is returned and executeYourself spawns nothing.
 			ArrayList options= Constants.reachTree.getSurroundingFields(
 				map, myCoord, (byte)10, forThisChar.MaxAP);
 			if (options.Count<1)

@@ -35,7 +35,7 @@ namespace PoRoBa
 		}
 
 		/// <summary>
-		/// Alarms count only while their stored world time is below this value.
+		/// Alarms count for this many world ticks after they were raised.
 		/// </summary>
 		private int alarmActiveTime = 100;
 		private ScriptBehaviour(enmIdleBehaviour idleBehaviour, Coordinate[] behaviourPoints, byte group)
@@ -43,6 +43,7 @@ namespace PoRoBa
 			this.idleBehaviour = idleBehaviour;
 			this.behaviourPoints = behaviourPoints;
 			myGroup = group;
+			alarmCoordinate = Coordinate.invalidCoord;
 		}
 
 		public void setAlarm(Coordinate nuAlarmCoordinate, uint worldTime)
@@ -158,7 +159,7 @@ namespace PoRoBa
 					all[i].ScriptBehaviour.Group == myGroup)
 				{
 					Coordinate alarm = all[i].ScriptBehaviour.AlarmCoordinate;
-					if (alarm.isValid() && all[i].ScriptBehaviour.AlarmTime < alarmActiveTime)
+					if (alarm.isValid() && game.WorldTicks - all[i].ScriptBehaviour.AlarmTime < alarmActiveTime)
 					{
 						hasAlarm.Add(all[i].ScriptBehaviour.AlarmCoordinate);
 						alarmTimes.Add(all[i].ScriptBehaviour.AlarmTime);

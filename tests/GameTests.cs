@@ -87,11 +87,11 @@ namespace PoRoBa.UnitTests
 		private void mud(int x, int y) { tiles[x, y] = new Tile(1, null, null); }
 		private void rock(int x, int y) { tiles[x, y] = new Tile(0, null, new GraphicObject(GAPIimage.getEmptyPic())); }
 
-		private Charakter unit(int x, int y, byte team, int ap, byte see, bool seesThrough)
+		private Charakter unit(int x, int y, byte team, int ap, byte see, bool seesThrough, Ganglyon mind = null)
 		{
 			Charakter c = new Charakter("u", see, seesThrough, 20, 10, ap, 0, 10, 0,
 				new Resistency[] {Resistency.normal, Resistency.normal, Resistency.normal, Resistency.normal},
-				0f, 0f, strike, strike, new GAPIimage[4], new GAPIimage[4], new GAPIimage[4], null, new Ganglyon());
+				0f, 0f, strike, strike, new GAPIimage[4], new GAPIimage[4], new GAPIimage[4], null, mind ?? new Ganglyon());
 			c.setOriginalTeam(team);
 			map.setCharakter(new Coordinate(x, y), c);
 			c.place(map, new Coordinate(x, y));
@@ -229,6 +229,16 @@ namespace PoRoBa.UnitTests
 			Hero robust = knight.getLeveledCharakter();
 			Assert.Equal(new[] {(int)(80 * Constants.GENERAL_LEVEL_GAIN) + 10, (int)(2 * Constants.GENERAL_LEVEL_GAIN) + 1},
 				new[] {robust.MaxHP, robust.BasicArmor});
+
+			// a ring's +5 max HP adds to the coat's
+			HeroItemVirtue life = new HeroItemVirtue();
+			life.itemEffect = ItemEffect.maxHPChange;
+			life.amount = 5;
+			HeroItem[] worn = knight.Items;
+			System.Array.Resize(ref worn, worn.Length + 1);
+			worn[worn.Length - 1] = new HeroItem("ring", "", HeroItemType.armor, null, new[] {life});
+			knight.Items = worn;
+			Assert.Equal((int)(80 * Constants.GENERAL_LEVEL_GAIN) + 15, knight.getLeveledCharakter().MaxHP);
 		}
 
 		[Fact]
@@ -250,6 +260,89 @@ namespace PoRoBa.UnitTests
 			tower.steppedOff(map, scout);
 			Assert.False(map.getSeen(5, 8, 0));
 			Assert.True(map.getVisited(5, 8, 0));
+		}
+
+		[Fact]
+		public void TrapSpawnsItsTeamsUnitOnAFreeFieldOrNone()
+		{
+			for (int x = 0; x < 11; x++)
+				for (int y = 0; y < 11; y++)
+					if (x != 5 || y != 5) rock(x, y);
+			for (int walled = 1; walled >= 0; walled--)
+			{
+				build();
+				Charakter walker = unit(5, 5, 0, 10, 1, false);
+				MapEvent trap = new MapEvent(new Coordinate(5, 5), "trap", null, false, 0, false, false, walker.clone(), 1, 2, 0);
+				map.setMapEvent(new Coordinate(5, 5), trap);
+				Game game = new Game(map, new bool[4]);
+				if (walled == 1)
+				{
+					trap.steppedOn(game, map);
+					Assert.Single(map.getAllCharakters());
+				}
+				else
+				{
+					// a spawn ends in the map screen's list of next units, which is not here
+					Assert.Throws<System.NullReferenceException>(() => trap.steppedOn(game, map));
+					Assert.Equal(2, map.getCharakterAt(new Coordinate(5, 4)).Team);
+				}
+				tiles[5, 4] = new Tile(0, null, null);
+			}
+		}
+
+		/// <summary>
+		/// Runs a private step of DrCox, the AI, for the unit on this map.
+		/// </summary>
+		private object ai(Charakter c, string method, params object[] args)
+		{
+			const System.Reflection.BindingFlags hidden = System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static;
+			typeof(DrCox).GetField("map", hidden).SetValue(null, map);
+			typeof(DrCox).GetField("charak", hidden).SetValue(null, c);
+			typeof(DrCox).GetField("ganglyon", hidden).SetValue(null, c.Ganglyon);
+			return method.StartsWith("best") ? typeof(DrCox).GetField(method, hidden).GetValue(null)
+				: typeof(DrCox).GetMethod(method, hidden).Invoke(null, args);
+		}
+
+		[Fact]
+		public void AiWeighsAnEffectByTheResistencyAndSideOfTheUnitItHits()
+		{
+			build();
+			Action shield = new Action("shield", "", 4, 0, 1, false, false, new Coordinate[] {new Coordinate(0, 0)}, true, true, 10, 0);
+			shield.setTemporaryEffect(enmActionTypes.magic, new TemporaryEffect("shield", "", 3, 0, 0, false, 4, 0, 0, 0, 0, 0, 0, 0f, 0f));
+			Charakter priest = unit(5, 5, 0, 10, 3, false, new Ganglyon(false, false, 0, 5, 1f, 1f, 1f, 1f));
+			priest.setAction(shield, 0);
+			// the priest is immune to magic, its ally is not
+			priest.getAllResistencies()[(int)enmActionTypes.magic] = Resistency.immune;
+			unit(5, 4, 0, 10, 1, false);
+			short[] rating = (short[])ai(priest, "cAEhelp", new Coordinate(5, 5), shield);
+			Assert.True(rating[0] > 0);
+			Assert.Equal(new short[] {5, 4}, new[] {rating[1], rating[2]});
+
+			// shielding an enemy is no choice
+			map.setCharakter(new Coordinate(5, 4), null);
+			unit(5, 6, 1, 10, 1, false);
+			rating = (short[])ai(priest, "cAEhelp", new Coordinate(5, 5), shield);
+			Assert.Equal(new short[] {0, -1, -1}, rating);
+		}
+
+		[Fact]
+		public void FleeingAiHealsItselfOnTheFieldItMovesTo()
+		{
+			build().disableFogOfWar();
+			Action bandage = new Action("bandage", "", 4, 0, 0, false, false, new Coordinate[] {new Coordinate(0, 0)}, false, true, 10, 0);
+			bandage.setHealing(6, 6, 0, 0, false);
+			Charakter hurt = unit(5, 5, 0, 10, 1, false);
+			hurt.setAction(bandage, 0);
+			hurt.HP = 5;
+			hurt.ActionPoints = 10;
+			ai(hurt, "prepareData");
+			ai(hurt, "flee");
+			byte[] action = (byte[])ai(hurt, "bestActionNumber");
+			Coordinate[] target = (Coordinate[])ai(hurt, "bestActionTargets");
+			System.Collections.ArrayList moves = hurt.getLegalTargets(map)[0];
+			Assert.Equal(1, action[moves.IndexOf(new Coordinate(5, 3))]);
+			for (int i = 0; i < action.Length; i++)
+				if (action[i] != 0) Assert.Equal(moves[i], target[i]);
 		}
 	}
 }
