@@ -56,7 +56,8 @@ namespace PoRoBa
 		/// <param name="assemblyIdentifier">a string, which identifies the input-stream to decode.</param>
 		public static bool setNewByAssemblyRessource(string assemblyIdentifier) {
 			// The identifier alone is the cache key, shared with setNewByPath. Asking again for
-			// the last loaded source returns true without reading anything.
+			// the last loaded source returns true without reading anything; a failed load or
+			// close clears the key, so the source is read again.
 			if(assemblyIdentifier.Equals(dataFilePath)) return true;
 			dataFilePath = assemblyIdentifier;
 
@@ -66,7 +67,7 @@ namespace PoRoBa
 				bool toReturn = setNewByReader(input);
 				input.Close();
 				return toReturn;
-			} catch{return false;}
+			} catch{dataFilePath = null; return false;}
 		}
 
 
@@ -87,7 +88,7 @@ namespace PoRoBa
 				bool toReturn = setNewByReader(binReader);
 				binReader.Close();
 				return toReturn;
-			} catch{return false;}
+			} catch{dataFilePath = null; return false;}
 		}
 
 
@@ -196,6 +197,7 @@ namespace PoRoBa
 		{
 			// Only the image table is released; fonts, colours and gradients stay loaded.
 			pix = null;
+			dataFilePath = null;
 			GC.Collect();
 		}
 	}

@@ -302,21 +302,27 @@ namespace PoRoBa
 			// The campaign file is read from its start again, so loadCampaign must consume exactly
 			// the header, leaving the stream at the first map.
 			BinaryReader campReader = new BinaryReader(File.OpenRead(Loader.getCampaignsDirectory() + campaignFileName + ".cam"));
-			Campaign res = loadCampaign(campReader);
-			res.ActiveMapNumber = currMap;
-			res.PlayTime = playTime;
-			
-			// go to the right map-part
+			Campaign res;
 			int i;
-			// Each map in a campaign file is prefixed by its byte length, so maps before the
-			// active one are skipped rather than parsed; currMap 2 skips two maps and loads the
-			// third.
-			for (i = 0; i < currMap; i++)
-			    skipMap(campReader);
-			// load the right part
-			res.ActiveMap = loadMap(campReader);
-			
-			campReader.Close();
+			try
+			{
+				res = loadCampaign(campReader);
+				res.ActiveMapNumber = currMap;
+				res.PlayTime = playTime;
+				
+				// go to the right map-part
+				// Each map in a campaign file is prefixed by its byte length, so maps before the
+				// active one are skipped rather than parsed; currMap 2 skips two maps and loads the
+				// third.
+				for (i = 0; i < currMap; i++)
+				    skipMap(campReader);
+				// load the right part
+				res.ActiveMap = loadMap(campReader);
+			}
+			finally
+			{
+				campReader.Close();
+			}
 			
 			// now come the savegame-specific informations
 			res.SelectedHero = loadHero(reader);

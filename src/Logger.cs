@@ -155,7 +155,7 @@ namespace PoRoBa
 			// create array and fill it
 			ArrayList buff = new ArrayList (30);
 			LogEntry toAdd = newestEntry;
-			for (int i=0; i<entriesCount; i++)
+			for (int i=0; i<entriesCount && buff.Count<count; i++)
 			{
 				if (toAdd.getVisible(activeTeam)) buff.Add (toAdd);
 				toAdd = toAdd.getOlderEntry();

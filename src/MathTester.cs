@@ -152,9 +152,13 @@ namespace PoRoBa
 
         private void computeButton_Click(object sender, System.EventArgs e)
         {
-            // The text must parse as a float in the current culture, or float.Parse throws.
-            float a = float.Parse(operandA.Text);
-            float b = float.Parse(operandB.Text);
+            // The text must parse as a float in the current culture; else the result box says so.
+            float a, b;
+            if (!float.TryParse(operandA.Text, out a) || !float.TryParse(operandB.Text, out b))
+            {
+                resultBox.Text = "no number";
+                return;
+            }
 
             FPint aFPint = (FPint)a;
             FPint bFPint = (FPint)b;
@@ -180,6 +184,12 @@ namespace PoRoBa
             }
             else if (radioQuotient.Checked)
             {
+                // FPint division by zero throws; an operand that converts to 0 is reported.
+                if (bFPint == 0)
+                {
+                    resultBox.Text = "division by 0";
+                    return;
+                }
                 result = aFPint / bFPint;
             }
 

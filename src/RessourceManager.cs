@@ -99,7 +99,8 @@ namespace PoRoBa
 				catch
 				{
 					// A failure is only reported to the player, and loading goes on with the next
-					// entry.
+					// entry. The name keeps an empty place, so later names still find their objects.
+					ressources.Add(null);
 					MessageBox.Show("Couldn't find specified ressource: " + toLoads[i].ressourcePath, "CRITICAL ERROR");
 				}
 			}
