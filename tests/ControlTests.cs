@@ -1,6 +1,5 @@
 using System.Drawing;
 using System.Linq;
-using System.Reflection;
 using System.Windows.Forms;
 using PoRoBa.gapiControls;
 using Xunit;
@@ -19,8 +18,7 @@ namespace PoRoBa.UnitTests
 		/// </summary>
 		private static void stylus(Control c, string handler, int x, int y)
 		{
-			typeof(Control).GetMethod(handler, BindingFlags.NonPublic | BindingFlags.Instance)
-				.Invoke(c, new object[] {new MouseEventArgs(MouseButtons.Left, 1, x, y, 0)});
+			MapScreenTests.raise(c, handler, new MouseEventArgs(MouseButtons.Left, 1, x, y, 0));
 		}
 
 		private static ushort pixel(int x, int y)

@@ -50,7 +50,7 @@ namespace PoRoBa.UnitTests
 		/// <summary>
 		/// Calls one of the control's protected On... handlers, as the user's tap would.
 		/// </summary>
-		private static void raise(object control, string handler, EventArgs e)
+		internal static void raise(object control, string handler, EventArgs e)
 		{
 			typeof(Control).GetMethod(handler, System.Reflection.BindingFlags.NonPublic
 				| System.Reflection.BindingFlags.Instance).Invoke(control, new object[] {e});
