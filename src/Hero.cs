@@ -224,9 +224,9 @@ namespace PoRoBa{
 		/// <returns>Die Kopie.</returns>
 		public override Charakter clone(){
 			// The copy is built through the constructor from a new base Charakter, so talent
-			// levels start at 0 and the current values are recomputed. The abilities and items
-			// arrays are passed through and are not given their own arrays.
-			Hero copy=new Hero(new Charakter("",seeRange,seeThrough,maxHP,turnDelay,maxAP,maxSP,evasionPoints,basicArmor,resistencies,hpRegRate,spRegRate,actions[0].clone(),actions[1].clone(),standPix,movePix,gotHurtPix,detailPic,ganglyon.clone()),name,description,detailPic,abilities,maxAbilityNumber,items);
+			// levels start at 0 and the current values are recomputed. The copy gets its own
+			// resistencies; the abilities and items arrays are passed through and are not given their own arrays.
+			Hero copy=new Hero(new Charakter("",seeRange,seeThrough,maxHP,turnDelay,maxAP,maxSP,evasionPoints,basicArmor,(Resistency[])resistencies.Clone(),hpRegRate,spRegRate,actions[0].clone(),actions[1].clone(),standPix,movePix,gotHurtPix,detailPic,ganglyon.clone()),name,description,detailPic,abilities,maxAbilityNumber,items);
 			// The constructor resets the maximum talent levels to 5, so the real maxima have to be
 			// copied over afterwards.
 			copy.setMaxTalentLevels(HeroTalent.concentrate,getMaxTalentLevels(HeroTalent.concentrate));

@@ -230,15 +230,21 @@ namespace PoRoBa.UnitTests
 			Assert.Equal(new[] {(int)(80 * Constants.GENERAL_LEVEL_GAIN) + 10, (int)(2 * Constants.GENERAL_LEVEL_GAIN) + 1},
 				new[] {robust.MaxHP, robust.BasicArmor});
 
-			// a ring's +5 max HP adds to the coat's
+			// a ring's +5 max HP adds to the coat's, and its +1 blunt resistance goes on each copy alone
 			HeroItemVirtue life = new HeroItemVirtue();
 			life.itemEffect = ItemEffect.maxHPChange;
 			life.amount = 5;
+			HeroItemVirtue guard = new HeroItemVirtue();
+			guard.itemEffect = ItemEffect.bluntDefChange;
+			guard.amount = 1;
 			HeroItem[] worn = knight.Items;
 			System.Array.Resize(ref worn, worn.Length + 1);
-			worn[worn.Length - 1] = new HeroItem("ring", "", HeroItemType.armor, null, new[] {life});
+			worn[worn.Length - 1] = new HeroItem("ring", "", HeroItemType.armor, null, new[] {life, guard});
 			knight.Items = worn;
+			Resistency blunt = knight.getResistency(enmActionTypes.blunt);
 			Assert.Equal((int)(80 * Constants.GENERAL_LEVEL_GAIN) + 15, knight.getLeveledCharakter().MaxHP);
+			Assert.Equal(blunt + 1, knight.getLeveledCharakter().getResistency(enmActionTypes.blunt));
+			Assert.Equal(blunt, knight.getResistency(enmActionTypes.blunt));
 		}
 
 		[Fact]
