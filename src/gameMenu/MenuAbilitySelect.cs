@@ -50,7 +50,7 @@ namespace PoRoBa.gameMenu
         public MenuAbilitySelect(PoRoBa parent)
         {
             this.image = SkinLoader.getPic(enmSkinImage.menuBackGround);
-            this.Bounds = new Rectangle(0, 0, 240, 320);
+            this.Bounds = new Rectangle(0, 0, Constants.SCREEN_PIXEL_H, Constants.SCREEN_PIXEL_V);
             this.poroba = parent;
             availableAbs = poroba.getCampaign().PossibleAbilities;
             // One slot per MaxAbilityNumber, fixed for the life of this menu; empty slots stay

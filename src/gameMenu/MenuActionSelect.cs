@@ -70,7 +70,7 @@ namespace PoRoBa.gameMenu
 		public MenuActionSelect(PoRoBa parent) : base()
 		{
 			image = SkinLoader.getPic(enmSkinImage.menuBackGround);
-			Bounds = new Rectangle(0, 0, 240, 320);
+			Bounds = new Rectangle(0, 0, Constants.SCREEN_PIXEL_H, Constants.SCREEN_PIXEL_V);
 
 			poroba = parent;
 			// The hero must already hold actions at indices 0 and 1, because the slots below are

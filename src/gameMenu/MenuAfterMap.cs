@@ -22,7 +22,7 @@ namespace PoRoBa.gameMenu {
 		public MenuAfterMap(PoRoBa parent,MapReporter reporter) {
 			image = SkinLoader.getPic(enmSkinImage.menuBackGround);
 			poroba = parent;
-			Bounds = new System.Drawing.Rectangle(0,0,240,320);	
+			Bounds = new System.Drawing.Rectangle(0, 0, Constants.SCREEN_PIXEL_H, Constants.SCREEN_PIXEL_V);	
 			this.reporter = reporter;
 			// Decides the meaning of both arrow buttons and the footer text, so it must be set
 			// before they are built.

@@ -22,7 +22,7 @@ namespace PoRoBa.gameMenu
             image = SkinLoader.getPic(enmSkinImage.menuBackGround);
 
             poroba = parent;
-            this.Bounds = new Rectangle(0, 0, 240, 320);
+            this.Bounds = new Rectangle(0, 0, Constants.SCREEN_PIXEL_H, Constants.SCREEN_PIXEL_V);
 
             this.caller = caller;
             this.nextMenu = nextMenu;

@@ -208,7 +208,7 @@ namespace PoRoBa.gameMenu {
 			 
 			image = SkinLoader.getPic(enmSkinImage.menuBackGround);
 
-			Bounds = new Rectangle(0,0,240,320);
+			Bounds = new Rectangle(0, 0, Constants.SCREEN_PIXEL_H, Constants.SCREEN_PIXEL_V);
 			
 			poroba =  parent;
 			availableCharakters = poroba.getCampaign().AllCompanions;

@@ -21,7 +21,7 @@ namespace PoRoBa.gameMenu
 
             this.poroba = parent;
 
-            this.Bounds = new System.Drawing.Rectangle(0, 0, 240, 320);
+            this.Bounds = new System.Drawing.Rectangle(0, 0, Constants.SCREEN_PIXEL_H, Constants.SCREEN_PIXEL_V);
 
             backButton = new PictureButton((GAPIimage)RessourceManager.getRessource("Image:arrowLeft"),
                                                        (GAPIimage)RessourceManager.getRessource("Image:arrowLeft_pressed"),

@@ -59,7 +59,7 @@ namespace PoRoBa.gameMenu
 			: base()
 		{
 			image = SkinLoader.getPic (enmSkinImage.menuBackGround);
-			Bounds = new Rectangle (0, 0, 240, 320);
+			Bounds = new Rectangle (0, 0, Constants.SCREEN_PIXEL_H, Constants.SCREEN_PIXEL_V);
 			poroba = parent;
 			// Every hero shown needs at least two actions, because getAction(0) and getAction(1)
 			// are read without a check.

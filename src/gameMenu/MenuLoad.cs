@@ -23,7 +23,7 @@ namespace PoRoBa.gameMenu
             image = SkinLoader.getPic(enmSkinImage.menuBackGround);
             poroba = parent;
             this.resumeTo = resumeTo;
-            this.Bounds = new Rectangle(0, 0, 240, 320);
+            this.Bounds = new Rectangle(0, 0, Constants.SCREEN_PIXEL_H, Constants.SCREEN_PIXEL_V);
 
             availableSaves = new GapiListBox(new Rectangle(5, 5, 230, 130));
             availableSaves.Parent = this;

@@ -30,7 +30,7 @@ namespace PoRoBa.gameMenu
             image = (GAPIimage)RessourceManager.getRessource("Image:loadingScreen");
             poroba = parent;
             this.reader = reader;
-            this.Bounds = new Rectangle(0, 0, 240, 320);
+            this.Bounds = new Rectangle(0, 0, Constants.SCREEN_PIXEL_H, Constants.SCREEN_PIXEL_V);
             gFont = (GAPIFont)RessourceManager.getRessource("Font:default");
             statusTextBF = BlendFunctions.darker;
             progressTextBF = BlendFunctions.solid;

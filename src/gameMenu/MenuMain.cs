@@ -23,7 +23,7 @@ public class MenuMain: BackgroundPanel {
     public MenuMain(PoRoBa parent) {
         this.image = (GAPIimage)RessourceManager.getRessource("Image:menuBackground");
         this.poroba = parent;
-	    this.Bounds = new Rectangle(0,0,240,320); 
+	    this.Bounds = new Rectangle(0, 0, Constants.SCREEN_PIXEL_H, Constants.SCREEN_PIXEL_V); 
 	    
 	    // Continue stays disabled unless a save with an existing campaign file was found.
 	    this.continueButton = new PictureButton((GAPIimage)RessourceManager.getRessource("Image:bigButton"),(GAPIimage)RessourceManager.getRessource("Image:bigButton_pressed"), new Rectangle(45,20,150,30), this, new Rectangle(45,20,150,30));

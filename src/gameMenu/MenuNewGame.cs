@@ -34,7 +34,7 @@ namespace PoRoBa.gameMenu
 		{	
 			this.image = (GAPIimage) RessourceManager.getRessource("Image:menuBackground");
 			this.poroba = parent;
-			this.Bounds = new Rectangle(0,0,240, 320);
+			this.Bounds = new Rectangle(0, 0, Constants.SCREEN_PIXEL_H, Constants.SCREEN_PIXEL_V);
 			
 			this.labChooseCampaign = new GapiTextBox(new Rectangle(40,0,160,16));
 			this.labChooseCampaign.Parent = this;

@@ -56,7 +56,7 @@ namespace PoRoBa.gameMenu
         {
             this.image = (GAPIimage)RessourceManager.getRessource("Image:menuBackground");
             this.poroba = parent;
-            this.Bounds = new System.Drawing.Rectangle(0, 0, 240, 320);
+            this.Bounds = new System.Drawing.Rectangle(0, 0, Constants.SCREEN_PIXEL_H, Constants.SCREEN_PIXEL_V);
             this.resumeTo = resumeTo;
 
             titleBox = new GapiTextBox(new System.Drawing.Rectangle(30, 0, 180, 20));

@@ -19,7 +19,7 @@ namespace PoRoBa.gameMenu
 			poroba = parent;
 
 			// some look & feel stuff first
-			Bounds = new Rectangle (0, 0, 240, 320);
+			Bounds = new Rectangle (0, 0, Constants.SCREEN_PIXEL_H, Constants.SCREEN_PIXEL_V);
 			this.resumeTo = resumeTo;
 
 			// Only the resume and save buttons are given the second rectangle as absolute bounds;

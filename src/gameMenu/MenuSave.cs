@@ -26,7 +26,7 @@ namespace PoRoBa.gameMenu
             image = SkinLoader.getPic(enmSkinImage.menuBackGround);
             poroba = parent;
             this.resumeTo = resumeTo;
-            this.Bounds = new Rectangle(0, 0, 240, 320);
+            this.Bounds = new Rectangle(0, 0, Constants.SCREEN_PIXEL_H, Constants.SCREEN_PIXEL_V);
 
             textInput = new TextInputDialog("set name of the save-game");
             textInput.FileNamesOnly = true;

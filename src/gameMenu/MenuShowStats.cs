@@ -36,7 +36,7 @@ public class MenuShowStats: BackgroundPanel {
         this.image = (GAPIimage)RessourceManager.getRessource("Image:menuBackground");
         this.gFont = (GAPIFont)RessourceManager.getRessource("Font:default");
         this.poroba = parent;
-	    this.Bounds = new Rectangle(0,0,240,320);
+	    this.Bounds = new Rectangle(0, 0, Constants.SCREEN_PIXEL_H, Constants.SCREEN_PIXEL_V);
 	    this.caller = returnToThisMenu;
 	    this.action = statProvider;
 	    

@@ -49,7 +49,7 @@ public class MenuStartMap: BackgroundPanel {
         
         this.image = SkinLoader.getPic(enmSkinImage.menuBackGround);
         this.poroba = parent;
-	    this.Bounds = new Rectangle(0,0,240,320); 
+	    this.Bounds = new Rectangle(0, 0, Constants.SCREEN_PIXEL_H, Constants.SCREEN_PIXEL_V); 
 	    
 	    charMenu = charakMenu;
         actMenu = actionMenu;

@@ -86,7 +86,7 @@ namespace PoRoBa.gameMenu
 		public MenuTalentSelect(PoRoBa parent)
 		{
 			this.image = SkinLoader.getPic(enmSkinImage.menuBackGround);			
-			this.Bounds = new Rectangle(0,0,240, 320);	
+			this.Bounds = new Rectangle(0, 0, Constants.SCREEN_PIXEL_H, Constants.SCREEN_PIXEL_V);	
 
 			this.poroba = parent;
 			

@@ -28,7 +28,7 @@ namespace PoRoBa.gameMenu {
 
 			poroba = parent;
 
-			Bounds = new Rectangle(0,0,240,320);
+			Bounds = new Rectangle(0, 0, Constants.SCREEN_PIXEL_H, Constants.SCREEN_PIXEL_V);
 
 			backButton = new PictureButton( (GAPIimage)RessourceManager.getRessource("Image:arrowLeft"), (GAPIimage)RessourceManager.getRessource("Image:arrowLeft_pressed") , new Rectangle(0,280,35,35), this);
 			backButton.setText("");

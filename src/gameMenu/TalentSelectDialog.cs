@@ -45,7 +45,7 @@ namespace PoRoBa.gameMenu
 
 			poroba = parent;
 
-			this.Bounds = new Rectangle(0, 0, 240, 320);
+			this.Bounds = new Rectangle(0, 0, Constants.SCREEN_PIXEL_H, Constants.SCREEN_PIXEL_V);
 			this.Location = new Point(0, 0);
 
 			titleBox = new GapiTextBox(new Rectangle(20,2,200,20));
