@@ -55,13 +55,13 @@ namespace PoRoBa.gameMenu
                 blub = "Loading skin";
                 // Skin status uses the 30-pixel band at y 20 and map status the band at y 50, with
                 // the text centred vertically in it. A font height of 12 gives posY = 20 + 9 = 29.
-                GAPIwrap.fillRectangleTransAdd(0, 0, 20, 240, 30);
+                GAPIwrap.fillRectangleTransAdd(0, 0, 20, Constants.SCREEN_PIXEL_H, 30);
                 posY = (ushort)(20 + ((30 - gFont.measureString(blub).Height) >> 1));
             }
             else if (status == LoadingStatus.loadingMap)
             {
                 blub = "Loading Map";
-                GAPIwrap.fillRectangleTransAdd(0, 0, 50, 240, 30);
+                GAPIwrap.fillRectangleTransAdd(0, 0, 50, Constants.SCREEN_PIXEL_H, 30);
                 posY = (ushort)(50 + ((30 - gFont.measureString(blub).Height) >> 1));
             }
 
@@ -79,7 +79,7 @@ namespace PoRoBa.gameMenu
             GAPIwrap.drawPic(loadingBarProg, percIntX, 133, true);
 
             String tmp = gFont.restructText(currentTask, 200, false);
-            ushort posX = (ushort)((240 - (gFont.measureString(tmp).Width)) >> 1);
+            ushort posX = (ushort)((Constants.SCREEN_PIXEL_H - (gFont.measureString(tmp).Width)) >> 1);
 
             // White copies shifted one pixel left and right, with black drawn on top, give the
             // task text an outline.
@@ -92,7 +92,7 @@ namespace PoRoBa.gameMenu
             if(firstPaint)
                 GAPIwrap.drawingDone();
             else
-                GAPIwrap.drawingDone(new Rectangle(0,20,240,185));
+                GAPIwrap.drawingDone(new Rectangle(0,20,Constants.SCREEN_PIXEL_H,185));
             firstPaint = false;
         }
 
