@@ -33,7 +33,7 @@ namespace PoRoBa.gameMenu {
 				SkinLoader.getPic(enmSkinImage.menuArrowLeft),
 				SkinLoader.getPic(enmSkinImage.menuArrowLeftPressed),
 				new System.Drawing.Rectangle(0,280,35,35),
-				(Control)this);
+				this);
 			backButton.setText("");
 			// On a win the left arrow replays the map; on a loss it returns to the main menu.
 			if (won)
@@ -47,7 +47,7 @@ namespace PoRoBa.gameMenu {
 				SkinLoader.getPic(enmSkinImage.menuArrowRight),
 				SkinLoader.getPic(enmSkinImage.menuArrowRightPressed),
 				new System.Drawing.Rectangle(205,280,35,35),
-				(Control)this);
+				this);
 			goOnButton.setText("");
 			// On a loss the right arrow replays instead of advancing, so a lost map never hands
 			// out rewards.
@@ -65,7 +65,7 @@ namespace PoRoBa.gameMenu {
 			// the team index the click handler reads back.
 			for (int i=0;i<4;i++) {
 				tabButtons[i] = new GapiTextBox(new System.Drawing.Rectangle(10+i*55,10,55,20));
-				tabButtons[i].Parent = (Control)this;
+				tabButtons[i].Parent = this;
 				tabButtons[i].setText("enemy "+i);
 				tabButtons[i].TextFont = SkinLoader.getFont(enmSkinFont.menuFont);
 				tabButtons[i].BorderColor = SkinLoader.getColor(enmSkinColor.menuBackColor);
@@ -86,7 +86,7 @@ namespace PoRoBa.gameMenu {
 			tabButtons[0].Click += new System.EventHandler(this.MenuAfterMap_Click);
 						
 			results = new GapiTextBox (new System.Drawing.Rectangle(10,30,220,240)); 
-			results.Parent = (Control)this;
+			results.Parent = this;
 			results.switchToDesign(GapiTextBox.Designs.skinStandard);
 			results.DrawTextCentered = false;
 			results.setText(makeResultText(poroba.getCampaign().PlayerTeam));
@@ -95,16 +95,16 @@ namespace PoRoBa.gameMenu {
 
 			descriptor = new GapiTextBox (new System.Drawing.Rectangle(40,280,160,35)); 
 			descriptor.switchToDesign(GapiTextBox.Designs.skinStandard);
-			descriptor.Parent = (Control)this;
+			descriptor.Parent = this;
 			if (won) {
 				descriptor.setText("Well done!");
 			}else {
 				descriptor.setText("Better luck next time!");
 			}
 
-			Controls.Add((Control)backButton);
-			Controls.Add((Control)goOnButton);
-			Controls.Add((Control)descriptor);
+			Controls.Add(backButton);
+			Controls.Add(goOnButton);
+			Controls.Add(descriptor);
 
 		}
 		private void backButton_Click (object sender,System.EventArgs e) {

@@ -228,7 +228,7 @@ namespace PoRoBa.gameMenu
 
 			for (int g = 0; g < Controls.Count; g++)
 			{
-				((GapiControl)(object)Controls[g]).paintToBuffer();
+				((GapiControl)Controls[g]).paintToBuffer();
 			}
 
 			GAPIwrap.drawingDone();
