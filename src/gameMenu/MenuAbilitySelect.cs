@@ -247,18 +247,18 @@ namespace PoRoBa.gameMenu
         {
             get
             {
-                int nullCounter = 0;
+                int filledCount = 0;
                 for (int i = 0; i < selectedAbs.Length; i++)
                     if (selectedAbs[i] != null)
-                        nullCounter++;
-                HeroAbility[] toReturn = new HeroAbility[nullCounter];
-                nullCounter = 0;
+                        filledCount++;
+                HeroAbility[] toReturn = new HeroAbility[filledCount];
+                filledCount = 0;
                 for (int i = 0; i < selectedAbs.Length; i++)
                 {
                     if (selectedAbs[i] != null)
                     {
-                        toReturn[nullCounter] = selectedAbs[i];
-                        nullCounter++;
+                        toReturn[filledCount] = selectedAbs[i];
+                        filledCount++;
                     }
                 }
                 return toReturn;
