@@ -132,9 +132,9 @@ namespace PoRoBa.gapiControls
 			this.Parent = parent;
 			
 			gFont = (GAPIFont)RessourceManager.getRessource("Font:default");
-			enabledColor = new GAPIcolor(new ushort[1]{(ushort)65535});
-			disabledColor = new GAPIcolor(new ushort[1]{(ushort)6339});
-			pressedColor = new GAPIcolor(new ushort[1]{(ushort)65472});
+			enabledColor = new GAPIcolor(new ushort[1]{65535});
+			disabledColor = new GAPIcolor(new ushort[1]{6339});
+			pressedColor = new GAPIcolor(new ushort[1]{65472});
 			buttonBlendFunction = BlendFunctions.solid;
 			pressedBlendFunction = buttonBlendFunction;
 			disabledBlendFunction = BlendFunctions.blend;
@@ -162,9 +162,9 @@ namespace PoRoBa.gapiControls
 			this.absoluteBounds = absoluteBounds;
 
 			gFont = (GAPIFont)RessourceManager.getRessource("Font:default");
-			enabledColor = new GAPIcolor(new ushort[1]{(ushort)65535});
-			disabledColor = new GAPIcolor(new ushort[1]{(ushort)6339});
-			pressedColor = new GAPIcolor(new ushort[1]{(ushort)65472});
+			enabledColor = new GAPIcolor(new ushort[1]{65535});
+			disabledColor = new GAPIcolor(new ushort[1]{6339});
+			pressedColor = new GAPIcolor(new ushort[1]{65472});
 			buttonBlendFunction = BlendFunctions.solid;
 			pressedBlendFunction = buttonBlendFunction;
 			disabledBlendFunction = BlendFunctions.blend;
@@ -196,9 +196,9 @@ namespace PoRoBa.gapiControls
 			this.absoluteBounds = parent.RectangleToScreen(bounds); //suppose, the button gets a top left position
 			
 			this.gFont = gFont;
-			enabledColor = new GAPIcolor(new ushort[1]{(ushort)65535});
-			disabledColor = new GAPIcolor(new ushort[1]{(ushort)6339});
-			pressedColor = new GAPIcolor(new ushort[1]{(ushort)65472});
+			enabledColor = new GAPIcolor(new ushort[1]{65535});
+			disabledColor = new GAPIcolor(new ushort[1]{6339});
+			pressedColor = new GAPIcolor(new ushort[1]{65472});
 			filterBackground = true;
 			buttonBlendFunction = BlendFunctions.solid;
 			pressedBlendFunction = buttonBlendFunction;

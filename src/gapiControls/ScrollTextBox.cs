@@ -157,7 +157,7 @@ namespace PoRoBa.gapiControls
                 // setText takes the same lock, so the text and its scroll limits change together.
                 lock(this)
                 {
-                    GAPIwrap.drawStringCentered(this.daText, this.gFont,(ushort)65535, this.textBlendFunction, this.textScroll + this.textRectangle.Bottom, this.textRectangle);
+                    GAPIwrap.drawStringCentered(this.daText, this.gFont,65535, this.textBlendFunction, this.textScroll + this.textRectangle.Bottom, this.textRectangle);
                 }
                 display();
 
@@ -298,7 +298,7 @@ namespace PoRoBa.gapiControls
                     GAPIwrap.drawPic(backGround, (ushort)Bounds.X, (ushort)Bounds.Y);
                 }
             }
-            GAPIwrap.drawStringCentered(this.daText, this.gFont, (ushort)(ushort.MaxValue), this.textBlendFunction, (ushort)(this.textScroll + this.textRectangle.Bottom), this.textRectangle);
+            GAPIwrap.drawStringCentered(this.daText, this.gFont, ushort.MaxValue, this.textBlendFunction, (ushort)(this.textScroll + this.textRectangle.Bottom), this.textRectangle);
         }
 
         protected override void Dispose(bool disposing)
