@@ -23,7 +23,7 @@ namespace PoRoBa.gapiControls
         {
             if(this.image != null)
             {
-                GAPIwrap.drawPic(this.image, (ushort)0, (ushort)0);
+                GAPIwrap.drawPic(this.image, 0, 0);
             }
             for (int i = 0; i < this.Controls.Count; i++)
             {

@@ -185,14 +185,14 @@ namespace PoRoBa.gapiControls
 					textPosY=(ushort)Math.Max(absoluteBounds.Y+absoluteBounds.Height/2-textBounds.Height/2,absoluteBounds.Y);
 				}
 				if(!Enabled){
-					GAPIwrap.drawString(daText,gFont,disabledColor.Color,disabledBlendFunction,(int)textPosX,(int)textPosY,absoluteBounds);
+					GAPIwrap.drawString(daText,gFont,disabledColor.Color,disabledBlendFunction,textPosX,textPosY,absoluteBounds);
 				}else{
 					if(pressed){
 						// write pressed colored text
-						GAPIwrap.drawString(daText,gFont,pressedColor.Color,enabledBlendFunction,(int)textPosX,(int)textPosY,absoluteBounds);
+						GAPIwrap.drawString(daText,gFont,pressedColor.Color,enabledBlendFunction,textPosX,textPosY,absoluteBounds);
 					}else{
 						// write unpressed colored text
-						GAPIwrap.drawString(daText,gFont,unpressedColor.Color,enabledBlendFunction,(int)textPosX,(int)textPosY,absoluteBounds);
+						GAPIwrap.drawString(daText,gFont,unpressedColor.Color,enabledBlendFunction,textPosX,textPosY,absoluteBounds);
 					}
 				}
 			}

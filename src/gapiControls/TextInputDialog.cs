@@ -141,7 +141,7 @@ namespace PoRoBa.gapiControls
 		/// </summary>
 		public void repaint(Rectangle rect)
 		{
-            GAPIwrap.drawPic(backGround, (int)(ushort)Bounds.X, (int)(ushort)Bounds.Y, false, rect);
+            GAPIwrap.drawPic(backGround, (ushort)Bounds.X, (ushort)Bounds.Y, false, rect);
 		}
         private void okButton_Click(object sender, EventArgs e)
         {
