@@ -124,7 +124,7 @@ namespace PoRoBa.gapiControls
             // Centres a ten-key-wide grid on a 240 pixel wide screen; with the default 24 pixel
             // keys, (240 - 240) / 2 gives x = 0. The extra pixel of height leaves room for the
             // bottom grid line.
-            this.Bounds = new Rectangle((240 - (FIELD_WIDTH*10))/2,yPos,FIELD_WIDTH*10,FIELD_HEIGHT*4 + 1);
+            this.Bounds = new Rectangle((Constants.SCREEN_PIXEL_H - (FIELD_WIDTH*10))/2,yPos,FIELD_WIDTH*10,FIELD_HEIGHT*4 + 1);
             this.absoluteBounds = Bounds;
             myInit(parent, gFont);
         }
@@ -133,13 +133,13 @@ namespace PoRoBa.gapiControls
             this.FIELD_WIDTH = keyWidth;
             this.FIELD_HEIGHT = keyHeight;
 
-            this.Bounds = new Rectangle((240 - (FIELD_WIDTH * 10)) / 2, yPos, FIELD_WIDTH * 10, FIELD_HEIGHT * 4 + 1);
+            this.Bounds = new Rectangle((Constants.SCREEN_PIXEL_H - (FIELD_WIDTH * 10)) / 2, yPos, FIELD_WIDTH * 10, FIELD_HEIGHT * 4 + 1);
             this.absoluteBounds = Bounds;
             myInit(parent, gFont);
         }
         public GapiKeyBoard(Control parent, int yPos, GAPIFont gFont)
         {
-            this.Bounds = new Rectangle((240 - (FIELD_WIDTH * 10)) / 2, yPos, FIELD_WIDTH * 10, FIELD_HEIGHT * 4 + 1);
+            this.Bounds = new Rectangle((Constants.SCREEN_PIXEL_H - (FIELD_WIDTH * 10)) / 2, yPos, FIELD_WIDTH * 10, FIELD_HEIGHT * 4 + 1);
             this.absoluteBounds = Bounds;
             myInit(parent, gFont);
         }

@@ -185,7 +185,7 @@ namespace PoRoBa.gapiControls
 				//-> parentbereich fr Leere neu und unten zeichnen, falls etwas
 				//weggezeichnet wird
 				((IRepaintable)Parent).repaint(new Rectangle(absoluteBounds.X,
-					absoluteBounds.Y + 25, 20, absoluteBounds.Height - 50));
+					absoluteBounds.Y + 25, SCROLL_BAR_WIDTH, absoluteBounds.Height - 50));
 				//Linie
 				GAPIwrap.drawLine(lineColor.Color, (ushort)(absoluteBounds.X + 3), (ushort)(absoluteBounds.Y + 25 + 4),
 					0, absoluteBounds.Height - 50 - 8);
