@@ -96,22 +96,19 @@ namespace PoRoBa.gapiControls
         {
             // Forty key captions in row order, four rows of ten; a key's index is row * 10 +
             // column, matching the hit test in MouseDown.
-            string[] ini = {  "1","2","3","4","5","6","7","8","9","0",
+            GapiKeyBoard.inscriptions = new string[] {  "1","2","3","4","5","6","7","8","9","0",
                                 "q","w","e","r","t","y","u","i","o","p",
                                  "a","s","d","f","g","h","j","k","l","-",
                                   "z","x","c","v","b","n","m",",",".","/"};
-            GapiKeyBoard.inscriptions = ini;
             // Must stay index-aligned with inscriptions, because the same downIndex picks the
             // character from either array.
-            string[] alt = { "!","@","#","$","%","^","&","*","(",")",
+            GapiKeyBoard.alternates = new string[] { "!","@","#","$","%","^","&","*","(",")",
                                "Q","W","E","R","T","Y","U","I","O","P",
                                 "A","S","D","F","G","H","J","K","L","_",
                                  "Z","X","C","V","B","N","M",";",":","?"};
-            GapiKeyBoard.alternates = alt;
             // Characters refused when FileNameSafe is set; the test compares whole key captions,
             // so each entry must be one complete caption.
-            string[] ffn = { "\\", "/", ":", "*", "?", "\"", "<", ">", "|" };
-            fileNameForbidden = ffn;
+            fileNameForbidden = new string[] { "\\", "/", ":", "*", "?", "\"", "<", ">", "|" };
         }
 
         public GapiKeyBoard(Control parent, int yPos, GAPIFont gFont, int keyWidth, int keyHeight,GAPIcolor color, BlendFunction backBlend)
