@@ -51,14 +51,12 @@ namespace PoRoBa.gapiControls
 
         public void invokePaintToScreen()
         {
-            SimpleInvokeDelegate sid = new SimpleInvokeDelegate(this.paintToScreen);
-            this.BeginInvoke(sid);
+            this.BeginInvoke(new SimpleInvokeDelegate(this.paintToScreen));
         }
 
         public void invokePaintToBuffer()
         {
-            SimpleInvokeDelegate sid = new SimpleInvokeDelegate(this.paintToBuffer);
-            this.BeginInvoke(sid);
+            this.BeginInvoke(new SimpleInvokeDelegate(this.paintToBuffer));
         }
 
         public void display()
@@ -68,8 +66,7 @@ namespace PoRoBa.gapiControls
 
         protected void invokePaintMe()
         {
-            SimpleInvokeDelegate sid = new SimpleInvokeDelegate(this.paintMe);
-            this.BeginInvoke(sid);
+            this.BeginInvoke(new SimpleInvokeDelegate(this.paintMe));
         }
         /// <summary>
         /// Windows Forms painting is suppressed; all output goes through the buffer.

@@ -98,8 +98,7 @@ namespace PoRoBa.gapiControls
 			// queued before the control has its window, nor while one is still waiting there.
 			if(proceedQueued||!IsHandleCreated)return;
 			proceedQueued=true;
-			SimpleInvokeDelegate invoke =new SimpleInvokeDelegate(this.proceed);
-			this.BeginInvoke(invoke);				
+			this.BeginInvoke(new SimpleInvokeDelegate(this.proceed));				
 		}
 		
 		public void proceed() {
