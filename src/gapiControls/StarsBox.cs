@@ -38,8 +38,8 @@ namespace PoRoBa.gapiControls{
 		private void StarsBox_MouseDown(object sender,MouseEventArgs e){
 			 // The star index comes from the tap's x position. Tapping a fixed or added star
 			 // removes the last added star first, and only adds one when none have been added.
-			 int starole=e.X/(starPic.Width+STAR_INTER_SPACE);
-			 if(starole<startStars+addStars){
+			 int starIndex=e.X/(starPic.Width+STAR_INTER_SPACE);
+			 if(starIndex<startStars+addStars){
 				 if(addStars>0){
 				 	addStars--;
 				 	OnStarRemoved();
