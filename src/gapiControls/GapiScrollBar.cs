@@ -84,7 +84,7 @@ namespace PoRoBa.gapiControls
 		protected PictureButton downButton;
 
 		/// <summary>
-		/// true wenn der Schieber vorhanden ist (nur fr hinreichende Hhen)
+		/// true wenn der Schieber vorhanden ist (nur für hinreichende Höhen)
 		/// </summary>
 		protected bool hasSlider;
 		protected GAPIimage sliderPic;
@@ -107,8 +107,8 @@ namespace PoRoBa.gapiControls
 			animated = false;
 
 			GAPIimage up, up_pressed, down, down_pressed;
-			//Verhalten abhngig von den Proportionalitten einrichten
-			//geringe Gre - Bilder auf die halbe Hhe anpassen
+			//Verhalten abhängig von den Proportionalitäten einrichten
+			//geringe Größe - Bilder auf die halbe Höhe anpassen
 			if(absoluteBounds.Height < 50)
 			{
 				// Below 50 px the bar has no slider and each arrow is scaled to half the height,
@@ -124,10 +124,10 @@ namespace PoRoBa.gapiControls
 				down_pressed = ((GAPIimage)RessourceManager.getRessource("Image:scrollDown_pressed")).
 					getResizedImage(SCROLL_BAR_WIDTH, (ushort)(absoluteBounds.Height/2));
 			}
-			//ausreichende Hhe - Bilder in Originalgre
+			//ausreichende Höhe - Bilder in Originalgröße
 			else
 			{
-				//Pics in Originalgre laden
+				//Pics in Originalgröße laden
 				up = (GAPIimage)RessourceManager.getRessource("Image:scrollUp");
 				up_pressed = (GAPIimage)RessourceManager.getRessource("Image:scrollUp_pressed");
 				down = (GAPIimage)RessourceManager.getRessource("Image:scrollDown");
@@ -164,10 +164,10 @@ namespace PoRoBa.gapiControls
 
 		public void switchToSkinImages()
 		{
-			//Pics fr den Slider
+			//Pics für den Slider
 			sliderPic = SkinLoader.getPic(enmSkinImage.menuSlider);
 			sliderPicPressed = SkinLoader.getPic(enmSkinImage.menuSliderPressed);
-			//Pics fr die Buttons
+			//Pics für die Buttons
 			upButton.UnpressedImage = SkinLoader.getPic(enmSkinImage.menuScrollUp);
 			upButton.PressedImage = SkinLoader.getPic(enmSkinImage.menuScrollUpPressed);
 			downButton.UnpressedImage = SkinLoader.getPic(enmSkinImage.menuScrollDown);
@@ -179,10 +179,10 @@ namespace PoRoBa.gapiControls
 		// zeichnet die Komponente der Scrollbar selbst
 		protected override void paintMe()
 		{
-			//falls bentigt Schieber zeichnen
+			//falls benötigt Schieber zeichnen
 			if(hasSlider)
 			{
-				//-> parentbereich fr Leere neu und unten zeichnen, falls etwas
+				//-> parentbereich für Leere neu und unten zeichnen, falls etwas
 				//weggezeichnet wird
 				((IRepaintable)Parent).repaint(new Rectangle(absoluteBounds.X,
 					absoluteBounds.Y + 25, SCROLL_BAR_WIDTH, absoluteBounds.Height - 50));
@@ -193,7 +193,7 @@ namespace PoRoBa.gapiControls
 				//nur falls Slider beweglich -> wenn max == min, dann fix und keine Darstellung
 				if(minValue < maxValue)
 				{
-					//gedrcktes Bild falls zurzeit direkter
+					//gedrücktes Bild falls zurzeit direkter
 					//Slider-Scroll
 					if(directScroll)
 					{
@@ -346,7 +346,7 @@ namespace PoRoBa.gapiControls
 			if(hasSlider)
 			{
 				directScroll = true;
-				//gehe vom Vertikalkontext des Scrollers in den des Wertebereichs ber
+				//gehe vom Vertikalkontext des Scrollers in den des Wertebereichs über
 				if(maxValue - minValue <= 0)return;
 				// 29 px down the bar (25 button zone + 4 line inset) maps to min, and the track is
 				// height - 63 px long. For example, height 113 and e.Y 54 give min + 25/50 × range
@@ -386,13 +386,13 @@ namespace PoRoBa.gapiControls
 		/// </summary>
 		private void GapiScrollBar_MouseMove(object sender, MouseEventArgs e)
 		{
-			//ohne gedrckte Maus nicht beachten
+			//ohne gedrückte Maus nicht beachten
 			if(!mousePressed) return;
 
 			//falls aktiv den Slider anheften
 			if(hasSlider)
 			{
-				//gehe vom Vertikalkontext des Scrollers in den des Wertebereichs ber
+				//gehe vom Vertikalkontext des Scrollers in den des Wertebereichs über
 				if(maxValue - minValue <= 0)return;
 				// This mapping must match MouseDown.
 				int realY = e.Y - 25 - 4;
@@ -401,7 +401,7 @@ namespace PoRoBa.gapiControls
 				//Maustab am Slider anpassen
 				if(newScrolled < minValue) newScrolled = minValue;
 				else if(newScrolled > maxValue) newScrolled = maxValue;
-				//nur bei Wertnderung neu zeichnen
+				//nur bei Wertänderung neu zeichnen
 				if(newScrolled != currentValue)
 				{
 					currentValue = newScrolled;
