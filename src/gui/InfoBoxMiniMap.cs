@@ -82,12 +82,12 @@ namespace PoRoBa.gui
 			yFactor = (FPint)map.getLowerRight().Y/(FPint)mapRectangle.Height;
 		}
 		/// <summary>
-		/// Berechnet die neuen Farben fr die Mini-Map
+		/// Berechnet die neuen Farben für die Mini-Map
 		/// </summary>
 		private void computeMiniMap()
 		{
 			ushort[] miniPic = miniMap.Image;
-			//Hilfsarray fr den Zugriff auf die Map-Koordinaten
+			//Hilfsarray für den Zugriff auf die Map-Koordinaten
 			int[] xValues = new int[mapRectangle.Width];
 			for(int x = 0; x < mapRectangle.Width; x++) xValues[x] = (int)((FPint)x*xFactor);
 			Charakter tmp;
@@ -115,7 +115,7 @@ namespace PoRoBa.gui
 							tmp = map.getCharakterAt(xValues[x], my);
 							if(tmp != null)
 							{
-								//Teamzugehrigkeit
+								//Teamzugehörigkeit
 								if(tmp.Team == playerTeam)
 								{
 									miniPic[miniIndex] = GAPIcolor.White.Color;
