@@ -6,7 +6,7 @@ namespace PoRoBa
 {
 	/// <summary>
 	/// Beschreibt eine bestimmte Farbe
-	/// Grundlegende Klasse fr die gesamte Darstellung am PPC
+	/// Grundlegende Klasse für die gesamte Darstellung am PPC
 	/// </summary>
 	public class GAPIcolor : IAnimatable
 	{
@@ -125,7 +125,7 @@ namespace PoRoBa
 		protected bool animated = true;
 
 		/// <summary>
-		/// Konstruktor fr eine Farbe mit mehreren Farbwerten
+		/// Konstruktor für eine Farbe mit mehreren Farbwerten
 		/// alle Farbwerte sind bereits als 565-codierte ushorts darzustellen
 		/// per Default wird die erste Farbe angenommen
 		/// </summary>
@@ -192,7 +192,7 @@ namespace PoRoBa
 		}
 
 		/// <summary>
-		/// wechselt einfach zur nchsten Farbe des ushort[]-Arrays
+		/// wechselt einfach zur nächsten Farbe des ushort[]-Arrays
 		/// </summary>
 		public void update()
 		{
@@ -228,7 +228,7 @@ namespace PoRoBa
 
 		/// <summary>
 		/// Erstellt einen ushort aus einem System.Drawing.Color, dem ushort ist je nach System 555 oder 565 codiert
-		/// 5bits Rot, LOCAL_CODING_IS_555: 5bits Grn sonst 6bits, 5bits Blau
+		/// 5bits Rot, LOCAL_CODING_IS_555: 5bits Grün sonst 6bits, 5bits Blau
 		/// </summary>
 		/// <param name="col">Farbe, deren ushort ermittelt werden soll</param>
 		/// <returns></returns>
@@ -268,7 +268,7 @@ namespace PoRoBa
 		}
 
 		/// <summary>
-		/// Berechnet die Hintergrundfarbe wie sie im Bitmap in der gAPI codiert wre
+		/// Berechnet die Hintergrundfarbe wie sie im Bitmap in der gAPI codiert wäre
 		/// </summary>
 		/// <returns>Hintergrundfarbe in int</returns>
 		public static uint getDesktopColor(ushort ucol)
@@ -287,7 +287,7 @@ namespace PoRoBa
 		}
 
 		/// <summary>
-		/// Berechnet die Hintergrundfarbe wie sie im Bitmap in der gAPI codiert wre
+		/// Berechnet die Hintergrundfarbe wie sie im Bitmap in der gAPI codiert wäre
 		/// </summary>
 		/// <returns>Hintergrundfarbe in int</returns>
 		public static Color getDesktopColorCol(ushort ucol)
