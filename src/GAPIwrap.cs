@@ -33,7 +33,7 @@ namespace PoRoBa
         
         #region DLL Functions
 
-        [DllImport("gx.dll", EntryPoint = "#1")]private static extern IntPtr GxBeginDraw();
+        [DllImport("gx.dll", EntryPoint = "#1")]private static extern IntPtr GXBeginDraw();
 
         [DllImport("gx.dll", EntryPoint = "#8")]private static extern int GXOpenDisplay(IntPtr hWnd, uint dwFlags);
 
@@ -988,7 +988,7 @@ namespace PoRoBa
             ushort[] image = new ushort[Constants.SCREEN_PIXEL_H * Constants.SCREEN_PIXEL_V];
 
             lock (typeof(GAPIwrap)) {
-                framebuffer = (ushort*)GxBeginDraw().ToPointer();
+                framebuffer = (ushort*)GXBeginDraw().ToPointer();
                 GXEndDraw();
                 for (int i = 0; i < Constants.SCREEN_PIXEL_H * Constants.SCREEN_PIXEL_V; i++) {
                     image[i] = framebuffer[i];
@@ -1012,7 +1012,7 @@ namespace PoRoBa
             ushort* currentPixel;
 
             lock (typeof(GAPIwrap)) {
-                framebuffer = (ushort*)GxBeginDraw().ToPointer();
+                framebuffer = (ushort*)GXBeginDraw().ToPointer();
                 GXEndDraw();
                 written = 0;
                 currentPixel = (framebuffer + (rect.Y * Constants.SCREEN_PIXEL_H + rect.X));
@@ -1049,7 +1049,7 @@ namespace PoRoBa
         /// </summary>
         public static unsafe void shockPsych() {
             lock (typeof(GAPIwrap)) {
-                framebuffer = (ushort*)GxBeginDraw().ToPointer();
+                framebuffer = (ushort*)GXBeginDraw().ToPointer();
                 for (int i = 0; i < Constants.SCREEN_PIXEL_H * Constants.SCREEN_PIXEL_V; i++) {
                     // A left shift moves bits across channel borders, which gives the distorted
                     // colours of this effect.
@@ -1096,7 +1096,7 @@ namespace PoRoBa
         /// </summary>
         public static unsafe void drawingDone() {
             lock (typeof(GAPIwrap)) {
-                framebuffer = (ushort*)GxBeginDraw().ToPointer();
+                framebuffer = (ushort*)GXBeginDraw().ToPointer();
                 for (int i = 0; i < Constants.SCREEN_PIXEL_H * Constants.SCREEN_PIXEL_V; i++) {
                     framebuffer[i] = offBuffer[i];
                 }
@@ -1110,7 +1110,7 @@ namespace PoRoBa
         public static unsafe void drawingDone(System.Drawing.Rectangle rect) {
             rect.Intersect(new System.Drawing.Rectangle(0, 0, Constants.SCREEN_PIXEL_H, Constants.SCREEN_PIXEL_V));
             lock (typeof(GAPIwrap)) {
-                framebuffer = (ushort*)GxBeginDraw().ToPointer();
+                framebuffer = (ushort*)GXBeginDraw().ToPointer();
                 for (int y = rect.Top; y < rect.Bottom; y++) {
                     for (int x = rect.Left; x < rect.Right; x++) {
                         framebuffer[y * Constants.SCREEN_PIXEL_H + x] = offBuffer[y * Constants.SCREEN_PIXEL_H + x];
@@ -1136,11 +1136,11 @@ namespace PoRoBa
 
         /// <summary>
         /// Fills the display white for 50 ms and then copies the offscreen buffer in, all inside
-        /// one GxBeginDraw/GXEndDraw pair and under the class lock.
+        /// one GXBeginDraw/GXEndDraw pair and under the class lock.
         /// </summary>
         public static unsafe void whiteFlash() {
             lock (typeof(GAPIwrap)) {
-                framebuffer = (ushort*)GxBeginDraw().ToPointer();
+                framebuffer = (ushort*)GXBeginDraw().ToPointer();
                 for (int i = 0; i < Constants.SCREEN_PIXEL_H * Constants.SCREEN_PIXEL_V; i++) {
                     framebuffer[i] = (ushort)0xffff;
                 }
@@ -1160,9 +1160,9 @@ namespace PoRoBa
             ushort[] start;
             lock (typeof(GAPIwrap)) {
                 start = new ushort[Constants.SCREEN_PIXEL_H * Constants.SCREEN_PIXEL_V];
-                // GXEndDraw is called before the copy, so the pointer from GxBeginDraw is read
+                // GXEndDraw is called before the copy, so the pointer from GXBeginDraw is read
                 // after drawing has ended.
-                framebuffer = (ushort*)GxBeginDraw().ToPointer();
+                framebuffer = (ushort*)GXBeginDraw().ToPointer();
                 GXEndDraw();
                 for (int i = 0; i < Constants.SCREEN_PIXEL_H * Constants.SCREEN_PIXEL_V; i++) {
                     start[i] = framebuffer[i];
@@ -1213,7 +1213,7 @@ namespace PoRoBa
                     }
                 }
                 lock (typeof(GAPIwrap)) {
-                    framebuffer = (ushort*)GxBeginDraw().ToPointer();
+                    framebuffer = (ushort*)GXBeginDraw().ToPointer();
                     for (int i1 = 0; i1 < Constants.SCREEN_PIXEL_H * Constants.SCREEN_PIXEL_V; i1++) {
                         framebuffer[i1] = image[i1];
                     }

@@ -122,7 +122,7 @@ int GXCloseDisplay(void)
 }
 
 /* gx.dll #1: 240x320 pixels of 16 bits, 240 pixels a row. */
-void *GxBeginDraw(void)
+void *GXBeginDraw(void)
 {
 	return framebuffer;
 }
