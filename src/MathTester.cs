@@ -38,7 +38,6 @@ namespace PoRoBa
 
 
         #region Vom Windows Form-Designer generierter Code
-		#region Designer
 
 		private void InitializeComponent()
 		{
@@ -146,8 +145,6 @@ namespace PoRoBa
             this.Controls.Add(this.operandA);
             this.Text = "MathTester";
         }
-		#endregion
-
         #endregion
 
         private void computeButton_Click(object sender, System.EventArgs e)
