@@ -191,12 +191,12 @@ namespace PoRoBa
 			ushort maxWidth, ushort maxHeight,  
 			ushort* buffer)
 		{
-			if(ulX >= 240 || ulY >= 320)
+			if(ulX >= Constants.SCREEN_PIXEL_H || ulY >= Constants.SCREEN_PIXEL_V)
 				return;
-			if(ulX + maxWidth >= 240)
-				maxWidth = (ushort)Math.Max(0, 240 - ulX - 1); 
-			if(ulY + maxHeight >= 320)
-				maxHeight = (ushort)Math.Max(0, 320 - ulY - 1); 
+			if(ulX + maxWidth >= Constants.SCREEN_PIXEL_H)
+				maxWidth = (ushort)Math.Max(0, Constants.SCREEN_PIXEL_H - ulX - 1); 
+			if(ulY + maxHeight >= Constants.SCREEN_PIXEL_V)
+				maxHeight = (ushort)Math.Max(0, Constants.SCREEN_PIXEL_V - ulY - 1); 
 			ushort curX = 0;
 			ushort curY = 0;
 			ushort checker;
@@ -249,7 +249,7 @@ namespace PoRoBa
 									pos = 
 										ulX + curX + j + 
 										(ulY + curY + k) *
-										240;
+										Constants.SCREEN_PIXEL_H;
 									buffer[pos] = bf(buffer[pos], color); 
 								}
 								checker >>= 1;
@@ -308,7 +308,7 @@ namespace PoRoBa
 								pos = 
 									ulX + curX + j + 
 									(ulY + curY + k) * 
-									240;
+									Constants.SCREEN_PIXEL_H;
 								buffer[pos] = bf(buffer[pos], color); 
 							}
 							checker >>= 1;

@@ -179,10 +179,10 @@ namespace PoRoBa
             }
         }
         /// <summary>
-        /// Uses a fixed 240 x 320 clip instead of the SCREEN_PIXEL constants.
+        /// Clips to the whole screen.
         /// </summary>
         public static void drawMask(ushort color, GAPIimage mask, int ulX, int ulY, BlendFunction bf) {
-            drawMask(color, mask, ulX, ulY, bf, new System.Drawing.Rectangle(0, 0, 240, 320));
+            drawMask(color, mask, ulX, ulY, bf, new System.Drawing.Rectangle(0, 0, Constants.SCREEN_PIXEL_H, Constants.SCREEN_PIXEL_V));
         }
 
         public static unsafe void drawMask(ushort color, GAPIimage mask, int ulX, int ulY, 
@@ -919,7 +919,7 @@ namespace PoRoBa
 
         /// <summary>
         /// Blends the glow image with the buffer at half weight each, skipping transparent pixels.
-        /// Both the Y and X clipping use the literal 240.
+        /// The Y clipping uses the literal 240.
         /// </summary>
         public static unsafe void drawGlow(GAPIimage glowImage, int ulX, int ulY) {
             int widthPixelsOfImage = glowImage.Height; 
@@ -933,7 +933,7 @@ namespace PoRoBa
             int cutOffYEnd = Math.Min(240 - ulY, widthPixelsOfImage);
 
             cuttofXStart = Math.Max(-ulX, 0);
-            cuttofXEnd =  Math.Min(240 - ulX, widthPixelsOfS);
+            cuttofXEnd =  Math.Min(Constants.SCREEN_PIXEL_H - ulX, widthPixelsOfS);
 
             ushort* currentPixel = offBuffer + ulX + (ushort)Math.Max(ulY * Constants.SCREEN_PIXEL_H, 0);
             int deltaYsum = currentY * widthPixelsOfS;
@@ -1032,7 +1032,7 @@ namespace PoRoBa
         /// screenshots are never overwritten.
         /// </summary>
         public static void screenShot() {
-            GAPIimage screen = grabFrame(new System.Drawing.Rectangle(0,0,240,320));
+            GAPIimage screen = grabFrame(new System.Drawing.Rectangle(0, 0, Constants.SCREEN_PIXEL_H, Constants.SCREEN_PIXEL_V));
             String file = "screenshot1.bmp";
             int screenCounter = 1;
             while (System.IO.File.Exists(file)) {

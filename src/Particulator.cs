@@ -84,7 +84,7 @@ namespace PoRoBa
                             ParticleEffectType type, FPint velocity)
         {
             // The default clip is the full 240x320 screen.
-            clipRectangle = new Rectangle(0, 0, 240, 320);
+            clipRectangle = new Rectangle(0, 0, Constants.SCREEN_PIXEL_H, Constants.SCREEN_PIXEL_V);
 
             if (type == ParticleEffectType.linear)
                 createLinear(toExplode, xCoordPixel, yCoordPixel, velocity);
@@ -402,7 +402,7 @@ namespace PoRoBa
                 if (tmpY < minY || tmpY > maxY)
                     continue;
 
-                *(buffer + (tmpY * 240) + tmpX) = pixels[i];
+                *(buffer + (tmpY * Constants.SCREEN_PIXEL_H) + tmpX) = pixels[i];
             }
         }
     }

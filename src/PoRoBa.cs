@@ -109,8 +109,8 @@ namespace PoRoBa
          {
             GAPIwrap.drawPicCentered(logoImage);
             GAPIwrap.drawingDone(new Rectangle(
-               (240-logoImage.Width)/2, 
-               (320-logoImage.Height)/2, 
+               (Constants.SCREEN_PIXEL_H-logoImage.Width)/2, 
+               (Constants.SCREEN_PIXEL_V-logoImage.Height)/2, 
                logoImage.Width, 
                logoImage.Height));
             // Each start gets a random particle effect, fade colour, gravity, wind and
@@ -232,17 +232,17 @@ namespace PoRoBa
 		/// </summary>
 		public void receiveStatusReport(float percentageComplete, string currentTask)
 		{
-			GAPIwrap.drawPic(loadingPic, 0, 0, false, new Rectangle(0, 130, 240, 80));
+			GAPIwrap.drawPic(loadingPic, 0, 0, false, new Rectangle(0, 130, Constants.SCREEN_PIXEL_H, 80));
 			ushort dieErste = 
-				(ushort)(percentageComplete*240);
+				(ushort)(percentageComplete*Constants.SCREEN_PIXEL_H);
 			GAPIwrap.drawPic(loadingBar, 0, 135, true, new Rectangle(0, 135, 
 				dieErste, 
 				40));
-			GAPIwrap.drawMask(GAPIcolor.Black.Color, loadingBar, 0, 135, BlendFunctions.darker, new Rectangle(dieErste, 135, 240-dieErste, 40));
+			GAPIwrap.drawMask(GAPIcolor.Black.Color, loadingBar, 0, 135, BlendFunctions.darker, new Rectangle(dieErste, 135, Constants.SCREEN_PIXEL_H-dieErste, 40));
 			GAPIwrap.drawPic(loadingBarProg, dieErste, (ushort)133, true);  
 			string dieAndere = gFont.restructText(currentTask, 200, false);
 			// The computed y is unused; the text is drawn at fixed row 167.
-			ushort x = (ushort)(240-gFont.measureString(dieAndere).Width>>1);
+			ushort x = (ushort)(Constants.SCREEN_PIXEL_H-gFont.measureString(dieAndere).Width>>1);
 			ushort y = (ushort)(320-gFont.measureString(dieAndere).Height>>1);
 			// Drawn white one pixel to each side, then black on top, to give an outlined caption.
 			GAPIwrap.drawString(dieAndere, 
@@ -257,7 +257,7 @@ namespace PoRoBa
 				gFont,
 				GAPIcolor.Black.Color, 
 				BlendFunctions.solid, x, (ushort)167, 200, 100); 
-			GAPIwrap.drawingDone(new Rectangle(0, 130, 240, 80));
+			GAPIwrap.drawingDone(new Rectangle(0, 130, Constants.SCREEN_PIXEL_H, 80));
 		}
 		public static void Main () 
 		{
@@ -313,7 +313,7 @@ namespace PoRoBa
 			this.SuspendLayout();
 			AutoScaleMode = System.Windows.Forms.AutoScaleMode.Inherit;
 			BackColor = System.Drawing.Color.Red;
-			ClientSize = new System.Drawing.Size(240, 320);
+			ClientSize = new System.Drawing.Size(Constants.SCREEN_PIXEL_H, Constants.SCREEN_PIXEL_V);
 			ControlBox = false;
 			FormBorderStyle = System.Windows.Forms.FormBorderStyle.None;
 			Location = new System.Drawing.Point(0, 0);

@@ -51,7 +51,7 @@ namespace PoRoBa
                 FPint windBlowing = (FPint)Constants.randomizer.Next(-5, 5);
 
                 Particulator part = new Particulator(
-                    logoImage, (240 - logoImage.Width) / 2, (320 - logoImage.Height) / 2,
+                    logoImage, (Constants.SCREEN_PIXEL_H - logoImage.Width) / 2, (Constants.SCREEN_PIXEL_V - logoImage.Height) / 2,
                     (ParticleEffectType)(Constants.randomizer.Next(0, 3)), windBlowing);
 
                 part.BlackensOut = true;
@@ -130,7 +130,7 @@ namespace PoRoBa
         {
             this.FormBorderStyle = FormBorderStyle.None;
             this.BackColor = Color.Red;
-            this.ClientSize = new Size(240, 320);
+            this.ClientSize = new Size(Constants.SCREEN_PIXEL_H, Constants.SCREEN_PIXEL_V);
             this.ControlBox = false;
             this.MaximizeBox = false;
             this.MinimizeBox = false;
