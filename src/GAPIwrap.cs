@@ -113,7 +113,7 @@ namespace PoRoBa
             lock (typeof(GAPIwrap))
             {
                 // Close the gapi display
-                done = (1 == GXCloseDisplay());
+                done = (GX_SUCCESS == GXCloseDisplay());
             }
 
             
