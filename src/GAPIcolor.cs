@@ -278,8 +278,8 @@ namespace PoRoBa
 			if(Constants.LOCAL_CODING_IS_555)
 			{
 				int red = (ucol >> 10) << 3 & 255;
-				int green = (((int)ucol&992)>>5) << 3;
-				int blue = (int)(ucol&31) << 3;
+				int green = ((ucol&992)>>5) << 3;
+				int blue = (ucol&31) << 3;
 				return (uint)(-16777216+(red<<16)+(green<<8)+blue);
 			}
 			else
@@ -295,8 +295,8 @@ namespace PoRoBa
 			if(Constants.LOCAL_CODING_IS_555)
 			{
 				int red = (ucol >> 10) << 3 & 255;
-				int green = (((int)ucol&992)>>5) << 3;
-				int blue = (int)(ucol&31) << 3;
+				int green = ((ucol&992)>>5) << 3;
+				int blue = (ucol&31) << 3;
 				return System.Drawing.Color.FromArgb(red,green,blue);
 			}
 			else

@@ -880,7 +880,7 @@ namespace PoRoBa
                 ulX = 0;
             }
             else if (ulX + width >= Constants.SCREEN_PIXEL_H) {
-                width = (short)((short)Constants.SCREEN_PIXEL_H - ulX);
+                width = (short)(Constants.SCREEN_PIXEL_H - ulX);
             }
             if (ulY < 0) {
                 height += (short)(ulY);

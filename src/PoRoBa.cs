@@ -119,7 +119,7 @@ namespace PoRoBa
                logoImage,      
                0,
                85,
-               (ParticleEffectType)(byte)Constants.randomizer.Next(0, 3),
+               (ParticleEffectType)Constants.randomizer.Next(0, 3),
                (FPint)Constants.randomizer.Next(-5, 5));
             if(Constants.randomizer.Next(0, 2)==0)
                particulator.BlackensOut = true;

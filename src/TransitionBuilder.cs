@@ -26,8 +26,8 @@ namespace PoRoBa {
 			// 1=down-right, 2=down-left, 3=up-left.
 			TileType.Transition[] directTransitions = new TileType.Transition[4];    		  
 			TileType.Transition[] diagonalTransitions = new TileType.Transition[4];
-			byte[,] composedGradient = new byte[(int)Constants.TILE_PIXELS_H, (int)Constants.TILE_PIXELS_V];
-			byte[,] transGradient = new byte[(int)Constants.TILE_PIXELS_H, (int)Constants.TILE_PIXELS_V];
+			byte[,] composedGradient = new byte[Constants.TILE_PIXELS_H, Constants.TILE_PIXELS_V];
+			byte[,] transGradient = new byte[Constants.TILE_PIXELS_H, Constants.TILE_PIXELS_V];
 			GAPIimage[,] newPics = new GAPIimage[tiles.GetLength(0), tiles.GetLength(1)];
 			// This pass reports progress from 0.4 to 0.6. The band is split evenly over the rows,
 			// so with 20 rows each row adds 0.01.
@@ -153,7 +153,7 @@ namespace PoRoBa {
 							for (int i=0;i<Constants.TILE_PIXELS_V;i++) {
 								alphaA = gradTempA[i, Constants.TILE_PIXELS_V-j-1];
 								alphaB = gradTempB[j, i];
-								transGradient[i, j] = (byte)Math.Min(alphaA,alphaB);
+								transGradient[i, j] = Math.Min(alphaA,alphaB);
 							}
 						}
 						pic.overlayWith(tiles[x+1, y-1].pic,transGradient);
@@ -167,7 +167,7 @@ namespace PoRoBa {
 							for (int i=0;i<Constants.TILE_PIXELS_V;i++) {
 								alphaA = gradTempA[i, j];
 								alphaB = gradTempB[j, i];
-								transGradient[i, j] = (byte)Math.Min(alphaA,alphaB);
+								transGradient[i, j] = Math.Min(alphaA,alphaB);
 							}
 						}
 						pic.overlayWith(tiles[x+1, y+1].pic,transGradient);
@@ -181,7 +181,7 @@ namespace PoRoBa {
 							for (int i=0;i<Constants.TILE_PIXELS_V;i++) {
 								alphaA = gradTempA[i, j];
 								alphaB = gradTempB[j, Constants.TILE_PIXELS_H-i-1];
-								transGradient[i, j] = (byte)Math.Min(alphaA,alphaB);
+								transGradient[i, j] = Math.Min(alphaA,alphaB);
 							}
 						}
 						pic.overlayWith(tiles[x-1, y+1].pic,transGradient);
@@ -195,7 +195,7 @@ namespace PoRoBa {
 							for (int i=0;i<Constants.TILE_PIXELS_V;i++) {
 								alphaA = gradTempA[i, Constants.TILE_PIXELS_V-j-1];
 								alphaB = gradTempB[j, Constants.TILE_PIXELS_H-i-1];
-								transGradient[i, j] = (byte)Math.Min(alphaA,alphaB);
+								transGradient[i, j] = Math.Min(alphaA,alphaB);
 							}
 						}
 						pic.overlayWith(tiles[x-1, y-1].pic,transGradient);
