@@ -265,8 +265,7 @@ namespace PoRoBa
          */
         public static FPint sin(FPint radAngle)
         {
-            FPint result = (FPint)System.Math.Sin(toFloat(radAngle));
-            return result;
+            return (FPint)System.Math.Sin(toFloat(radAngle));
         }
 
 
@@ -275,8 +274,7 @@ namespace PoRoBa
          */
         public static FPint cos(FPint radAngle)
         {
-            FPint result = (FPint)System.Math.Cos(toFloat(radAngle));
-            return result;
+            return (FPint)System.Math.Cos(toFloat(radAngle));
         }
 
         /**
@@ -295,8 +293,7 @@ namespace PoRoBa
         public static FPint sqrt(FPint toRoot)
         {
             // Goes through float, so the precision of large values is limited by float.
-            FPint result = (FPint)System.Math.Sqrt(toFloat(toRoot));
-            return result;
+            return (FPint)System.Math.Sqrt(toFloat(toRoot));
         }
 
         /**

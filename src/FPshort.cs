@@ -182,15 +182,13 @@ namespace PoRoBa
 
         public static FPshort sin(FPshort radAngle)
         {
-            FPshort result = (FPshort)System.Math.Sin(toFloat(radAngle));
-            return result;
+            return (FPshort)System.Math.Sin(toFloat(radAngle));
         }
 
 
         public static FPshort cos(FPshort radAngle)
         {
-            FPshort result = (FPshort)System.Math.Cos(toFloat(radAngle));
-            return result;
+            return (FPshort)System.Math.Cos(toFloat(radAngle));
         }
 
         /**

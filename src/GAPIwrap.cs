@@ -771,10 +771,8 @@ namespace PoRoBa
             }
             else yAdder = fb_width;
             
-            int length;
             int currentPixel = ulX + ulY * fb_width;
             if (width > height) {
-                length = width + 1;
                 for (int i = 0; i < width + 1; i++) {
                     offBuffer[currentPixel] = col;
                     accError += height;
@@ -787,7 +785,6 @@ namespace PoRoBa
                 }
             }
             else {
-                length = height + 1;
                 for (int i = 0; i < height + 1; i++) {
                     offBuffer[currentPixel] = col;
                     accError += width;

@@ -241,9 +241,8 @@ namespace PoRoBa
 			GAPIwrap.drawMask(GAPIcolor.Black.Color, loadingBar, 0, 135, BlendFunctions.darker, new Rectangle(dieErste, 135, Constants.SCREEN_PIXEL_H-dieErste, 40));
 			GAPIwrap.drawPic(loadingBarProg, dieErste, (ushort)133, true);  
 			string dieAndere = gFont.restructText(currentTask, 200, false);
-			// The computed y is unused; the text is drawn at fixed row 167.
+			// The text is drawn at fixed row 167.
 			ushort x = (ushort)(Constants.SCREEN_PIXEL_H-gFont.measureString(dieAndere).Width>>1);
-			ushort y = (ushort)(320-gFont.measureString(dieAndere).Height>>1);
 			// Drawn white one pixel to each side, then black on top, to give an outlined caption.
 			GAPIwrap.drawString(dieAndere, 
 				gFont,
