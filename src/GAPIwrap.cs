@@ -919,7 +919,7 @@ namespace PoRoBa
         /// The Y clipping uses the literal 240.
         /// </summary>
         public static unsafe void drawGlow(GAPIimage glowImage, int ulX, int ulY) {
-            int widthPixelsOfImage = glowImage.Height; 
+            int heightPixelsOfImage = glowImage.Height; 
             int widthPixelsOfS = glowImage.Width;
 
             int x, currentY, cuttofXStart, cuttofXEnd;
@@ -927,7 +927,7 @@ namespace PoRoBa
             ushort[] s = glowImage.Image;
 
             currentY = Math.Max(-ulY, 0);
-            int cutOffYEnd = Math.Min(240 - ulY, widthPixelsOfImage);
+            int cutOffYEnd = Math.Min(240 - ulY, heightPixelsOfImage);
 
             cuttofXStart = Math.Max(-ulX, 0);
             cuttofXEnd =  Math.Min(Constants.SCREEN_PIXEL_H - ulX, widthPixelsOfS);
