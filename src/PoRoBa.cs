@@ -170,14 +170,14 @@ namespace PoRoBa
             // milliseconds.
             currentExecutionTime = Environment.TickCount-currentExecutionTime;
             Thread.Sleep(Math.Max(Constants.LOGO_SHOW_TIME-currentExecutionTime, 0));
-            bool dieZweite = 
+            bool clearEachFrame = 
                Constants.randomizer.Next(0, 2)==1;
             for(byte i = 0; i < 30; i++)
             {
                particulator.update();
                GAPIwrap.drawParticulator(particulator);
                GAPIwrap.drawingDone();      
-               if(dieZweite)
+               if(clearEachFrame)
                   GAPIwrap.clearBlack();
             } 
             GAPIwrap.clearBlack(); 
@@ -233,26 +233,26 @@ namespace PoRoBa
 		public void receiveStatusReport(float percentageComplete, string currentTask)
 		{
 			GAPIwrap.drawPic(loadingPic, 0, 0, false, new Rectangle(0, 130, Constants.SCREEN_PIXEL_H, 80));
-			ushort dieErste = 
+			ushort progressWidth = 
 				(ushort)(percentageComplete*Constants.SCREEN_PIXEL_H);
 			GAPIwrap.drawPic(loadingBar, 0, 135, true, new Rectangle(0, 135, 
-				dieErste, 
+				progressWidth, 
 				40));
-			GAPIwrap.drawMask(GAPIcolor.Black.Color, loadingBar, 0, 135, BlendFunctions.darker, new Rectangle(dieErste, 135, Constants.SCREEN_PIXEL_H-dieErste, 40));
-			GAPIwrap.drawPic(loadingBarProg, dieErste, (ushort)133, true);  
-			string dieAndere = gFont.restructText(currentTask, 200, false);
+			GAPIwrap.drawMask(GAPIcolor.Black.Color, loadingBar, 0, 135, BlendFunctions.darker, new Rectangle(progressWidth, 135, Constants.SCREEN_PIXEL_H-progressWidth, 40));
+			GAPIwrap.drawPic(loadingBarProg, progressWidth, (ushort)133, true);  
+			string taskText = gFont.restructText(currentTask, 200, false);
 			// The text is drawn at fixed row 167.
-			ushort x = (ushort)(Constants.SCREEN_PIXEL_H-gFont.measureString(dieAndere).Width>>1);
+			ushort x = (ushort)(Constants.SCREEN_PIXEL_H-gFont.measureString(taskText).Width>>1);
 			// Drawn white one pixel to each side, then black on top, to give an outlined caption.
-			GAPIwrap.drawString(dieAndere, 
+			GAPIwrap.drawString(taskText, 
 				gFont,
 				GAPIcolor.White.Color, 
 				BlendFunctions.solid, (ushort)(x-1), (ushort)167, 200, 100);   
-			GAPIwrap.drawString(dieAndere, 
+			GAPIwrap.drawString(taskText, 
 				gFont,
 				GAPIcolor.White.Color, 
 				BlendFunctions.solid, (ushort)(x+1), (ushort)167, 200, 100);   
-			GAPIwrap.drawString(dieAndere, 
+			GAPIwrap.drawString(taskText, 
 				gFont,
 				GAPIcolor.Black.Color, 
 				BlendFunctions.solid, x, (ushort)167, 200, 100); 
