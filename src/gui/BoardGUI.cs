@@ -264,7 +264,7 @@ namespace PoRoBa.gui
 				{
 					paintBoard();
 					currentEffect.getEffect().proceedAnimation();
-					System.Threading.Thread.Sleep((int)Constants.ANIMATOR_SLEEP);
+					System.Threading.Thread.Sleep(Constants.ANIMATOR_SLEEP);
 				}
 				if (!reporter.source.equals(reporter.target))
 				{
@@ -290,7 +290,7 @@ namespace PoRoBa.gui
 						paintBoard();
 						projXOffset += xV;
 						projYOffset += yV;
-						System.Threading.Thread.Sleep((int)Constants.ANIMATOR_SLEEP);
+						System.Threading.Thread.Sleep(Constants.ANIMATOR_SLEEP);
 					}
 				}			
 			}
@@ -635,7 +635,7 @@ namespace PoRoBa.gui
 					} 
 					else // nicht visited
 					{
-						maxRect =  new Rectangle(TX, PX, (int)Constants.TILE_PIXELS_H, (int)Constants.TILE_PIXELS_V);
+						maxRect =  new Rectangle(TX, PX, Constants.TILE_PIXELS_H, Constants.TILE_PIXELS_V);
 						// The black rectangle is clipped to the paint area by hand, because
 						// fillRectangle gets no clip rectangle here.
 						if (TX < 0) maxRect.X = 0;
@@ -693,11 +693,11 @@ namespace PoRoBa.gui
 								}
 								if(doDymToo)
 								{
-									GAPIwrap.drawMask(Constants.TEAM_COLORS_DYM[(int)ac.Team].Color, ac.getPic(), PX+1, py+1);
+									GAPIwrap.drawMask(Constants.TEAM_COLORS_DYM[ac.Team].Color, ac.getPic(), PX+1, py+1);
 								}
 								else 
 								{
-									GAPIwrap.drawMask(Constants.TEAM_COLORS[(int)ac.Team].Color, ac.getPic(), PX+1, py+1);
+									GAPIwrap.drawMask(Constants.TEAM_COLORS[ac.Team].Color, ac.getPic(), PX+1, py+1);
 								}
 							}
 							GAPIwrap.drawPic(ac.getPic(), PX, py, true, paintRectangle);
@@ -757,7 +757,7 @@ namespace PoRoBa.gui
 						GAPIwrap.drawRectangle(GAPIcolor.DynBlue.Color, BlendFunctions.add,
 							(C.X - storedUL.X) * Constants.TILE_PIXELS_H - offset.X+1, 
 							(C.Y - storedUL.Y) * Constants.TILE_PIXELS_V - offset.Y+1, 
-							(int)(Constants.TILE_PIXELS_H-2), (int)(Constants.TILE_PIXELS_V-2), paintRectangle);
+							Constants.TILE_PIXELS_H-2, Constants.TILE_PIXELS_V-2, paintRectangle);
 					}
 				}
 			} 

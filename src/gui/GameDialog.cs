@@ -365,7 +365,7 @@ namespace PoRoBa.gui
                     {
                         this.affectedPix[i].Image = logEntries[i].AffectedPic;
                         this.affectedNames[i].setText(logEntries[i].AffectedName);
-                        this.affectedNames[i].TextColor = Constants.TEAM_COLORS[(int)logEntries[i].AffectedTeam];
+                        this.affectedNames[i].TextColor = Constants.TEAM_COLORS[logEntries[i].AffectedTeam];
                         // Both text boxes of a row carry the entry in Tag, so a click on either
                         // one shows the same description.
                         this.affectedNames[i].Tag = logEntries[i];
@@ -438,7 +438,7 @@ namespace PoRoBa.gui
                     {
                         this.affectedPix[linenr].Image = logEntries[linenr + scrollBar.CurrentValue].AffectedPic;
                         this.affectedNames[linenr].setText(logEntries[linenr + scrollBar.CurrentValue].AffectedName);
-                        this.affectedNames[linenr].TextColor = Constants.TEAM_COLORS[(int)logEntries[linenr + scrollBar.CurrentValue].AffectedTeam];
+                        this.affectedNames[linenr].TextColor = Constants.TEAM_COLORS[logEntries[linenr + scrollBar.CurrentValue].AffectedTeam];
                         this.affectedNames[linenr].Tag = logEntries[linenr + scrollBar.CurrentValue];
                         this.summaryStrings[linenr].setText(logEntries[linenr + scrollBar.CurrentValue].getSummary());
                         this.summaryStrings[linenr].TextColor = logEntries[linenr + scrollBar.CurrentValue].getSummaryColor();

@@ -187,7 +187,7 @@ namespace PoRoBa.gui
 			if ( c is Hero )
 			{	
 				//charakter changed, start with first ability again
-				if ((Hero)c != this.hero)
+				if (c != this.hero)
 				{
 					this.hero=(Hero)c;
 					this.currentAbilityIndex=0;
@@ -257,7 +257,7 @@ namespace PoRoBa.gui
 				else
 				{
 					//percentage of recovery made
-					float percentage=(float)(curAbility.RecoveryTime - curAbility.RestRecovery)/(float)curAbility.RecoveryTime;
+					float percentage=(float)(curAbility.RecoveryTime - curAbility.RestRecovery)/curAbility.RecoveryTime;
 					
 					// The bar is inset by one pixel on each side, and its width scales with the
 					// inner width of 50 pixels.

@@ -58,7 +58,7 @@ namespace PoRoBa.gui
             {
                 //mePic
                 GAPIwrap.drawPic(this.mePic, (ushort)this.mePicPosition.X, (ushort)this.mePicPosition.Y, true);
-                GAPIwrap.drawRectangle(GAPIcolor.Gray.Color, (ushort)this.mePicPosition.X, (ushort)this.mePicPosition.Y, (ushort)30, (ushort)30);
+                GAPIwrap.drawRectangle(GAPIcolor.Gray.Color, (ushort)this.mePicPosition.X, (ushort)this.mePicPosition.Y, 30, 30);
 
                 // rectangle for description
 
@@ -68,7 +68,7 @@ namespace PoRoBa.gui
             {
                 // With no event, only a highlighted placeholder square is drawn where the picture
                 // would be.
-                GAPIwrap.fillRectangleTransAdd(GAPIcolor.Gray.Color, (ushort)this.mePicPosition.X, (ushort)this.mePicPosition.Y, (ushort)30, (ushort)30);
+                GAPIwrap.fillRectangleTransAdd(GAPIcolor.Gray.Color, (ushort)this.mePicPosition.X, (ushort)this.mePicPosition.Y, 30, 30);
             }
             GAPIwrap.drawRectangle(GAPIcolor.Gray.Color, this.absoluteBounds);
 

@@ -157,7 +157,7 @@ namespace PoRoBa.gui{
             	
             	//Bilder malen
         		GAPIwrap.drawPic(tileImage,(ushort)tilePicPosition.X,(ushort)tilePicPosition.Y);
-        		GAPIwrap.drawRectangle(map.getTileType(infoCoord).color.Color,(ushort)tilePicPosition.X,(ushort)tilePicPosition.Y,(ushort)35,(ushort)35);
+        		GAPIwrap.drawRectangle(map.getTileType(infoCoord).color.Color,(ushort)tilePicPosition.X,(ushort)tilePicPosition.Y,35,35);
         		if(onImage!=null)GAPIwrap.drawPic(onImage,(ushort)onPicPosition.X,(ushort)onPicPosition.Y,true);
         		if(lookDirection!=Direction.none){
 					GAPIwrap.drawPic(directionImages[(int)lookDirection],(ushort)directionImagePositions[(int)lookDirection].X,(ushort)directionImagePositions[(int)lookDirection].Y,true);
@@ -189,7 +189,7 @@ namespace PoRoBa.gui{
 			}else{
 				// An invalid coordinate, including the starting value (-1,-1), shows a greyed tile
 				// and "??" values.
-				GAPIwrap.fillRectangleTransAdd(GAPIcolor.Gray.Color,(ushort)tilePicPosition.X,(ushort)tilePicPosition.Y,(ushort)35,(ushort)35);
+				GAPIwrap.fillRectangleTransAdd(GAPIcolor.Gray.Color,(ushort)tilePicPosition.X,(ushort)tilePicPosition.Y,35,35);
 				GAPIwrap.drawString("??",gFont,GAPIcolor.Gray.Color,BlendFunctions.solid,valuePosition,apCostPosition.Y,absoluteBounds);
 				GAPIwrap.drawString("??",gFont,GAPIcolor.Gray.Color,BlendFunctions.solid,valuePosition,effectPosition.Y,absoluteBounds);
 				GAPIwrap.drawString("??",gFont,GAPIcolor.Gray.Color,BlendFunctions.solid,valuePosition,attackPointPosition.Y,absoluteBounds);
