@@ -657,7 +657,7 @@ namespace PoRoBa.gui
 			Charakter ac;
 			int X = storedUL.X;
 			int Y = storedUL.Y;
-			int PX, PY;
+			int PX;
 			int py = -storedOffset.Y;
 			for (int y=0; y<Constants.DISPLAYED_TILES_H; y++) 
 			{
@@ -704,7 +704,6 @@ namespace PoRoBa.gui
 							// Units of other teams get a frame in their team color.
 							if (ac.Team != MasterGUI.ActiveTeam) 
 							{
-								ushort drawSizeH = Constants.TILE_PIXELS_H;
 								GAPIwrap.drawRectangle(Constants.TEAM_COLORS_DYM[ac.Team].Color, PX, py, 
 									Constants.TILE_PIXELS_H, Constants.TILE_PIXELS_V, paintRectangle);
 							}

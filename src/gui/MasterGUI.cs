@@ -1,4 +1,3 @@
-using System.Collections;
 using System.Drawing;
 using System.Threading;
 using System.Windows.Forms;
@@ -281,8 +280,7 @@ namespace PoRoBa.gui {
 					// is not the active one.
 					if (map.getSeen(clicked, activeTeam) && map.getCharakterAt(clicked) != null && map.getCharakterAt(clicked) != activeChar) {
 						boardGUI.unglow();
-						ArrayList[] extreme = map.getCharakterAt(clicked).getPotentialLegalTargets(map);
-						boardGUI.glowMoveAndSeeRange(extreme, map.getCharakterAt(clicked).SeenCoords);
+						boardGUI.glowMoveAndSeeRange(map.getCharakterAt(clicked).getPotentialLegalTargets(map), map.getCharakterAt(clicked).SeenCoords);
 					} else {
 						boardGUI.unglow();
 					}
