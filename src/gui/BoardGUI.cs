@@ -879,7 +879,7 @@ namespace PoRoBa.gui
 		private void drawOverlay() 
 		{
 			GAPIwrap.drawPic(snookImage, 0, 230, true);
-			GAPIwrap.drawPic(menuImage, (ushort) (240 - menuImage.Width), 0, true);
+			GAPIwrap.drawPic(menuImage, (ushort) (Constants.SCREEN_PIXEL_H - menuImage.Width), 0, true);
 
 			ushort NextY = 40;
 			if (nextChars != null) 
@@ -902,7 +902,7 @@ namespace PoRoBa.gui
 			{
 				// The tooltip band is the wrapped text height plus 10 pixels of padding. It stays
 				// up for TOOL_TIP_FRAMES frames.
-				Rectangle yPos =  new Rectangle(0, 0, 240, interfaceFont.measureString(toolTipText).Height + 10);
+				Rectangle yPos =  new Rectangle(0, 0, Constants.SCREEN_PIXEL_H, interfaceFont.measureString(toolTipText).Height + 10);
 				GAPIwrap.fillRectangle(GAPIcolor.Black.Color, BlendFunctions.darker, yPos);
 				GAPIwrap.drawStringCentered(toolTipText, interfaceFont, GAPIcolor.White, BlendFunctions.invert, yPos);
 				restToolTipTime--;
@@ -1221,7 +1221,7 @@ namespace PoRoBa.gui
 		{
 			// A hit must be inside the button's bounding box and on a pixel that is not
 			// transparent. The pixel index is row * width + column within the button image.
-			return pixelX > 240 - menuImage.Width && pixelY < menuImage.Height && !(menuImage.Image[(pixelX - 240 + menuImage.Width) + pixelY * menuImage.Width] == Constants.TRANSP_COLOR);
+			return pixelX > Constants.SCREEN_PIXEL_H - menuImage.Width && pixelY < menuImage.Height && !(menuImage.Image[(pixelX - Constants.SCREEN_PIXEL_H + menuImage.Width) + pixelY * menuImage.Width] == Constants.TRANSP_COLOR);
 		}
 
 		/// <summary>

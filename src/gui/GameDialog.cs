@@ -321,7 +321,7 @@ namespace PoRoBa.gui
             public LoggerFrame(Logger logger, byte activeTeam, GAPIimage backGround, GAPIimage buttonImage, GAPIimage buttonPressed)
             {
                 // Entries are fetched once here. The list does not update while the frame is open.
-                logEntries = logger.getEntries(30, activeTeam);
+                logEntries = logger.getEntries(Constants.LOG_FRAME_ENTRIES, activeTeam);
                 this.MaximizeBox = false;
                 this.ControlBox = false;
                 this.FormBorderStyle = FormBorderStyle.None;
@@ -587,7 +587,7 @@ namespace PoRoBa.gui
                 this.MinimizeBox = false;
                 // Covers the whole 240x320 screen so that the keyboard fits, but the captured
                 // background still covers only the dialog area at bounds.
-                this.Bounds = new Rectangle(0, 0, 240, 320);
+                this.Bounds = new Rectangle(0, 0, Constants.SCREEN_PIXEL_H, Constants.SCREEN_PIXEL_V);
                 this.Location = new Point(0, 0);
                 this.StartPosition = FormStartPosition.Manual;
                 this.backGround = backGround;

@@ -54,7 +54,7 @@ namespace PoRoBa.gui
 
 			// The panel sits below a 240x240 board, so its screen rectangle starts at y = 240 and
 			// absoluteBounds equals Bounds.
-			Bounds = new Rectangle(0, 240, 240, 80);
+			Bounds = new Rectangle(0, 240, Constants.SCREEN_PIXEL_H, 80);
 			absoluteBounds = Bounds;
 			
 			activeCharPanel = new ActiveCharPanel(this);

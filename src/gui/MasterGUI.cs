@@ -34,7 +34,7 @@ namespace PoRoBa.gui {
 		/// </summary>
 		public MasterGUI(Control parent, Game game, Map map, byte playerTeam, Coordinate firstCenter) {
 			// Fixed to the full 240x320 handheld screen, the same size the end screen draws into.
-			this.Bounds = new Rectangle(0, 0, 240, 320);
+			this.Bounds = new Rectangle(0, 0, Constants.SCREEN_PIXEL_H, Constants.SCREEN_PIXEL_V);
 			this.Parent = parent;
 			this.game = game;
 			this.map = map;
@@ -203,16 +203,16 @@ namespace PoRoBa.gui {
 				s = bigFont.measureString("YOU WON");
 				// The darkened banner is the text height plus 10 pixels above and below, centred
 				// vertically on the 320-pixel-high screen.
-				GAPIwrap.fillRectangle(0, BlendFunctions.darker, 0, (ushort) ((320 - (s.Height)) / 2 - 10), 240, (ushort) (s.Height + 20));
+				GAPIwrap.fillRectangle(0, BlendFunctions.darker, 0, (ushort) ((Constants.SCREEN_PIXEL_V - (s.Height)) / 2 - 10), Constants.SCREEN_PIXEL_H, (ushort) (s.Height + 20));
 				// The coloured text is drawn one pixel up and left of the reliefed text drawn
 				// next, giving an offset edge.
-				GAPIwrap.drawString("YOU WON", bigFont, GAPIcolor.Yellow.Color, BlendFunctions.solid, -1 + (240 - s.Width) / 2, -1 + (320 - s.Height) / 2, new Rectangle(0, 0, 240, 320));
-				GAPIwrap.drawStringReliefed("YOU WON", bigFont, (240 - s.Width) / 2, (320 - s.Height) / 2, new Rectangle(0, 0, 240, 320));
+				GAPIwrap.drawString("YOU WON", bigFont, GAPIcolor.Yellow.Color, BlendFunctions.solid, -1 + (Constants.SCREEN_PIXEL_H - s.Width) / 2, -1 + (Constants.SCREEN_PIXEL_V - s.Height) / 2, new Rectangle(0, 0, Constants.SCREEN_PIXEL_H, Constants.SCREEN_PIXEL_V));
+				GAPIwrap.drawStringReliefed("YOU WON", bigFont, (Constants.SCREEN_PIXEL_H - s.Width) / 2, (Constants.SCREEN_PIXEL_V - s.Height) / 2, new Rectangle(0, 0, Constants.SCREEN_PIXEL_H, Constants.SCREEN_PIXEL_V));
 			} else {
 				s = bigFont.measureString("YOU LOST");
-				GAPIwrap.fillRectangle(0, BlendFunctions.darker, 0, (ushort) ((320 - (s.Height)) / 2 - 10), 240, (ushort) (s.Height + 20));
-				GAPIwrap.drawString("YOU LOST", bigFont, GAPIcolor.Red.Color, BlendFunctions.solid, -1 + (240 - s.Width) / 2, -1 + (320 - s.Height) / 2, new Rectangle(0, 0, 240, 320));
-				GAPIwrap.drawStringReliefed("YOU LOST", bigFont, (240 - s.Width) / 2, (320 - s.Height) / 2, new Rectangle(0, 0, 240, 320));
+				GAPIwrap.fillRectangle(0, BlendFunctions.darker, 0, (ushort) ((Constants.SCREEN_PIXEL_V - (s.Height)) / 2 - 10), Constants.SCREEN_PIXEL_H, (ushort) (s.Height + 20));
+				GAPIwrap.drawString("YOU LOST", bigFont, GAPIcolor.Red.Color, BlendFunctions.solid, -1 + (Constants.SCREEN_PIXEL_H - s.Width) / 2, -1 + (Constants.SCREEN_PIXEL_V - s.Height) / 2, new Rectangle(0, 0, Constants.SCREEN_PIXEL_H, Constants.SCREEN_PIXEL_V));
+				GAPIwrap.drawStringReliefed("YOU LOST", bigFont, (Constants.SCREEN_PIXEL_H - s.Width) / 2, (Constants.SCREEN_PIXEL_V - s.Height) / 2, new Rectangle(0, 0, Constants.SCREEN_PIXEL_H, Constants.SCREEN_PIXEL_V));
 			}
 			GAPIwrap.drawingDone();
 			// Keeps the result visible for two seconds before the final fade.
