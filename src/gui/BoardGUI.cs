@@ -277,9 +277,9 @@ namespace PoRoBa.gui
 					// The direction vector is scaled to PROJECTILE_SPEED pixels per frame. For a
 					// target 3 right and 4 down with speed 10, the factor is 10/5 = 2, so the step
 					// is (6, 8).
-					float sqrt = (float)(Constants.PROJECTILE_SPEED/Math.Sqrt(j*j + k*k));
-					FPint xV = new FPint(j*sqrt);
-					FPint yV = new FPint(k*sqrt);
+					float speedFactor = (float)(Constants.PROJECTILE_SPEED/Math.Sqrt(j*j + k*k));
+					FPint xV = new FPint(j*speedFactor);
+					FPint yV = new FPint(k*speedFactor);
 					projXOffset = (FPint)0;
 					projYOffset = (FPint)0;
 					// Frames run until the offset passes the source-to-target distance on either
@@ -587,68 +587,68 @@ namespace PoRoBa.gui
 			{
 				Y = 0;
 			}
-			int TX, TY;
-			int PX = -storedOffset.Y;
+			int PX, X;
+			int PY = -storedOffset.Y;
 			Rectangle maxRect;
 			// The outer loop runs over rows and the inner loop over columns, but they use the _H
 			// and _V counts crosswise. This only lines up when the two counts are equal.
 			for (int y=0; y<Constants.DISPLAYED_TILES_H; y++) 
 			{
-				TY = storedUL.X;
-				TX = -storedOffset.X;
+				X = storedUL.X;
+				PX = -storedOffset.X;
 				for (int x=0; x<Constants.DISPLAYED_TILES_V; x++) 
 				{
 					// Tiles the team has never visited are drawn black. Visited but unseen tiles
 					// show only the first frame of each animation, under the fog overlay.
-					if (map.getVisited(TY, Y, MasterGUI.ActiveTeam))
+					if (map.getVisited(X, Y, MasterGUI.ActiveTeam))
 					{
-						if (map.getSeen(TY, Y, MasterGUI.ActiveTeam)) 
+						if (map.getSeen(X, Y, MasterGUI.ActiveTeam)) 
 						{
-							GAPIwrap.drawPic(map.getTilePic(TY, Y), TX, PX, false, paintRectangle);
-							me = map.getMapEvent(TY, Y);
+							GAPIwrap.drawPic(map.getTilePic(X, Y), PX, PY, false, paintRectangle);
+							me = map.getMapEvent(X, Y);
 							if (me != null && !me.isHidden(MasterGUI.ActiveTeam))
 							{
-								GAPIwrap.drawPic(me.Image, TX, PX, true, paintRectangle);
+								GAPIwrap.drawPic(me.Image, PX, PY, true, paintRectangle);
 							}
-							if (map.getDecoLiving(TY, Y) != null) 
+							if (map.getDecoLiving(X, Y) != null) 
 							{
-								map.getDecoLiving(TY, Y).drawYourself(storedUL, storedOffset, MasterGUI.ActiveTeam);
+								map.getDecoLiving(X, Y).drawYourself(storedUL, storedOffset, MasterGUI.ActiveTeam);
 							}
-							gr = map.getGraphicObject(TY, Y);
-							if (gr != null) GAPIwrap.drawPic(gr.getPic(), TX, PX, true, paintRectangle);
+							gr = map.getGraphicObject(X, Y);
+							if (gr != null) GAPIwrap.drawPic(gr.getPic(), PX, PY, true, paintRectangle);
 						}
 						else // nicht gesehen
 						{
-							GAPIwrap.drawPic(map.getTilePic(TY, Y).FirstImage, TX, PX, false, paintRectangle);
-							me = map.getMapEvent(TY, Y);
+							GAPIwrap.drawPic(map.getTilePic(X, Y).FirstImage, PX, PY, false, paintRectangle);
+							me = map.getMapEvent(X, Y);
 							if (me != null && !me.isHidden(MasterGUI.ActiveTeam))
 							{
-								GAPIwrap.drawPic(me.Image, TX, PX, true, paintRectangle);
+								GAPIwrap.drawPic(me.Image, PX, PY, true, paintRectangle);
 							}
-							gr = map.getGraphicObject(TY, Y);
+							gr = map.getGraphicObject(X, Y);
 							if (gr != null) 
 							{
-								GAPIwrap.drawPic(gr.getPic().FirstImage, TX, PX, true, paintRectangle);
+								GAPIwrap.drawPic(gr.getPic().FirstImage, PX, PY, true, paintRectangle);
 							}
-							GAPIwrap.drawUnseenTile(TX, PX);
+							GAPIwrap.drawUnseenTile(PX, PY);
 						}
 					} 
 					else // nicht visited
 					{
-						maxRect =  new Rectangle(TX, PX, Constants.TILE_PIXELS_H, Constants.TILE_PIXELS_V);
+						maxRect =  new Rectangle(PX, PY, Constants.TILE_PIXELS_H, Constants.TILE_PIXELS_V);
 						// The black rectangle is clipped to the paint area by hand, because
 						// fillRectangle gets no clip rectangle here.
-						if (TX < 0) maxRect.X = 0;
-						if (PX < 0) maxRect.Y = 0;
-						if (TX + Constants.TILE_PIXELS_H >= paintRectangle.Width) maxRect.Width = paintRectangle.Width - TX;
-						if (PX + Constants.TILE_PIXELS_V >= paintRectangle.Height) maxRect.Height = paintRectangle.Height - PX;
+						if (PX < 0) maxRect.X = 0;
+						if (PY < 0) maxRect.Y = 0;
+						if (PX + Constants.TILE_PIXELS_H >= paintRectangle.Width) maxRect.Width = paintRectangle.Width - PX;
+						if (PY + Constants.TILE_PIXELS_V >= paintRectangle.Height) maxRect.Height = paintRectangle.Height - PY;
 						if (maxRect.Width > 0 && maxRect.Height > 0) GAPIwrap.fillRectangle(0, maxRect);
 					}
-					TY++;
-					TX += Constants.TILE_PIXELS_H;
+					X++;
+					PX += Constants.TILE_PIXELS_H;
 				}
 				Y++;
-				PX += Constants.TILE_PIXELS_V;
+				PY += Constants.TILE_PIXELS_V;
 			}
 		}
 		
@@ -902,9 +902,9 @@ namespace PoRoBa.gui
 			{
 				// The tooltip band is the wrapped text height plus 10 pixels of padding. It stays
 				// up for TOOL_TIP_FRAMES frames.
-				Rectangle yPos =  new Rectangle(0, 0, Constants.SCREEN_PIXEL_H, interfaceFont.measureString(toolTipText).Height + 10);
-				GAPIwrap.fillRectangle(GAPIcolor.Black.Color, BlendFunctions.darker, yPos);
-				GAPIwrap.drawStringCentered(toolTipText, interfaceFont, GAPIcolor.White, BlendFunctions.invert, yPos);
+				Rectangle toolTipBand =  new Rectangle(0, 0, Constants.SCREEN_PIXEL_H, interfaceFont.measureString(toolTipText).Height + 10);
+				GAPIwrap.fillRectangle(GAPIcolor.Black.Color, BlendFunctions.darker, toolTipBand);
+				GAPIwrap.drawStringCentered(toolTipText, interfaceFont, GAPIcolor.White, BlendFunctions.invert, toolTipBand);
 				restToolTipTime--;
 			}
 
