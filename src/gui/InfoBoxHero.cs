@@ -35,9 +35,9 @@ namespace PoRoBa.gui
 		Rectangle nameRectangle=new Rectangle (83, 256, 67, 16);
 		
 		/// <summary>
-		/// bigFont for print name
+		/// font to print the name with
 		/// </summary>
-		GAPIFont bigFont;
+		GAPIFont nameFont;
 		
 		/// <summary>
 		/// rectangle where the charakters status will be printed onto
@@ -77,7 +77,7 @@ namespace PoRoBa.gui
 			this.map=daMap;
 			
 			this.gFont=SkinLoader.getFont (enmSkinFont.mediumFont);
-			this.bigFont=SkinLoader.getFont ( enmSkinFont.mediumFont );
+			this.nameFont=SkinLoader.getFont ( enmSkinFont.mediumFont );
 			
 			this.Bounds=new Rectangle (62, 12, 146, 67);
 			this.absoluteBounds = new Rectangle (62, 252, 146, 67);
@@ -241,8 +241,8 @@ namespace PoRoBa.gui
 				HeroAbility curAbility=hero.Abilities[ currentAbilityIndex ];
 				
 				//print name
-				GAPIwrap.drawStringReliefed (curAbility.Name,  this.bigFont, this.nameRectangle.X, this.nameRectangle.Y, this.nameRectangle);
-				GAPIwrap.drawString (curAbility.Name, this.bigFont, GAPIcolor.White.Color, BlendFunctions.solid, this.nameRectangle.X, this.nameRectangle.Y, this.nameRectangle);
+				GAPIwrap.drawStringReliefed (curAbility.Name,  this.nameFont, this.nameRectangle.X, this.nameRectangle.Y, this.nameRectangle);
+				GAPIwrap.drawString (curAbility.Name, this.nameFont, GAPIcolor.White.Color, BlendFunctions.solid, this.nameRectangle.X, this.nameRectangle.Y, this.nameRectangle);
 				
 				//print status
 				GAPIwrap.fillRectangle( GAPIcolor.Black.Color, BlendFunctions.darker, this.statusRectangle );
