@@ -86,15 +86,15 @@ namespace PoRoBa.gui
             // Left edge of the two quick buttons, which sit side by side with a 2 pixel gap: (180
             // - (74 * 2 + 2)) / 2 = 15. Quick save spans 15..89 and quick load starts at 15 + 74 +
             // 2 = 91.
-            int quickButtonGroupXCenter = (bounds.Width - (quickButtonSize.Width* 2 + 2))/ 2;
-            btnQuickSave = new PictureButton(act1ButtonUnpressedImage, act1ButtonPressedImage, new Rectangle(quickButtonGroupXCenter, quickY, quickButtonSize.Width, buttonSize.Height), this, new Rectangle(bounds.X + quickButtonGroupXCenter, bounds.Y + quickY, quickButtonSize.Width, buttonSize.Height));
+            int quickButtonGroupLeft = (bounds.Width - (quickButtonSize.Width* 2 + 2))/ 2;
+            btnQuickSave = new PictureButton(act1ButtonUnpressedImage, act1ButtonPressedImage, new Rectangle(quickButtonGroupLeft, quickY, quickButtonSize.Width, buttonSize.Height), this, new Rectangle(bounds.X + quickButtonGroupLeft, bounds.Y + quickY, quickButtonSize.Width, buttonSize.Height));
             this.btnQuickSave.setText("qu.save (" + game.QuickSafesLeft + ")");
             btnQuickSave.TextFont = SkinLoader.getFont(enmSkinFont.menuFont);
             btnQuickSave.UnpressedBlendFunction = BlendFunctions.solid;
             btnQuickSave.PressedBlendFunction = BlendFunctions.blend;
             btnQuickSave.TextBlendFunction = BlendFunctions.solid;
             btnQuickSave.Click += new EventHandler(this.btnQuickSave_Click);
-            btnQuickLoad = new PictureButton(act1ButtonUnpressedImage, act1ButtonPressedImage, new Rectangle(quickButtonGroupXCenter + quickButtonSize.Width + 2, quickY, quickButtonSize.Width, buttonSize.Height), this, new Rectangle(bounds.X + quickButtonGroupXCenter + quickButtonSize.Width + 2, bounds.Y + quickY, quickButtonSize.Width, buttonSize.Height));
+            btnQuickLoad = new PictureButton(act1ButtonUnpressedImage, act1ButtonPressedImage, new Rectangle(quickButtonGroupLeft + quickButtonSize.Width + 2, quickY, quickButtonSize.Width, buttonSize.Height), this, new Rectangle(bounds.X + quickButtonGroupLeft + quickButtonSize.Width + 2, bounds.Y + quickY, quickButtonSize.Width, buttonSize.Height));
             this.btnQuickLoad.setText("quickload");
             btnQuickLoad.TextFont = SkinLoader.getFont(enmSkinFont.menuFont);
             btnQuickLoad.UnpressedBlendFunction = BlendFunctions.solid;
