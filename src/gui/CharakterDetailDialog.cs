@@ -33,7 +33,7 @@ namespace PoRoBa.gui{
 		private GapiTextBox teTag;
 		private Charakter activeChar;
 		/// <summary>
-		/// This value is stored but never read in the code shown here.
+		/// This value is stored but never read.
 		/// </summary>
 		private byte activeTeam;
 		
