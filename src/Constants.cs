@@ -22,7 +22,7 @@ namespace PoRoBa
         /// </summary>
         public static bool SHOW_INTRO = true;
         /// <summary>
-        /// Display time for the logo, taken from the field name. The unit is not given here.
+        /// How long the logo shows at the start, in milliseconds; the loading time counts towards it.
         /// </summary>
         public static int LOGO_SHOW_TIME = 1200;
         /// <summary>
@@ -155,8 +155,7 @@ namespace PoRoBa
         public static float FLOAT_BOUNCE_ATTENUATION = 0.8f;
 
         /// <summary>
-        /// When true, an asterisk is presumably added on promotion, going by the name. Off by
-        /// default.
+        /// When true, a promotion adds an asterisk to the unit's name. Off by default.
         /// </summary>
         public static bool PROMOTE_ADD_ASTERISK = false;
 

@@ -27,7 +27,7 @@ namespace PoRoBa {
         public float[] revealedMap;
 
         /// <summary>
-        /// Counter for play time. The unit is not given here.
+        /// The time played on this map, in milliseconds.
         /// </summary>
         public int playedTime = 0;
 
