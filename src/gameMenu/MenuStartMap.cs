@@ -340,7 +340,7 @@ public class MenuStartMap: BackgroundPanel {
      */	
     private void toMainMenu_Click(Object sender, EventArgs e) {
 	    this.poroba.showLoadingIcon();
-        // Passes this menu to the running-main menu, presumably so it can come back here.
+        // Passes this menu to the running-main menu, whose resume button comes back here.
         this.poroba.setCurrentMenu(new MenuRunningMain(poroba, this));
     }
 }
