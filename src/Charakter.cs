@@ -162,7 +162,7 @@ public Charakter()
 
 		// The ganglyon is cloned, so this charakter does not share orders with the source
 		// template.
-		this.ganglyon=(Ganglyon) ganglyon.clone();
+		this.ganglyon=ganglyon.clone();
 
 		temporaryEffects = new ArrayList();
 
@@ -339,7 +339,7 @@ public virtual Charakter clone()
 {
 	return new Charakter(name,seeRange,seeThrough,maxHP,turnDelay,maxAP,maxSP,
 		evasionPoints,basicArmor,(Resistency[]) resistencies.Clone(),hpRegRate,spRegRate,
-		actions[0],actions[1],standPix,movePix,gotHurtPix, detailPic, (Ganglyon)ganglyon.clone());
+		actions[0],actions[1],standPix,movePix,gotHurtPix, detailPic, ganglyon.clone());
 }
 
 public void adjustToRelativeLevel()
@@ -901,25 +901,25 @@ public ArrayList[] getLegalTargets(Map map)
 			if(map.isValidCoordinate(j-1,k))
 			{
 				nextTargets.Add(new Coordinate(j-1,k));
-				previousPos.Add((Coordinate) inProgress[i]);
+				previousPos.Add(inProgress[i]);
 				nextTargetsRest.Add(((int) inProgressRest[i]) -  map.getTrespassCost(new Coordinate(j-1,k)));
 			}
 			if(map.isValidCoordinate(j+1,k))
 			{
 				nextTargets.Add(new Coordinate(j+1,k));
-				previousPos.Add((Coordinate) inProgress[i]);
+				previousPos.Add(inProgress[i]);
 				nextTargetsRest.Add(((int) inProgressRest[i]) -  map.getTrespassCost(new Coordinate(j+1,k)));
 			}
 			if(map.isValidCoordinate(j,k+1))
 			{
 				nextTargets.Add(new Coordinate(j,k+1));
-				previousPos.Add((Coordinate) inProgress[i]);
+				previousPos.Add(inProgress[i]);
 				nextTargetsRest.Add(((int) inProgressRest[i]) -  map.getTrespassCost(new Coordinate(j,k+1)));
 			}
 			if(map.isValidCoordinate(j,k-1))
 			{
 				nextTargets.Add(new Coordinate(j,k-1));
-				previousPos.Add((Coordinate) inProgress[i]);
+				previousPos.Add(inProgress[i]);
 				nextTargetsRest.Add(((int) inProgressRest[i]) -  map.getTrespassCost(new Coordinate(j,k-1)));
 			}
 		}
@@ -961,8 +961,8 @@ public ArrayList[] getLegalTargets(Map map)
 					// cheapest known one. Ties keep the first path found.
 					if((int) nextTargetsRest[m] > (int) restAps[k])
 					{
-						restAps[k] = (int) nextTargetsRest[m];
-						previousTile[k] = (Coordinate) previousPos[m];
+						restAps[k] = nextTargetsRest[m];
+						previousTile[k] = previousPos[m];
 			
 						//if the new ap is higher than the old, then
 						//we must recheck all paths emanating from this one
@@ -984,11 +984,11 @@ public ArrayList[] getLegalTargets(Map map)
 				//target reachable for first time:
 
 				inProgress.Add(cur);
-				inProgressRest.Add((int) nextTargetsRest[m]);
+				inProgressRest.Add(nextTargetsRest[m]);
 
 				legalTargets.Add(cur);
-				restAps.Add((int) nextTargetsRest[m]);
-				previousTile.Add((Coordinate) previousPos[m]);
+				restAps.Add(nextTargetsRest[m]);
+				previousTile.Add(previousPos[m]);
 				continue;
 			}
 			

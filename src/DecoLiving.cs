@@ -189,7 +189,7 @@ namespace PoRoBa
 				// are seen.
 				if (startSeen && targetSeen)
 				{
-					GAPIwrap.drawPic(moveImages[(int) currentDirection], xPixelCoord - ulXTile * Constants.TILE_PIXELS_H - offset.X, yPixelCoord - ulYTile * Constants.TILE_PIXELS_V - offset.Y,
+					GAPIwrap.drawPic(moveImages[currentDirection], xPixelCoord - ulXTile * Constants.TILE_PIXELS_H - offset.X, yPixelCoord - ulYTile * Constants.TILE_PIXELS_V - offset.Y,
 					                 true, boundRectangle);
 				}
 				else
@@ -203,9 +203,9 @@ namespace PoRoBa
 						myClip = new Rectangle(
 							(targetCoord.X - ulXTile) * Constants.TILE_PIXELS_H - offset.X, 
 							(targetCoord.Y - ulYTile) * Constants.TILE_PIXELS_V - offset.Y,
-							(int) Constants.TILE_PIXELS_H, (int) Constants.TILE_PIXELS_V);
+							Constants.TILE_PIXELS_H, Constants.TILE_PIXELS_V);
 					
-						GAPIwrap.drawPic(moveImages[(int) currentDirection], 
+						GAPIwrap.drawPic(moveImages[currentDirection], 
 							xPixelCoord - ulXTile * Constants.TILE_PIXELS_H - offset.X, yPixelCoord - ulYTile * Constants.TILE_PIXELS_V - offset.Y,
 							true, myClip);
 					}
@@ -214,9 +214,9 @@ namespace PoRoBa
 						myClip = new Rectangle(
 							(position.X - ulXTile) * Constants.TILE_PIXELS_H - offset.X, 
 							(position.Y - ulYTile) * Constants.TILE_PIXELS_V - offset.Y,
-							(int) Constants.TILE_PIXELS_H, (int) Constants.TILE_PIXELS_V);
+							Constants.TILE_PIXELS_H, Constants.TILE_PIXELS_V);
 					
-						GAPIwrap.drawPic(moveImages[(int) currentDirection], 
+						GAPIwrap.drawPic(moveImages[currentDirection], 
 							xPixelCoord - ulXTile * Constants.TILE_PIXELS_H - offset.X, yPixelCoord - ulYTile * Constants.TILE_PIXELS_V - offset.Y,
 							true, myClip);
 					}
@@ -224,7 +224,7 @@ namespace PoRoBa
 			}
 			else
 			{
-				GAPIwrap.drawPic(standImages[(int) currentDirection], xPixelCoord - ulXTile * Constants.TILE_PIXELS_H - offset.X, yPixelCoord - ulYTile * Constants.TILE_PIXELS_V - offset.Y,
+				GAPIwrap.drawPic(standImages[currentDirection], xPixelCoord - ulXTile * Constants.TILE_PIXELS_H - offset.X, yPixelCoord - ulYTile * Constants.TILE_PIXELS_V - offset.Y,
 				                 true, boundRectangle);
 			}
 		}

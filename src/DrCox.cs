@@ -105,7 +105,7 @@ namespace PoRoBa
 			float threat = 0f;
 			if (act.hasAttack()) {
 				for (int t=0; t<4; t++) {
-					float newdamage = (act.getAttack((enmActionTypes) (byte) t)[0] + act.getAttack((enmActionTypes) (byte) t)[1])/2f;
+					float newdamage = (act.getAttack((enmActionTypes) t)[0] + act.getAttack((enmActionTypes) t)[1])/2f;
 					threat += (1-act.getCriticalHitPossibility()/1000f) * Math.Max(0f, newdamage*Constants.RESISTENCY_EFFECT_FACTORS[(byte) charak.getResistency(t)] - charak.BasicArmor*Constants.RESISTENCY_ARMOR_FACTORS[(byte) charak.getResistency(t)]);
 					threat += act.getCriticalHitPossibility()/1000f * Math.Max(0f, newdamage*Constants.CRITICAL_HIT_DAMAGE_FACTOR*Constants.RESISTENCY_EFFECT_FACTORS[(byte) charak.getResistency(t)] - charak.BasicArmor*Constants.CRITICAL_HIT_ARMOR_FACTOR*Constants.RESISTENCY_ARMOR_FACTORS[(byte) charak.getResistency(t)]);
 				}
@@ -214,13 +214,13 @@ namespace PoRoBa
 						ratings[i] += healingHere;
 						// The AP left after the action still regenerates, so that amount is added
 						// on top.
-						ratings[i] += computeHpRegeneration((short) ((int)restAPs[i] - (int)charak.getAction(0).getApCost()));
+						ratings[i] += computeHpRegeneration((short) ((int)restAPs[i] - charak.getAction(0).getApCost()));
 					} else if ((newHealingHere > healingThERe)  && (kind == 2 || (kind == 3  && (newHealingHere > healingHere)))) {
 						dontUseIT = true;
 						bestActionNumber[i] = 2;
 						bestActionTargets[i] = (Coordinate) possibleMoveTargets[0][i];
 						ratings[i] += newHealingHere;
-						ratings[i] += computeHpRegeneration((short) ((int)restAPs[i] - (int)charak.getAction(1).getApCost()));
+						ratings[i] += computeHpRegeneration((short) ((int)restAPs[i] - charak.getAction(1).getApCost()));
 					}
 					
 					if (!dontUseIT) {
@@ -426,7 +426,7 @@ namespace PoRoBa
 		{
 			short[] ratings = new short[4];
 			for (sbyte i=0; i<4; i++) {
-				ratings[i] = eLHelper((Direction) (sbyte) i);
+				ratings[i] = eLHelper((Direction) i);
 			}
 			ThreatTile threatHere = threatMap[charak.getPosition().X,charak.getPosition().Y];
 			if (threatHere != null && threatHere.combinedThreats() > 0) {
@@ -453,11 +453,11 @@ namespace PoRoBa
 					if (ganglyon.Warns) { // just parry friends cover, since their don't have equal ganglyons
 						// Adding 2 modulo 4 turns to the opposite direction. This assumes the four
 						// directions are cyclic, so opposite directions lie 2 apart.
-						charak.LookingTo = (Direction) (sbyte) (((sbyte) charak.LookingTo+2) % 4);
+						charak.LookingTo = (Direction) (((sbyte) charak.LookingTo+2) % 4);
 					}
 				} // else keep looking (to say toward the direction you've come from)
 			} else {
-				charak.LookingTo = (Direction) (sbyte) getBiggestElement(ratings);
+				charak.LookingTo = (Direction) getBiggestElement(ratings);
 			}
 		}
 		
@@ -601,7 +601,7 @@ namespace PoRoBa
 					// get hit effects
 					if (action.hasAttack()) {
 						for (int t=0; t<4; t++) {
-							float newdamage = (action.getAttack((enmActionTypes) (byte) t)[0] + action.getAttack((enmActionTypes) (byte) t)[1])/2f;
+							float newdamage = (action.getAttack((enmActionTypes) t)[0] + action.getAttack((enmActionTypes) t)[1])/2f;
 							
 							float normalHit = newdamage*Constants.RESISTENCY_EFFECT_FACTORS[(byte) hurting.getResistency(t)] - hurting.BasicArmor*Constants.RESISTENCY_ARMOR_FACTORS[(byte) hurting.getResistency(t)];
 							if (normalHit < 0) normalHit = 0;
@@ -654,7 +654,7 @@ namespace PoRoBa
 								// A target named by an open, visible objective scales the whole
 								// damage or heal value by the objective factor.
 								positive *= ganglyon.ObjectiveFactor;
-								if (((CharakterObjective) myTargets[obj]).isSufficient()) {
+								if (myTargets[obj].isSufficient()) {
 									negative += 10f;
 								}
 							}

@@ -136,7 +136,7 @@ namespace PoRoBa
 			this.teams=teams;
 			this.gameIsRunning=false;
 			this.quickSafesLeft=Constants.DIFFICULTY_QUICKSAVE_AMOUNTS[ Constants.DIFFICULTY_LEVEL ];
-			worldTime=(uint)1;
+			worldTime=1;
 		}
 
 		/// <summary>
@@ -195,7 +195,7 @@ namespace PoRoBa
 						else
 						{
 							//inform masterGUI about starting round (to let charakter regain used abilities etc)
-							this.mapReporter.executedMoves[ (int)currentCharakter.Team ]++;
+							this.mapReporter.executedMoves[ currentCharakter.Team ]++;
 							// startRound runs before the HP check so that effects applied at round
 							// start can kill the charakter before it acts.
 							masterGUI.showStartRound ( currentCharakter.startRound(map));
@@ -213,7 +213,7 @@ namespace PoRoBa
 						}
 						
 						//look if human has to move that charakter
-						if (teams[ (int)currentCharakter.Team ]==true)
+						if (teams[ currentCharakter.Team ]==true)
 						{
 							masterGUI.setActiveTeam ( currentCharakter.Team );
 							masterGUI.letMove (currentCharakter );
@@ -384,7 +384,7 @@ namespace PoRoBa
 			}
 			else
 			{	
-				this.mapReporter.executedActions[ (int)attacker.Team ]++;
+				this.mapReporter.executedActions[ attacker.Team ]++;
 				
 				// The attacker faces the target before the action runs; a direction of none leaves
 				// the old look direction in place.
@@ -405,11 +405,11 @@ namespace PoRoBa
 						caused+=arr.damage[i][d];
 					}
 				}
-				this.mapReporter.causedDamage[ (int)attacker.Team ]+=caused;
+				this.mapReporter.causedDamage[ attacker.Team ]+=caused;
 				
 				int healed=0;
 				for (int i=0; i<arr.hpHealing.Length;i++)	healed+=arr.hpHealing[i];
-				this.mapReporter.healedHPs[ (int)attacker.Team ]+=healed;
+				this.mapReporter.healedHPs[ attacker.Team ]+=healed;
 				
 				//show
 				this.masterGUI.showAction( arr );
@@ -461,7 +461,7 @@ namespace PoRoBa
 		/// </summary>
 		public void executeHeroAbility (Hero caster, HeroAbility ability )
 		{	
-			this.mapReporter.executedAbilities[ (int)caster.Team ]++;
+			this.mapReporter.executedAbilities[ caster.Team ]++;
 			ability.executeAbility(this, caster, this.map, this.worldTime);
 			//remove deads (but probably none is killed by it)
 			removeDeads();
@@ -505,7 +505,7 @@ namespace PoRoBa
 			
 			//jump forth to the current charakter so we can look for the next charakters
 			for (j=0; j<charakters.Length; j++)
-			{	if ( (object)charakters[j] ==(object)currentCharakter)
+			{	if ( charakters[j]==currentCharakter)
 				{ break;}
 			}
 			// The search starts right after the current charakter; if it is not in the array, j

@@ -255,7 +255,7 @@ namespace PoRoBa
 					Constants.reachTree.getSurroundingFields(
 					map, 
 					initiator.getPosition(), 
-					(byte)6, 
+					6, 
 					summonedChar.MaxAP);
 				for(int i = 0; i < Math.Min(summonedNumber, summonable.Count); i++)
 				{ 

@@ -540,7 +540,7 @@ namespace PoRoBa
 						// read nothing more from the stream.
 						if (! o[i].Accomplished && o[i] is TileObjective)
 						{
-						    ((TileObjective)(o[i])).buildUp(res.ActiveMap);
+						    o[i].buildUp(res.ActiveMap);
 						}
 					}
 				}

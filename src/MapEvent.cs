@@ -335,7 +335,7 @@ namespace PoRoBa {
 			// The first reachable field within 10 steps of the event is taken. If none exists,
 			// (-1,-1) is returned and executeYourself spawns nothing.
 			ArrayList options= Constants.reachTree.getSurroundingFields(
-				map, myCoord, (byte)10, forThisChar.MaxAP);
+				map, myCoord, 10, forThisChar.MaxAP);
 			if (options.Count<1)
 				return new Coordinate(-1,-1);
 			return (Coordinate)options[0];

@@ -403,8 +403,8 @@ namespace PoRoBa
 			{
 				writer.Write ((byte)toStore.getAllResistencies() [i]);
 			}
-			writer.Write ((float)toStore.OriginalHpRegRate);
-			writer.Write ((float)toStore.OriginalSpRegRate);
+			writer.Write (toStore.OriginalHpRegRate);
+			writer.Write (toStore.OriginalSpRegRate);
 			saveAction(toStore.getAction(0), writer);
 			saveAction(toStore.getAction(1), writer);
          
@@ -571,8 +571,8 @@ namespace PoRoBa
 			writer.Write (toStore.MaxApChange);
 			writer.Write (toStore.SpeedChange);
 			writer.Write (toStore.SeeRangeChange);
-			writer.Write ((float)toStore.HpRegChange);
-			writer.Write ((float)toStore.SpRegChange);
+			writer.Write (toStore.HpRegChange);
+			writer.Write (toStore.SpRegChange);
 		}
 
 		private static void saveHeroAbility(HeroAbility toStore, BinaryWriter writer) 
@@ -594,7 +594,7 @@ namespace PoRoBa
 				writer.Write((byte)1);
 				writer.Write(toStore.Duration);
 				writer.Write(toStore.SummonedNumber);
-				saveCharakter((Charakter)toStore.SummonedCharakter, writer);
+				saveCharakter(toStore.SummonedCharakter, writer);
 			}
 			else {
 				writer.Write((byte)2);

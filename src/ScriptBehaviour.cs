@@ -178,7 +178,7 @@ namespace PoRoBa
 			for (int i = 0; i < hasAlarm.Count; i++)
 			{
 				thisDist = 0;
-				myDistance = (int)(ushort)distances[i];
+				myDistance = (ushort)distances[i];
 				thisDist += myDistance;
 				// Subtracting alarm time favours more recent alarms: distance 5 at time 10 scores
 				// 5-1-10 = -6, beating distance 3 at time 2 (0).

@@ -34,7 +34,7 @@ namespace PoRoBa
         public override bool testIfFinished(Map map, Charakter[] allChars, byte activeTeam, uint worldTime)
         {
             // restTime counts down the turns left until surviveTime.
-            restTime = (int)(surviveTime - (long)worldTime);
+            restTime = (int)(surviveTime - worldTime);
 
             // Returns true only once: on the first call where worldTime has reached surviveTime.
             // Every later call returns false.
