@@ -432,10 +432,8 @@ protected void computeCurrentValues()
 	cSpRegRate = spRegRate;
 	
 	
-	TemporaryEffect temp;
-	foreach(TemporaryEffect it in temporaryEffects)
+	foreach(TemporaryEffect temp in temporaryEffects)
 	{
-		temp = it;
 		// Effect changes are added on top of the base values, in list order. A later team-changing
 		// effect overrides an earlier one.
 		cSeeRange += temp.SeeRangeChange;

@@ -1084,8 +1084,7 @@ namespace PoRoBa
 		{
 			// Arguments are evaluated left to right, which fixes the stream order: two booleans,
 			// two bytes, then four tenths values (a stored 25 gives 2.5).
-			Ganglyon res = new Ganglyon(r.ReadBoolean(), r.ReadBoolean(), r.ReadByte(), r.ReadByte(), r.ReadUInt16() / 10f, r.ReadUInt16() / 10f, r.ReadUInt16() / 10f, r.ReadUInt16() / 10f);
-			return res;
+			return new Ganglyon(r.ReadBoolean(), r.ReadBoolean(), r.ReadByte(), r.ReadByte(), r.ReadUInt16() / 10f, r.ReadUInt16() / 10f, r.ReadUInt16() / 10f, r.ReadUInt16() / 10f);
 		}
 		/// <summary>
 		/// reads a MapEvent from a stream
@@ -1300,13 +1299,12 @@ namespace PoRoBa
 		/// <returns></returns>
 		private static TemporaryEffect loadTemporaryEffect(BinaryReader r)
 		{
-			TemporaryEffect res = new TemporaryEffect(r.ReadString(), r.ReadString(), 
+			return new TemporaryEffect(r.ReadString(), r.ReadString(), 
 			                                          r.ReadUInt16(),
 				                                      r.ReadInt16(), r.ReadInt16(), r.ReadBoolean(),
 				                                      r.ReadInt16(), r.ReadInt16(), r.ReadInt16(),
 			                                          r.ReadInt16(), r.ReadInt16(), r.ReadInt16(), r.ReadInt16(),
 			                                          r.ReadSingle(), r.ReadSingle());
-			return res;
 		}
 		/// <summary>
 		/// reads a Reward from a stream
@@ -1369,8 +1367,7 @@ namespace PoRoBa
 				colors[i] = DataExtractor.getColor(reader.ReadUInt16());
 			}
 
-			GAPIrichText res = new GAPIrichText(text, width, fonts, colors, pics);
-			return res;
+			return new GAPIrichText(text, width, fonts, colors, pics);
 		}
 		#endregion
 		

@@ -482,13 +482,10 @@ namespace PoRoBa
 		/// <returns>true if coordinate is visited</returns>
 		public bool getVisited(int x, int y, byte team)
 		{
-			bool valid = checkValidCoordinate(x, y);
-			if(!valid)
+			if(!checkValidCoordinate(x, y))
 				return false;
 
-			bool visited = tiles[x, y].visited[team];
-
-			return visited;
+			return tiles[x, y].visited[team];
 		}
 
 		/// <summary>
@@ -499,8 +496,7 @@ namespace PoRoBa
 		/// <returns>true if coordinate is visited</returns>
 		public bool getVisited(Coordinate coord, byte team)
 		{
-			bool visited = tiles[coord.X, coord.Y].visited[team];
-			return visited;
+			return tiles[coord.X, coord.Y].visited[team];
 		}
 
 		/// <summary>

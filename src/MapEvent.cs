@@ -285,8 +285,7 @@ namespace PoRoBa {
 			}
 		}
 		public bool isHidden(byte team) {
-			bool back=hidden[team];
-			return back;
+			return hidden[team];
 		}
 		public void setUnHidden(byte team) {
 			hidden[team]=false;

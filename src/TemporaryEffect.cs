@@ -226,10 +226,9 @@ namespace PoRoBa
         {
             // roundsDone, removable, linkedTo and the assimilation team are not copied; the clone
             // starts unlinked at round 0.
-            TemporaryEffect nuTE = new TemporaryEffect(name, description, duration, hpRoundChange, spRoundChange,
+            return new TemporaryEffect(name, description, duration, hpRoundChange, spRoundChange,
                                     changeTeam, armorChange, evasionPointsChange, maxHPChange, maxSPChange,
                                     maxAPChange, speedChange, seeRangeChange, hpRegChange, spRegChange);
-            return nuTE;
         }
 
 
@@ -397,9 +396,7 @@ namespace PoRoBa
                 amountString = "+" + amountString;
             }
 
-            string[] fullString = { statName, amountString, description };
-
-            return fullString;
+            return new string[] { statName, amountString, description };
         }
 
     }
