@@ -120,8 +120,8 @@ namespace PoRoBa{
 			temporaryEffects=new ArrayList();
 			ganglyon=new Ganglyon();
 			maxTalentLevels=new sbyte[4];
-			// Every talent starts with a maximum of 5 and a current level of 0.
-			for(int i=0;i<4;i++)maxTalentLevels[i]=5;
+			// Every talent starts with a maximum of MAX_LEVELS_PER_TALENT and a current level of 0.
+			for(int i=0;i<4;i++)maxTalentLevels[i]=Constants.MAX_LEVELS_PER_TALENT;
 			talentLevels=new sbyte[4];
 			for(int i=0;i<4;i++)talentLevels[i]=0;
 			legalTargets=new ArrayList();
