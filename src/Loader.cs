@@ -1040,24 +1040,24 @@ namespace PoRoBa
 		private static Charakter loadCharakter(BinaryReader reader)
 		{
 			// the values
-			string type = reader.ReadString();			
-			byte gender = reader.ReadByte();
-			bool oneTile = reader.ReadBoolean();
-			ushort initHP = reader.ReadUInt16();
-			ushort initSP = reader.ReadUInt16();
-			ushort initMoP = reader.ReadUInt16();
-			ushort stepCost = reader.ReadUInt16();
-			ushort seeRange = reader.ReadUInt16();
-			ushort liveTime = reader.ReadUInt16();
+			string name = reader.ReadString();			
+			byte seeRange = reader.ReadByte();
+			bool seesThrough = reader.ReadBoolean();
+			ushort maxHP = reader.ReadUInt16();
+			ushort turnDelay = reader.ReadUInt16();
+			ushort maxAP = reader.ReadUInt16();
+			ushort maxSP = reader.ReadUInt16();
+			ushort evasionPoints = reader.ReadUInt16();
+			ushort basicArmor = reader.ReadUInt16();
 			Resistency[] resis = new Resistency[4];
 			resis[0]   = (Resistency) reader.ReadByte();
 			resis[1]   = (Resistency) reader.ReadByte();
 			resis[2]   = (Resistency) reader.ReadByte();
 			resis[3]   = (Resistency) reader.ReadByte();
-			float rIIDens = reader.ReadSingle();
-			float rIIIChance = reader.ReadSingle();
-			Action stdA = loadAction(reader);
-			Action stdR = loadAction(reader);
+			float hpRegRate = reader.ReadSingle();
+			float spRegRate = reader.ReadSingle();
+			Action action1 = loadAction(reader);
+			Action action2 = loadAction(reader);
 			Ganglyon g = loadGanglyon(reader);
 			GAPIimage[] charaPicsE = new GAPIimage[4];
 			int i;
@@ -1069,12 +1069,12 @@ namespace PoRoBa
 			GAPIimage[] charaPicsD = new GAPIimage[4];
 			for (i = 0; i < 4; i++)
 				charaPicsD[i] = DataExtractor.getPic(reader.ReadUInt16());
-			GAPIimage deadPic = DataExtractor.getPic(reader.ReadUInt16());
+			GAPIimage detailPic = DataExtractor.getPic(reader.ReadUInt16());
 
-			return new Charakter(type, gender, oneTile, initHP, 
-				                  initSP, initMoP, stepCost, seeRange, liveTime,
-				                  resis, rIIDens, rIIIChance, stdA, stdR,
-				                  charaPicsE, charaPicsW, charaPicsD, deadPic, 
+			return new Charakter(name, seeRange, seesThrough, maxHP, 
+				                  turnDelay, maxAP, maxSP, evasionPoints, basicArmor,
+				                  resis, hpRegRate, spRegRate, action1, action2,
+				                  charaPicsE, charaPicsW, charaPicsD, detailPic, 
 				                  g);
 		}
 		/// <summary>
