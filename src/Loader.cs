@@ -1227,28 +1227,28 @@ namespace PoRoBa
 			// basics
 			string name = r.ReadString();
 			string desc = r.ReadString();
-			short range = r.ReadInt16();
-			short area = r.ReadInt16();
-			byte type = r.ReadByte();
-			bool inDir = r.ReadBoolean();
-			bool offN = r.ReadBoolean();
+			short apCost = r.ReadInt16();
+			short spCost = r.ReadInt16();
+			byte range = r.ReadByte();
+			bool ignoresCharakters = r.ReadBoolean();
+			bool ignoresLandscape = r.ReadBoolean();
 
 			// relative Area
 			byte amountOfRelAreas = r.ReadByte();
-			Coordinate[] area2 = new Coordinate[amountOfRelAreas];
+			Coordinate[] relativeHitZone = new Coordinate[amountOfRelAreas];
 			byte i;
 			for (i = 0; i < amountOfRelAreas; i++)
-				area2[i] = new Coordinate(r.ReadInt16(), r.ReadInt16());
+				relativeHitZone[i] = new Coordinate(r.ReadInt16(), r.ReadInt16());
 
-			// the onlyCharak, onlyDecoLiving
-			bool onlyC 		= r.ReadBoolean();
-			bool onlyDoLi 		= r.ReadBoolean();
-			// the costs
-			short apCosts 		= r.ReadInt16();
-			short spCosts 		= r.ReadInt16();
+			// who is hit
+			bool hitsEnemies 		= r.ReadBoolean();
+			bool hitsTeamMates 		= r.ReadBoolean();
+			// attack points and critical hit chance
+			short attackPoints 		= r.ReadInt16();
+			short criticalHitPossibility 		= r.ReadInt16();
 			// as the actions are created here, those are no temporary actions!
-			Action res = new Action(name, desc, (ushort) range, (ushort) area, type, inDir, offN, area2, 
-			                        onlyC, onlyDoLi, (ushort) apCosts, (ushort) spCosts);
+			Action res = new Action(name, desc, (ushort) apCost, (ushort) spCost, range, ignoresCharakters, ignoresLandscape, relativeHitZone, 
+			                        hitsEnemies, hitsTeamMates, (ushort) attackPoints, (ushort) criticalHitPossibility);
 			
 			// the attacks
 			if (r.ReadBoolean())
@@ -1274,21 +1274,21 @@ namespace PoRoBa
 			if (r.ReadBoolean())
 			{
 				// yes, it heals
-				ushort thp   	= r.ReadUInt16(),
-					ahp 		= r.ReadUInt16();
-				ushort rtsp 	= r.ReadUInt16(),
-					atsp 		= r.ReadUInt16();
-				bool realHeal 	= r.ReadBoolean();
+				ushort minHp   	= r.ReadUInt16(),
+					maxHp 		= r.ReadUInt16();
+				ushort minSp 	= r.ReadUInt16(),
+					maxSp 		= r.ReadUInt16();
+				bool removesTempEffex 	= r.ReadBoolean();
 				
-				res.setHealing(thp, ahp, rtsp, atsp, realHeal);
+				res.setHealing(minHp, maxHp, minSp, maxSp, removesTempEffex);
 			}
 			// effects
 			res.setInitiatorGEffect(new GraphicEffect(DataExtractor.getPic(r.ReadUInt16()), false, false));
 			
-			bool repeat = r.ReadBoolean();
-			bool overOther = r.ReadBoolean();
+			bool showOnNonTargets = r.ReadBoolean();
+			bool showOnNonAffected = r.ReadBoolean();
 			res.setTargetGEffect(new GraphicEffect(DataExtractor.getPic(r.ReadUInt16()), 
-			                                       repeat, overOther));
+			                                       showOnNonTargets, showOnNonAffected));
 			res.setProjectile(DataExtractor.getPic(r.ReadUInt16()));
 			return res;
 		}
