@@ -924,14 +924,14 @@ namespace PoRoBa
 			ushort maxRecover = reader.ReadUInt16();
 			byte abType = reader.ReadByte();
 			HeroAbility res;
-			// The ability type selects the layout: 0 costs, duration and a one-time flag; 1
-			// duration, amount and a summoned character; any other value costs and an action.
+			// The ability type selects the layout: 0 range, duration and a see-through flag; 1
+			// duration, amount and a summoned character; any other value range and an action.
 			if (abType == 0)
 			{
-				byte costs = reader.ReadByte(); // this is always present
+				byte range = reader.ReadByte(); // this is always present
 				ushort time = reader.ReadUInt16();
-				bool oneTime = reader.ReadBoolean();
-				res = new HeroAbility(name, info, pic, maxRecover, costs, time, oneTime);
+				bool seeThrough = reader.ReadBoolean();
+				res = new HeroAbility(name, info, pic, maxRecover, range, time, seeThrough);
 			}
 			else if (abType == 1)
 			{
@@ -942,9 +942,9 @@ namespace PoRoBa
 			}
 			else
 			{
-				byte costs = reader.ReadByte();
+				byte range = reader.ReadByte();
 				Action ac = loadAction(reader);
-				res = new HeroAbility(name, info, pic, maxRecover, costs, ac);
+				res = new HeroAbility(name, info, pic, maxRecover, range, ac);
 			}
 			return res;
 		}
