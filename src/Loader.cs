@@ -869,15 +869,15 @@ namespace PoRoBa
 		{
 			string name = reader.ReadString();
 			string description = reader.ReadString();
-			byte mapToStart = reader.ReadByte();
-			sbyte powerLvs = reader.ReadSByte();
-			sbyte concLvs = reader.ReadSByte();
-			sbyte dextLvs = reader.ReadSByte();
+			byte maxAbilityNumber = reader.ReadByte();
 			sbyte roblLvs = reader.ReadSByte();
-			sbyte currPowerLvs = reader.ReadSByte();
-			sbyte currConcLvs = reader.ReadSByte();
-			sbyte currDextLvs = reader.ReadSByte();
+			sbyte dextLvs = reader.ReadSByte();
+			sbyte concLvs = reader.ReadSByte();
+			sbyte powerLvs = reader.ReadSByte();
 			sbyte currRoblLvs = reader.ReadSByte();
+			sbyte currDextLvs = reader.ReadSByte();
+			sbyte currConcLvs = reader.ReadSByte();
+			sbyte currPowerLvs = reader.ReadSByte();
 			Charakter tmpC = loadCharakter(reader);
 			GAPIimage picture = DataExtractor.getPic(reader.ReadUInt16());
 			HeroAbility[] abilities = new HeroAbility[reader.ReadByte()];
@@ -891,23 +891,19 @@ namespace PoRoBa
 			{
 				items[i] = loadItem(reader);
 			}
-			Hero res = new Hero(tmpC, name, description, picture, abilities, (sbyte) mapToStart, items);
+			Hero res = new Hero(tmpC, name, description, picture, abilities, (sbyte) maxAbilityNumber, items);
 			
-			// The talent pairs are crossed: the first stored value (power) goes to robustness, the
-			// second (concentrate) to dexterity, the third (dexterity) to concentrate and the
-			// fourth (robustness) to power. Reordering either side shifts every saved hero's
-			// talents.
-			res.setMaxTalentLevels(Hero.HeroTalent.robustness, powerLvs);
-			res.setMaxTalentLevels(Hero.HeroTalent.dexterity, concLvs);
-			res.setMaxTalentLevels(Hero.HeroTalent.concentrate, dextLvs);
-			res.setMaxTalentLevels(Hero.HeroTalent.power, roblLvs);
+			// The talents come in the order Saver.saveHero writes them: robustness, dexterity,
+			// concentrate, power, first the maximum levels, then the current ones.
+			res.setMaxTalentLevels(Hero.HeroTalent.robustness, roblLvs);
+			res.setMaxTalentLevels(Hero.HeroTalent.dexterity, dextLvs);
+			res.setMaxTalentLevels(Hero.HeroTalent.concentrate, concLvs);
+			res.setMaxTalentLevels(Hero.HeroTalent.power, powerLvs);
 			
-			// Current levels follow the same crossed order as the maximum levels above, so both
-			// sets stay paired per talent.
-			res.setTalentLevels(Hero.HeroTalent.robustness, currPowerLvs);
-			res.setTalentLevels(Hero.HeroTalent.dexterity, currConcLvs);
-			res.setTalentLevels(Hero.HeroTalent.concentrate, currDextLvs);
-			res.setTalentLevels(Hero.HeroTalent.power, currRoblLvs);		
+			res.setTalentLevels(Hero.HeroTalent.robustness, currRoblLvs);
+			res.setTalentLevels(Hero.HeroTalent.dexterity, currDextLvs);
+			res.setTalentLevels(Hero.HeroTalent.concentrate, currConcLvs);
+			res.setTalentLevels(Hero.HeroTalent.power, currPowerLvs);		
 			
 			return res;
 		}
