@@ -992,39 +992,39 @@ namespace PoRoBa
 		private static Objective[] loadObjectives(BinaryReader reader)
 		{
 			byte type;
-			string name, description;
+			string description, finishedMessage;
 			Reward reward;
-			bool necessary, repetitive;
+			bool sufficient, hidden;
 			
 			byte howMany = reader.ReadByte();
 			Objective[] res = new Objective[howMany];
 			for (int i = 0; i < howMany; i++)
 			{
 				type = reader.ReadByte();
-				name = reader.ReadString();
 				description = reader.ReadString();
+				finishedMessage = reader.ReadString();
 				reward = loadReward(reader);
-				necessary = reader.ReadBoolean();
-				repetitive = reader.ReadBoolean();
+				sufficient = reader.ReadBoolean();
+				hidden = reader.ReadBoolean();
 				
 				// An unknown type byte reads no extra fields and leaves that array slot null.
 				switch (type)
 				{
 				    case 0 :
-				        res[i] = new CharakterObjective(name, description, reward, new Coordinate(reader.ReadInt16(), reader.ReadInt16()), 
-				                                        necessary, repetitive);
+				        res[i] = new CharakterObjective(description, finishedMessage, reward, new Coordinate(reader.ReadInt16(), reader.ReadInt16()), 
+				                                        sufficient, hidden);
 				        break;
 				    case 1 :
-				        res[i] = new KillTeamObjective(name, description, reward, reader.ReadByte(),
-				                                       necessary, repetitive);
+				        res[i] = new KillTeamObjective(description, finishedMessage, reward, reader.ReadByte(),
+				                                       sufficient, hidden);
 				        break;
 				    case 2 :
-				        res[i] = new TileObjective(name, description, reward, reader.ReadByte(), reader.ReadByte(),
-				                                   necessary, repetitive);
+				        res[i] = new TileObjective(description, finishedMessage, reward, reader.ReadByte(), reader.ReadByte(),
+				                                   sufficient, hidden);
 				        break;
 				    case 3 :
-				        res[i] = new TimeObjective(name, description, reward, reader.ReadInt32(),
-				                                   necessary, repetitive);
+				        res[i] = new TimeObjective(description, finishedMessage, reward, reader.ReadInt32(),
+				                                   sufficient, hidden);
 				        break;
 				}
 			}
@@ -1307,10 +1307,10 @@ namespace PoRoBa
 		/// </summary>
 		private static Reward loadReward(BinaryReader reader)
 		{
-			sbyte xp = reader.ReadSByte();
-			sbyte gold = reader.ReadSByte();
-			sbyte live = reader.ReadSByte();
-			sbyte talent = reader.ReadSByte();
+			sbyte talentPoints = reader.ReadSByte();
+			sbyte promotions = reader.ReadSByte();
+			sbyte itemEnhancements = reader.ReadSByte();
+			sbyte newAbilitySlots = reader.ReadSByte();
 			Charakter[] friends = new Charakter[reader.ReadByte()];
 			for (int i = 0; i < friends.Length; i++)
 			{
@@ -1329,7 +1329,7 @@ namespace PoRoBa
 			for (int i = 0; i < newItems.Length; i++)
 				newItems[i] = loadItem(reader);
 
-			return new Reward(xp, gold, live, talent, friends, newActions, newAbilities, newItems);
+			return new Reward(talentPoints, promotions, itemEnhancements, newAbilitySlots, friends, newActions, newAbilities, newItems);
 		}
 		/// <summary>
 		/// reads a GAPIrichText from a stream
