@@ -641,14 +641,14 @@ namespace PoRoBa
 			ushort numberOfDecos, numberOfMapEvents;
 			string nameOfMap="";
 			GAPIrichText briefing, debriefing;
-			Objective[] easyObs = null, middleObs = null, hardObs = null, hardestObs = null;
+			Objective[] team0Objectives = null, team1Objectives = null, team2Objectives = null, team3Objectives = null;
 			TileType[] tileTypes = null;
 			Tile[,] tiles = null;
-			TemporaryEffect sideEffect = null;
+			TemporaryEffect mapTempEffect = null;
 			Charakter[] charakters = null;
 			MapEvent[] mapEvents = null;
-			// End-bonus positions always hold 256 entries, all read from the file.
-			Coordinate[] respawnPoints = null, endBonusPositions = new Coordinate[256];
+			// The way points always hold 256 entries, all read from the file.
+			Coordinate[] respawnPoints = null, wayPoints = new Coordinate[256];
 			
 			try 
 			{
@@ -678,7 +678,7 @@ namespace PoRoBa
 				tileTypes = new TileType[numberOfTTs];
 				short i, j;
 				string ttName;
-				short mov, attack, defense;
+				short trespassCost, effectModifier, attackPointModifier;
 				Color ttMapColor;
 				byte howManyTransitions;
 				TileType.Transition[] transitions;
@@ -686,9 +686,9 @@ namespace PoRoBa
 				for (i = 0; i < numberOfTTs; i++)
 				{
 					ttName 				= reader.ReadString();
-					mov 				= reader.ReadInt16();
-					attack 				= reader.ReadInt16();
-					defense 			= reader.ReadInt16();
+					trespassCost 		= reader.ReadInt16();
+					effectModifier 		= reader.ReadInt16();
+					attackPointModifier = reader.ReadInt16();
 					ttMapColor 			= Color.FromArgb(reader.ReadInt32());
 					howManyTransitions	= reader.ReadByte();
 					transitions			= new TileType.Transition[howManyTransitions];
@@ -697,7 +697,7 @@ namespace PoRoBa
 						// the Transition
 						transitions[k]			= loadTransition(reader);
 					}
-					tileTypes[i] = new TileType(ttName, mov, attack, defense, ttMapColor, transitions);
+					tileTypes[i] = new TileType(ttName, trespassCost, effectModifier, attackPointModifier, ttMapColor, transitions);
 				}
 				// the Tiles themselves
 				tiles = new Tile[ctsX, ctsY]; // stays [x, y]
@@ -751,30 +751,30 @@ namespace PoRoBa
 				{
 					keepInformed.receiveStatusReport(0.6f, "loading MapProperties");
 				}
-				easyObs						= loadObjectives(reader);
-				middleObs					= loadObjectives(reader);
-				hardObs						= loadObjectives(reader);
-				hardestObs					= loadObjectives(reader);
+				team0Objectives				= loadObjectives(reader);
+				team1Objectives				= loadObjectives(reader);
+				team2Objectives				= loadObjectives(reader);
+				team3Objectives				= loadObjectives(reader);
 				respawnPoints				= new Coordinate[4];
 				for (i = 0; i < 4; i++)
 					respawnPoints[i] 			= new Coordinate(reader.ReadInt16(), reader.ReadInt16());
-				byte[] 	orientations 			= new byte[4];
+				byte[] 	optionalCharakterCounts 	= new byte[4];
 				for (i = 0; i < 4; i++)
-					orientations[i] 			= reader.ReadByte(); // the heroes!
+					optionalCharakterCounts[i] 	= reader.ReadByte(); // the heroes!
 				for (i = 0; i < 256; i++)
-					endBonusPositions[i] 		= new Coordinate(reader.ReadInt16(), reader.ReadInt16());
-				enmActionTypes bonusType		= enmActionTypes.magic;
+					wayPoints[i] 				= new Coordinate(reader.ReadInt16(), reader.ReadInt16());
+				enmActionTypes mapTempEffectType	= enmActionTypes.magic;
 				if (reader.ReadBoolean())
 				{
 					// he has one
-					sideEffect						= loadTemporaryEffect(reader);
-					bonusType						= (enmActionTypes) reader.ReadByte();
+					mapTempEffect					= loadTemporaryEffect(reader);
+					mapTempEffectType				= (enmActionTypes) reader.ReadByte();
 				}
 				
 				// now we can create the Map
 				res = new Map(nameOfMap, briefing, debriefing, tiles, tileTypes,  
-				              respawnPoints, endBonusPositions, orientations, sideEffect, 
-				              bonusType, easyObs, middleObs, hardObs, hardestObs);
+				              respawnPoints, wayPoints, optionalCharakterCounts, mapTempEffect, 
+				              mapTempEffectType, team0Objectives, team1Objectives, team2Objectives, team3Objectives);
 				// A false flag means the map has no fog of war.
 				if (!reader.ReadBoolean())
 				{
