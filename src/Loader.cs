@@ -242,11 +242,11 @@ namespace PoRoBa
 					companions[i].setOriginalTeam(playerTeam);
 				}
 				
-				// picture
-				String picName = "";
+				// skin
+				String skinName = "";
 				if (reader.ReadBoolean())
 				{
-					picName = reader.ReadString();
+					skinName = reader.ReadString();
 				}
 				
 				// gameplay constants
@@ -263,13 +263,13 @@ namespace PoRoBa
 				for (i = 0; i < 4; i++)
 					Constants.EFFECT_TYPE_NAMES[i]			= reader.ReadString();
 				
-				// choice of starting maps
-				byte startingMapChoice 				= reader.ReadByte();
+				// number of maps
+				byte mapsCount 				= reader.ReadByte();
 				
 				Campaign res =  new Campaign(name, description, briefing, debriefing,
                                                   possibleHeroes, actions, companions, 
 				                                  playerTeam, 
-				                                  startingMapChoice, picName);
+				                                  mapsCount, skinName);
 				res.RestTalentPoints = restTalentPoints;
 				res.RestPromotions = restPromotions;
 				res.RestEnhancements = restEnhancements;
@@ -459,12 +459,12 @@ namespace PoRoBa
 					// now the Ganglyon
 					// Ganglyon.OrderType
 					Ganglyon.OrderType ot = (Ganglyon.OrderType) reader.ReadByte();
-					// Coordinate target
-					Coordinate target = new Coordinate(
+					// Coordinate pivotPosition
+					Coordinate pivotPosition = new Coordinate(
 						reader.ReadInt16(),
 						reader.ReadInt16());
-					// action
-					byte actionNumber = reader.ReadByte();
+					// roam range
+					byte roamMaxRange = reader.ReadByte();
 					// way
 					byte[] way = new byte[reader.ReadByte()];
 					int j;
@@ -474,7 +474,7 @@ namespace PoRoBa
 					}
 					// Orders are given before the Ganglyon state, which sets the warning position
 					// and way-point index afterwards and so overwrites what giveOrders set up.
-					toBec.giveOrders(ot, target, actionNumber, way);
+					toBec.giveOrders(ot, pivotPosition, roamMaxRange, way);
 					// Ganglyon-State
 					toBec.Ganglyon.WarningPosition = new Coordinate(reader.ReadInt16(), reader.ReadInt16());
 					toBec.Ganglyon.NextWayPointIndex = reader.ReadByte();
@@ -802,16 +802,16 @@ namespace PoRoBa
 					charakters[i].setRelativeLevel(reader.ReadInt16());
 					
 					Ganglyon.OrderType ot = (Ganglyon.OrderType) reader.ReadByte();
-					Coordinate target = new Coordinate(
+					Coordinate pivotPosition = new Coordinate(
 						reader.ReadInt16(),
 						reader.ReadInt16());
-					byte actionNumber = reader.ReadByte();
+					byte roamMaxRange = reader.ReadByte();
 					byte[] way = new byte[reader.ReadByte()];
 					for (int jj = 0; jj < way.Length; jj++)
 					{
 					    way[jj] = reader.ReadByte();
 					}
-					charakters[i].giveOrders(ot, target, actionNumber, way);
+					charakters[i].giveOrders(ot, pivotPosition, roamMaxRange, way);
 					
 					res.setCharakter(respCoord, charakters[i]);
 				}
