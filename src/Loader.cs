@@ -1089,19 +1089,19 @@ namespace PoRoBa
 		{
 			// values everyone in all cases
 			Coordinate coord;
-			ushort actsAmount = 0;
-			ushort actsPerStep = 0;
-			short delay = 0;
-			byte actSetsToLoad = 0;
-			byte actrSets = 3;
+			ushort startTime = 0;
+			ushort pauseTix = 0;
+			short relativeLevel = 0;
+			byte range = 0;
+			byte createForTeam = 3;
 			
 			int ia;
 			uint timeTill = UInt32.MaxValue; // this means NEVER
 			
-			bool monsterDeath = false;
-			bool instant 	= false,
-				force 		= false;
-			bool ableToTeleport = false;
+			bool random = false;
+			bool onceOnly 	= false,
+				showForever 		= false;
+			bool seeThru = false;
 			object onThemExec = null;
 			
 			MapEvent res;
@@ -1109,21 +1109,21 @@ namespace PoRoBa
 			
 			// STEP I: body
 			
-			string name = r.ReadString();
-			bool halfVisible = r.ReadBoolean();
+			string description = r.ReadString();
+			bool hidden = r.ReadBoolean();
 			GAPIimage pic = DataExtractor.getPic(r.ReadUInt16());
 			
 			// what and who
 			if (r.ReadBoolean())
 			{
 				// --> overworld
-				actSetsToLoad = r.ReadByte();
+				range = r.ReadByte();
 				
-				ableToTeleport = r.ReadBoolean();
+				seeThru = r.ReadBoolean();
 				
-				force = r.ReadBoolean();
+				showForever = r.ReadBoolean();
 				
-				// Type 0 is an overworld event, 1 a timed event with an activation count, 2 an
+				// Type 0 is an overworld event, 1 an event between a start and end time, 2 an
 				// event that lasts while its target stays alive.
 				type        = 0;
 			}
@@ -1132,28 +1132,28 @@ namespace PoRoBa
 				if (r.ReadBoolean())
 				{
 					onThemExec = loadAction(r);
-					actSetsToLoad = r.ReadByte();
+					range = r.ReadByte();
 				}
 				else
 				{
 					onThemExec = loadCharakter(r);
-					actrSets = r.ReadByte();
+					createForTeam = r.ReadByte();
 				}
 				
-				delay		= r.ReadInt16();
-				actsPerStep	= r.ReadUInt16();
-				monsterDeath = r.ReadBoolean();
+				relativeLevel	= r.ReadInt16();
+				pauseTix	= r.ReadUInt16();
+				random = r.ReadBoolean();
 				
 				// handle the condition
 				if (r.ReadBoolean())
 				{
 					// --> stay alive
-					instant = r.ReadBoolean();
+					onceOnly = r.ReadBoolean();
 					type = 2;
 				}
 				else
 				{
-					actsAmount  = r.ReadUInt16();
+					startTime  = r.ReadUInt16();
 				    ia = r.ReadInt32();
 					// A time of zero or less means the event has no limit, stored as
 					// Int32.MaxValue.
@@ -1172,20 +1172,20 @@ namespace PoRoBa
 			{	
 				// a standard World-MapEvent
 				case 0:
-					res = new MapEvent(coord, name, pic, halfVisible, ableToTeleport, force, actSetsToLoad);
+					res = new MapEvent(coord, description, pic, hidden, seeThru, showForever, range);
 					break;
 					
 				// impact-only MapEvent
 				case 2:
-					res = new MapEvent(coord, name, pic, halfVisible, actsPerStep, monsterDeath, 
-						                     instant, onThemExec, actSetsToLoad, actrSets, delay);
+					res = new MapEvent(coord, description, pic, hidden, pauseTix, random, 
+						                     onceOnly, onThemExec, range, createForTeam, relativeLevel);
 					break;
 					
 				// the combination
 				case 1:
-					res = new MapEvent(coord, name, pic, halfVisible, 
-						actsAmount, timeTill, actsPerStep, monsterDeath, 
-						onThemExec, actSetsToLoad, actrSets, delay);
+					res = new MapEvent(coord, description, pic, hidden, 
+						startTime, timeTill, pauseTix, random, 
+						onThemExec, range, createForTeam, relativeLevel);
 					break;
 				
 				// Unreachable with the types set above, but leaves a default event in place.
