@@ -464,43 +464,43 @@ namespace PoRoBa
 		private static short eLHelper(Direction dir) 
 		{
 			short soll = 0;
-			Coordinate próbaF = charak.getPosition();
-			Coordinate prop, propo, cr, pors;
+			Coordinate here = charak.getPosition();
+			Coordinate front, back, side, otherSide;
 			if (dir == Direction.up) {
-				prop = new Coordinate(próbaF.X, próbaF.Y-1);
-				propo = new Coordinate(próbaF.X, próbaF.Y+1);
-				cr = new Coordinate(próbaF.X-1, próbaF.Y);
-				pors = new Coordinate(próbaF.X+1, próbaF.Y);
+				front = new Coordinate(here.X, here.Y-1);
+				back = new Coordinate(here.X, here.Y+1);
+				side = new Coordinate(here.X-1, here.Y);
+				otherSide = new Coordinate(here.X+1, here.Y);
 			} else if (dir == Direction.down) {
-				prop = new Coordinate(próbaF.X, próbaF.Y+1);
-				propo = new Coordinate(próbaF.X, próbaF.Y-1);
-				cr = new Coordinate(próbaF.X-1, próbaF.Y);
-				pors = new Coordinate(próbaF.X+1, próbaF.Y);
+				front = new Coordinate(here.X, here.Y+1);
+				back = new Coordinate(here.X, here.Y-1);
+				side = new Coordinate(here.X-1, here.Y);
+				otherSide = new Coordinate(here.X+1, here.Y);
 			} else if (dir == Direction.left) {
-				prop = new Coordinate(próbaF.X-1, próbaF.Y);
-				propo = new Coordinate(próbaF.X+1, próbaF.Y);
-				cr = new Coordinate(próbaF.X, próbaF.Y+1);
-				pors = new Coordinate(próbaF.X, próbaF.Y-1);
+				front = new Coordinate(here.X-1, here.Y);
+				back = new Coordinate(here.X+1, here.Y);
+				side = new Coordinate(here.X, here.Y+1);
+				otherSide = new Coordinate(here.X, here.Y-1);
 			} else if (dir == Direction.right) {
-				prop = new Coordinate(próbaF.X+1, próbaF.Y);
-				propo = new Coordinate(próbaF.X-1, próbaF.Y);
-				cr = new Coordinate(próbaF.X, próbaF.Y-1);
-				pors = new Coordinate(próbaF.X, próbaF.Y+1);
+				front = new Coordinate(here.X+1, here.Y);
+				back = new Coordinate(here.X-1, here.Y);
+				side = new Coordinate(here.X, here.Y-1);
+				otherSide = new Coordinate(here.X, here.Y+1);
 			} else {
 				return short.MinValue;
 			}
 			
 			// A covered back is worth 8 and each covered side 4. Map edges, objects and teammates
 			// all count as cover.
-			if (!map.isValidCoordinate(propo) || map.getGraphicObject(propo)!=null || (map.getCharakterAt(propo)!=null && map.getCharakterAt(propo).Team==charak.Team)) soll+=8;
-			if (!map.isValidCoordinate(cr) || map.getGraphicObject(cr)!=null || (map.getCharakterAt(cr)!=null && map.getCharakterAt(cr).Team==charak.Team)) soll+=4;
-			if (!map.isValidCoordinate(pors) || map.getGraphicObject(pors)!=null || (map.getCharakterAt(pors)!=null && map.getCharakterAt(pors).Team==charak.Team)) soll+=4;
+			if (!map.isValidCoordinate(back) || map.getGraphicObject(back)!=null || (map.getCharakterAt(back)!=null && map.getCharakterAt(back).Team==charak.Team)) soll+=8;
+			if (!map.isValidCoordinate(side) || map.getGraphicObject(side)!=null || (map.getCharakterAt(side)!=null && map.getCharakterAt(side).Team==charak.Team)) soll+=4;
+			if (!map.isValidCoordinate(otherSide) || map.getGraphicObject(otherSide)!=null || (map.getCharakterAt(otherSide)!=null && map.getCharakterAt(otherSide).Team==charak.Team)) soll+=4;
 			short bonusForHere = map.getTileType(charak.getPosition()).effectModifier;
-			if (map.isValidCoordinate(prop) &&  map.getGraphicObject(prop)!=null && (map.getCharakterAt(prop)==null || map.getCharakterAt(prop).Team==charak.Team)) {
-				soll += cutTo((short) (map.getTileType(prop).effectModifier - bonusForHere), -2, 2);
+			if (map.isValidCoordinate(front) &&  map.getGraphicObject(front)!=null && (map.getCharakterAt(front)==null || map.getCharakterAt(front).Team==charak.Team)) {
+				soll += cutTo((short) (map.getTileType(front).effectModifier - bonusForHere), -2, 2);
 			}
-			if (map.isValidCoordinate(propo) && map.getGraphicObject(propo)!=null  && (map.getCharakterAt(propo)==null || map.getCharakterAt(propo).Team==charak.Team)) {
-				soll += cutTo((short) (map.getTileType(propo).effectModifier - bonusForHere), -2, 2);
+			if (map.isValidCoordinate(back) && map.getGraphicObject(back)!=null  && (map.getCharakterAt(back)==null || map.getCharakterAt(back).Team==charak.Team)) {
+				soll += cutTo((short) (map.getTileType(back).effectModifier - bonusForHere), -2, 2);
 			}
 			return soll;
 		}
