@@ -403,14 +403,14 @@ namespace PoRoBa
             // getLowerRight is treated as an exclusive bound: a 10x8 map accepts x 0..9, y 0..7.
             if ((x<0)||(y<0)||(x>=map.getLowerRight().X)||(y>=map.getLowerRight().Y))
                 return;
-            bool normalAdd = false;
+            bool alreadyFound = false;
             // Linear scan for duplicates; the flag means "already present" so the field is not
             // added twice but its children are still walked.
             for (int i = 0;i<found.Count;i++)
             {
                 if ((x==((Coordinate)found[i]).X)&&(y==((Coordinate)found[i]).Y))
                 {
-                    normalAdd = true;
+                    alreadyFound = true;
                     break;
                 }
             }
@@ -420,7 +420,7 @@ namespace PoRoBa
                 return;
             // A character is added before the check below, so the occupied field itself can be
             // targeted while fields behind it are cut off.
-            if (!normalAdd)
+            if (!alreadyFound)
                 found.Add(new Coordinate(x,y));
             if ((!action.getIgnoresCharakters())&&(map.getCharakterAt(x,y)!=null))
                 return;
@@ -562,18 +562,18 @@ namespace PoRoBa
             int y = relY+start.Y;
             if ((x<0)||(y<0)||(x>=map.getLowerRight().X)||(y>=map.getLowerRight().Y))
                 return;
-            bool normalAdd = false;
+            bool alreadyFound = false;
             for (int i = 0;i<seen.Count;i++)
             {
                 if ((x==((Coordinate)seen[i]).X)&&(y==((Coordinate)seen[i]).Y))
                 {
-                    normalAdd = true;
+                    alreadyFound = true;
                     break;
                 }
             }
             // Added before the blocking test so that walls and fighters on the edge of view are
             // reported as seen.
-            if (!normalAdd)
+            if (!alreadyFound)
                 seen.Add(new Coordinate(x,y));
             if ((map.getGraphicObject(x,y)!=null)||(map.getCharakterAt(x,y)!=null))
                 return;
