@@ -26,9 +26,9 @@ namespace PoRoBa
 			seenEnemies = charak.getSeenEnemies(map);
 			if (ganglyon.Warnable) {
 				ArrayList helper = new ArrayList(2);
-				ArrayList tops = Constants.reachTree.getSurroundingFields(map, charak.getPosition(), ganglyon.MaxActionRange, false);
-				for (int i=0; i<tops.Count; i++) {
-					Charakter c = map.getCharakterAt((Coordinate) tops[i]);
+				ArrayList around = Constants.reachTree.getSurroundingFields(map, charak.getPosition(), ganglyon.MaxActionRange, false);
+				for (int i=0; i<around.Count; i++) {
+					Charakter c = map.getCharakterAt((Coordinate) around[i]);
 					if (c!=null && c.Team==charak.Team && c!=charak) {
 						helper.Add(c);
 					}
@@ -68,11 +68,11 @@ namespace PoRoBa
 						// With a kind of 3 both actions are rated; otherwise only the action whose
 						// 1-based number equals the kind.
 						if ((byte) targets[1][p]!=3 && (byte) targets[1][p]!=a+1) continue; // wrong action type
-						ArrayList asc = Constants.reachTree.getReachableFields(map, (Coordinate) targets[0][p], enemy.getAction(a));
-						for (int cds=0; cds<asc.Count; cds++) {
-							Coordinate[] cas = enemy.getAction(a).getHitCoords(map, (Coordinate) targets[0][p], (Coordinate) asc[cds]);
-							for (int c=0; c<cas.Length; c++) {
-								Coordinate toRate = cas[c];
+						ArrayList reachable = Constants.reachTree.getReachableFields(map, (Coordinate) targets[0][p], enemy.getAction(a));
+						for (int r=0; r<reachable.Count; r++) {
+							Coordinate[] hitCoords = enemy.getAction(a).getHitCoords(map, (Coordinate) targets[0][p], (Coordinate) reachable[r]);
+							for (int c=0; c<hitCoords.Length; c++) {
+								Coordinate toRate = hitCoords[c];
 								// Hit areas can reach past the map edge. The grid runs from 0 up
 								// to but not including the lower-right corner, so anything outside
 								// it is skipped.
@@ -570,13 +570,13 @@ namespace PoRoBa
 			}
 		}
 		private static short[] cAEhelp(Coordinate source, Action action) {
-			ArrayList te = Constants.reachTree.getReachableFields(map, source, action);
+			ArrayList reachable = Constants.reachTree.getReachableFields(map, source, action);
 			
 			// Starting at 0 means only a strictly positive choice sets a target.
 			int bestChoice = 0;
 			Coordinate bestHit = new Coordinate(-1, -1);
-			for (int i=0; i<te.Count; i++) {
-				Coordinate[] hits = action.getHitCoords(map, source, (Coordinate) te[i]);
+			for (int i=0; i<reachable.Count; i++) {
+				Coordinate[] hits = action.getHitCoords(map, source, (Coordinate) reachable[i]);
 				int choice = 0;
 				for (int hit=0; hit<hits.Length; hit++) {
 					Charakter hurting = map.getCharakterAt(hits[hit]);
@@ -679,7 +679,7 @@ namespace PoRoBa
 				}
 				if (choice > bestChoice) {
 					bestChoice = choice;
-					bestHit = (Coordinate) te[i];
+					bestHit = (Coordinate) reachable[i];
 				}
 			}
 			short[] ret = new short[3];
