@@ -1028,7 +1028,7 @@ public ArrayList[] getLegalTargets(Map map)
 	// Per tile, a bit mask of the actions still affordable there: bit 1 is action 0 and bit 2 is
 	// action 1. For example, with 5 AP left, an action 0 costing 3 AP and an action 1 costing 6
 	// AP, the value is 1.
-	ArrayList retVal0 = new ArrayList(legalTargets.Count);
+	ArrayList legalKinds = new ArrayList(legalTargets.Count);
 	for(i=0;i<legalTargets.Count;i++)
 	{
 		byte legalKind = 0;
@@ -1038,9 +1038,9 @@ public ArrayList[] getLegalTargets(Map map)
 			(int) restAps[i] >= actions[0].getApCost()) legalKind++;
 		if(specialPoints >= actions[1].getSpCost() && 
 			(int) restAps[i] >= actions[1].getApCost()) legalKind += 2;
-		retVal0.Add(legalKind);
+		legalKinds.Add(legalKind);
 	}
-	retVal[1] = retVal0;
+	retVal[1] = legalKinds;
 	return retVal;
 }
 

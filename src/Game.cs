@@ -627,16 +627,16 @@ namespace PoRoBa
 		{	
 			// Charakters still on the map keep their turn order and new ones go to the end, so the
 			// loop in start keeps asking them in a stable sequence.
-			Charakter[] mr=map.getAllCharakters();
+			Charakter[] onMap=map.getAllCharakters();
 			ArrayList nuCharakters=new ArrayList (this.charakters.Length);
 			
 			//copy all charakters, that are still existent into a new list
 			for (int j=0; j<this.charakters.Length;j++)
 			{
-				for (int i=0; i<mr.Length; i++)
+				for (int i=0; i<onMap.Length; i++)
 				{
 					// Matching uses reference equality unless Charakter overloads ==.
-					if (this.charakters[j] == mr[i])
+					if (this.charakters[j] == onMap[i])
 					{
 						nuCharakters.Add ( this.charakters[j] );
 						break;
@@ -645,13 +645,13 @@ namespace PoRoBa
 			}
 			
 			//last: copy all (new) ones into the list
-			for (int i=0; i<mr.Length; i++)
+			for (int i=0; i<onMap.Length; i++)
 			{
 				//look if it was already copied
 				bool notYetIn=true;
 				for (int j=0; j<nuCharakters.Count; j++)
 				{
-					if (mr[i]==(Charakter)nuCharakters[j])
+					if (onMap[i]==(Charakter)nuCharakters[j])
 					{
 						notYetIn=false;
 						break;
@@ -659,7 +659,7 @@ namespace PoRoBa
 				}
 				
 				if (notYetIn)
-					nuCharakters.Add ( mr[i] );
+					nuCharakters.Add ( onMap[i] );
 			}
 			
 			//convert that nuCharakters-ArrayList to an Array of charakters

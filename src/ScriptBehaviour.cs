@@ -146,7 +146,7 @@ namespace PoRoBa
 		private Coordinate chooseAlarm(Game game, Map map, Charakter whoAmI)
 		{
 			//look for alarms, that can be reached
-			ArrayList hasAlarm = new ArrayList();
+			ArrayList alarms = new ArrayList();
 			ArrayList alarmTimes = new ArrayList();
 			ArrayList distances = new ArrayList();
 
@@ -161,21 +161,21 @@ namespace PoRoBa
 					Coordinate alarm = all[i].ScriptBehaviour.AlarmCoordinate;
 					if (alarm.isValid() && game.WorldTicks - all[i].ScriptBehaviour.AlarmTime < alarmActiveTime)
 					{
-						hasAlarm.Add(all[i].ScriptBehaviour.AlarmCoordinate);
+						alarms.Add(all[i].ScriptBehaviour.AlarmCoordinate);
 						alarmTimes.Add(all[i].ScriptBehaviour.AlarmTime);
 						distances.Add(all[i].ScriptBehaviour.AlarmCoordinate.distanceTo(whoAmI.getPosition()));
 					}
 				}
 			}
 
-			if (hasAlarm.Count <= 0)
+			if (alarms.Count <= 0)
 				return Coordinate.invalidCoord;
 
 			//what's the best alarm?
 			int bestDist = int.MaxValue;
 			int chosenIndex = -1;
 			int thisDist;
-			for (int i = 0; i < hasAlarm.Count; i++)
+			for (int i = 0; i < alarms.Count; i++)
 			{
 				thisDist = 0;
 				myDistance = (ushort)distances[i];
@@ -193,7 +193,7 @@ namespace PoRoBa
 			if (chosenIndex < 0)
 				return Coordinate.invalidCoord;
 
-			return (Coordinate)hasAlarm[chosenIndex];
+			return (Coordinate)alarms[chosenIndex];
 		}
 	}
 }
