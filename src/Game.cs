@@ -651,7 +651,7 @@ namespace PoRoBa
 				bool notYetIn=true;
 				for (int j=0; j<nuCharakters.Count; j++)
 				{
-					if (onMap[i]==(Charakter)nuCharakters[j])
+					if (onMap[i]==nuCharakters[j])
 					{
 						notYetIn=false;
 						break;
