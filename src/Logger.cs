@@ -170,8 +170,8 @@ namespace PoRoBa
 
 		#region private methods
 		/// <summary>
-		/// Appends as the newest entry. The check runs after the increment, so with
-		/// LOGGER_BUFFER_SIZE = 30 the log holds at most 29 entries. On reaching 30, the oldest is
+		/// Appends as the newest entry. The check runs after the increment, so the log holds at
+		/// most LOGGER_BUFFER_SIZE - 1 entries. On reaching LOGGER_BUFFER_SIZE, the oldest is
 		/// unlinked right away.
 		/// </summary>
 		private void add (LogEntry toAdd)
