@@ -18,7 +18,7 @@ namespace PoRoBa
         /// </summary>
         public static byte SKIN_VERSION_NUMBER = 3;
         /// <summary>
-        /// When false, the intro sequence is meant to be skipped.
+        /// When false, the intro sequence is skipped.
         /// </summary>
         public static bool SHOW_INTRO = true;
         /// <summary>
